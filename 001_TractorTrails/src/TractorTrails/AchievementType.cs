@@ -1,0 +1,41 @@
+namespace TractorTrails
+{
+	public enum AchievementType
+	{		
+		BuyItem = 0,
+		BuyAllItems = 1,
+		CollectCorn = 2,
+		PlantTrees = 3,
+		CollectLevelCorn = 4,
+		BeAScarecrow = 5,
+		QueueUp = 6,
+		KillScarecrow = 7,		
+		MultiScarecrow = 8,
+		SpeedRun01_26 = 9,
+		SpeedRun02_26 = 10,
+		SpeedRun03_26 = 11,
+		SpeedRun04_26 = 12,
+		SpeedRun05_26 = 13,
+		SuperPlanter1 = 14,
+		SuperPlanter2 = 15,
+		SuperPlanter3 = 16,
+		SuperPlanter4 = 17,
+		SecretNest01 = 18,
+		SecretNest02 = 19,
+		SecretNest03 = 20,
+		SecretNest04 = 21,
+		SecretNest05 = 22,
+		Unlock01 = 23,
+		Unlock02 = 24,
+		Unlock03 = 25,
+		Unlock04 = 26,
+		Unlock05 = 27,
+		Perfect01 = 28,
+		Perfect02 = 29,
+		Perfect03 = 30,
+		Perfect04 = 31,
+		Perfect05 = 32,
+		
+		Max = 33,
+	}
+}

@@ -1,0 +1,13 @@
+namespace TractorTrails
+{
+	public enum IAP_ERROR
+		{
+			NONE = 0,
+			CONNECTION_PROBLEM,
+			PRODUCT_RETRIEVAL,
+			NO_PRODUCT,	
+			USER_CANCELLED,
+			APPSTORE_UNAVAILABLE,
+			USER_IAP_DISABLED,	
+		};
+}

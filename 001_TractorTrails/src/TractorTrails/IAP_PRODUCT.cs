@@ -1,0 +1,11 @@
+namespace TractorTrails
+{
+	public enum IAP_PRODUCT
+		{
+			COINPACK1 = 0,
+			COINPACK2,
+			COINPACK3,
+			UNLOCKLEVELS,
+			MAX,
+		};
+}

@@ -1,0 +1,8 @@
+namespace TractorTrails
+{
+	public enum ItemUIModeType
+	{
+		Use = 0,
+		Equip = 1,
+	}
+}

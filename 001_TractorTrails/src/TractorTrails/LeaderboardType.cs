@@ -1,0 +1,10 @@
+namespace TractorTrails
+{
+	public enum LeaderboardType
+	{
+		SuperScore = 0,
+
+		
+		Max = 1,
+	}
+}

@@ -1,0 +1,12 @@
+using Sce.PlayStation.Core;
+using GarnoLio;
+
+namespace TractorTrails
+{
+	public enum ParticleType
+	{
+		Billboard = 0,
+		Flat = 1,
+		FireTrack = 2,
+	}
+}

@@ -1,0 +1,8 @@
+namespace TractorTrails
+{
+	public enum UIItemIncrementType
+	{
+		Count = 0,
+		Percentage = 1,
+	}
+}

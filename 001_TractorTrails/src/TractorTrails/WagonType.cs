@@ -1,0 +1,8 @@
+namespace TractorTrails
+{
+	public enum WagonType
+	{
+		Horz = 0,
+		Vert = 1,
+	}
+}

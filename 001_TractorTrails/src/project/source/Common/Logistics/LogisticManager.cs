@@ -1,0 +1,9 @@
+namespace TractorTrails
+{
+	public class LogisticDefines
+	{
+		public LogisticDefines()
+		{	
+		}
+	}
+}
