@@ -29,7 +29,7 @@ namespace TractorTrails
 		public void LoadSplash()
 		{
 			AssetLoaderSettings settings = new AssetLoaderSettings();
-			settings.AddLoadGroupIndex((uint)AssetDefines.Group.Splash);
+			settings.AddLoadGroupIndex((int)AssetDefines.Group.Splash);
 			
 			m_pAssetLoader.Reset();
 			m_pAssetLoader.LoadFromXML("Asset_Splash","xml", settings);
@@ -38,7 +38,7 @@ namespace TractorTrails
 		public void LoadLoading() 
 		{
 			AssetLoaderSettings settings = new AssetLoaderSettings();
-			settings.AddLoadGroupIndex((uint)AssetDefines.Group.Loading);
+			settings.AddLoadGroupIndex((int)AssetDefines.Group.Loading);
 			
 			m_pAssetLoader.LoadFromXML("Asset_Loading","xml", settings);
 		}
@@ -47,7 +47,7 @@ namespace TractorTrails
 		{
 			// Load the Common group
 			AssetLoaderSettings settings = new AssetLoaderSettings();
-			settings.AddLoadGroupIndex((uint)AssetDefines.Group.Common);
+			settings.AddLoadGroupIndex((int)AssetDefines.Group.Common);
 			
 			m_pAssetLoader.LoadCount("Asset_Common","xml", settings);
 			
@@ -58,7 +58,7 @@ namespace TractorTrails
 		{
 			// Load the Frontend group
 			AssetLoaderSettings settings = new AssetLoaderSettings();
-			settings.AddLoadGroupIndex((uint)AssetDefines.Group.Frontend);
+			settings.AddLoadGroupIndex((int)AssetDefines.Group.Frontend);
 			
 			m_pAssetLoader.LoadCount("Asset_Frontend","xml", settings);
 			
@@ -69,7 +69,7 @@ namespace TractorTrails
 		{
 			// Load the Level group
 			AssetLoaderSettings settings = new AssetLoaderSettings();
-			settings.AddLoadGroupIndex((uint)AssetDefines.Group.Level);
+			settings.AddLoadGroupIndex((int)AssetDefines.Group.Level);
 
 			m_pAssetLoader.LoadCount("Asset_Level","xml", settings);
 			
@@ -80,7 +80,7 @@ namespace TractorTrails
 		{
 			// Load the Level group
 			AssetLoaderSettings settings = new AssetLoaderSettings();
-			settings.AddLoadGroupIndex((uint)AssetDefines.Group.Level);
+			settings.AddLoadGroupIndex((int)AssetDefines.Group.Level);
 
 			m_pAssetLoader.LoadCount("Asset_LevelTruck","xml", settings);
 			
@@ -91,7 +91,7 @@ namespace TractorTrails
 		{
 			// Load the Level group
 			AssetLoaderSettings settings = new AssetLoaderSettings();
-			settings.AddLoadGroupIndex((uint)AssetDefines.Group.Level);
+			settings.AddLoadGroupIndex((int)AssetDefines.Group.Level);
 
 			m_pAssetLoader.LoadCount("Asset_LevelHotRod","xml", settings);
 			
@@ -102,7 +102,7 @@ namespace TractorTrails
 		{
 			// Load the Level group
 			AssetLoaderSettings settings = new AssetLoaderSettings();
-			settings.AddLoadGroupIndex((uint)AssetDefines.Group.Level);
+			settings.AddLoadGroupIndex((int)AssetDefines.Group.Level);
 
 			m_pAssetLoader.LoadCount("Asset_LevelSounds","xml", settings);
 			
@@ -113,7 +113,7 @@ namespace TractorTrails
 		{
 			// Load the Level group
 			AssetLoaderSettings settings = new AssetLoaderSettings();
-			settings.AddLoadGroupIndex((uint)AssetDefines.Group.Level);
+			settings.AddLoadGroupIndex((int)AssetDefines.Group.Level);
 
 			String myPath = new string(new char[256]);
 			myPath = String.Format("Asset_Level_{0}",pSuffix);
@@ -128,7 +128,7 @@ namespace TractorTrails
 		{
 			// Load the Level group
 			AssetLoaderSettings settings = new AssetLoaderSettings();
-			settings.AddLoadGroupIndex((uint)AssetDefines.Group.Level);
+			settings.AddLoadGroupIndex((int)AssetDefines.Group.Level);
 
 			String myPath = new string(new char[256]);
 			myPath = String.Format("Asset_LevelSounds_{0}",pSuffix);
@@ -148,7 +148,7 @@ namespace TractorTrails
 		public void UnloadSplash()
 		{
 			AssetLoaderSettings settings = new AssetLoaderSettings();
-			settings.AddLoadGroupIndex((uint)AssetDefines.Group.Splash);
+			settings.AddLoadGroupIndex((int)AssetDefines.Group.Splash);
 			
 			m_pAssetLoader.Unload(settings);
 		}
@@ -156,7 +156,7 @@ namespace TractorTrails
 		public void UnloadFrontend()
 		{
 			AssetLoaderSettings settings = new AssetLoaderSettings();
-			settings.AddLoadGroupIndex((uint)AssetDefines.Group.Frontend);
+			settings.AddLoadGroupIndex((int)AssetDefines.Group.Frontend);
 			
 			m_pAssetLoader.Unload(settings);
 		}
@@ -164,7 +164,7 @@ namespace TractorTrails
 		public void UnloadLevel()
 		{
 			AssetLoaderSettings settings = new AssetLoaderSettings();
-			settings.AddLoadGroupIndex((uint)AssetDefines.Group.Level);
+			settings.AddLoadGroupIndex((int)AssetDefines.Group.Level);
 			
 			m_pAssetLoader.Unload(settings);
 		}

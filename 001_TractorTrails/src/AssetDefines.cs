@@ -84,6 +84,71 @@ namespace TractorTrails
 			Max,	// Number of textures
 		}
 		
+		// Regions of the UICommon sheet (the other regions are written as numbers where they are used)
+		public enum UICommon_TextureRegion
+		{
+			Star = 15,
+			Retry = 28,
+			RetryPushed,
+			Pause,
+			PausePushed,
+			Dialog,
+			DialogPushed,
+			Timer,
+			TimerPie,
+			Levels = 40,
+			LevelsPushed,
+			Shop,
+			ShopPushed,
+			Next = 47,
+			ButtonBackPushed,
+			NextPushed,
+			Frame = 57,
+			Button = 66,
+			ButtonPushed,
+			ButtonBack = 78,
+			StarSymbol = 80,	// 80..82, one per star type
+			ScorePanel = 83,
+			IconTree,
+			IconClock,
+			ShopMax,
+			ShopBadgeFrame,
+			Music = 89,
+			MusicMute,
+			MusicPushed,
+			Sound,
+			SoundMute,
+			SoundPushed,
+			GameCenter,
+			GameCenterPushed,
+			Direction,
+			DirectionOff,
+			DirectionNow,
+			DirectionNowOff,
+			Lock = 119,
+		}
+		
+		public enum UIFrontendA_TextureRegion
+		{
+			ButtonShadow = 2,
+			ButtonNest,
+			Facebook,
+			FacebookPushed,
+			Twitter,
+			TwitterPushed,
+			Logo,
+			Telrebex,
+			TelrebexPushed,
+			Cloud1 = 36,
+			Cloud2,
+			Cloud3,
+		}
+		
+		public enum UIFrontendB_TextureRegion
+		{
+			Shelf = 0,
+		}
+		
 		
 		public enum TextureAnim
 		{

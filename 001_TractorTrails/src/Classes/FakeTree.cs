@@ -36,7 +36,7 @@ namespace TractorTrails
 		
 		public override int GetTexture()
 		{
-			return (int)TextureID.TRUNK;
+			return (int)AssetDefines.Texture.TileProp;
 		}
 		
 		public override void PlayAnimIdle()
@@ -48,13 +48,13 @@ namespace TractorTrails
 			{
 			case 0:
 			default:
-				PlayAnim((int)TextureAnimID.TRUNK_GLOW_1);
+				PlayAnim((int)AssetDefines.TextureAnim.Tree_Idle1);
 				break;
 			case 1:
-				PlayAnim((int)TextureAnimID.TRUNK_GLOW_2);
+				PlayAnim((int)AssetDefines.TextureAnim.Tree_Idle2);
 				break;
 			case 2:
-				PlayAnim((int)TextureAnimID.TRUNK_GLOW_3);
+				PlayAnim((int)AssetDefines.TextureAnim.Tree_Idle3);
 				break;
 			}
 		}

@@ -60,9 +60,9 @@ namespace TractorTrails
 		{
 			base.Create();
 						
-			SetTexture((int)TextureID.FINGER, 0);
+			SetTexture((int)AssetDefines.Texture.Generic, 0);
 			
-			PlayAnim((int)TextureAnimID.FINGER_IDLE);
+			PlayAnim((int)AssetDefines.TextureAnim.FingerOne);
 
 		}
 		

@@ -65,35 +65,35 @@ namespace TractorTrails
 		{
 			if (m_pRetryButton == null)
 			{
-				m_pRetryButton = MelbeTor.Engine.ObjectSpawnSpriteBtn(null, eObjectCategory.OBJECT_GUI, (int)eRenderLayer.RENDER_UI_ELEMENT, 0, null, 0);
-				m_pRetryButton.SetNormalTexture(Globals.g_pAsset.GetTexture((int)TextureSlotType.TEXTURE_SLOT_GUI), (int)TextureSpriteType.GUI_BUTTON_RETRY);
-				m_pRetryButton.SetSelectedTexture(Globals.g_pAsset.GetTexture((int)TextureSlotType.TEXTURE_SLOT_GUI), (int)TextureSpriteType.GUI_BUTTON_RETRY_DOWN);
+				m_pRetryButton = MelbeTor.Engine.ObjectSpawnSpriteBtn(null, eObjectCategory.OBJECT_GUI, (int)GameDefines.LAYER_UI_MID2, 0, null, 0);
+				m_pRetryButton.SetNormalTexture(Globals.g_pAsset.GetTexture((int)AssetDefines.Texture.UICommon), (int)AssetDefines.UICommon_TextureRegion.Retry);
+				m_pRetryButton.SetSelectedTexture(Globals.g_pAsset.GetTexture((int)AssetDefines.Texture.UICommon), (int)AssetDefines.UICommon_TextureRegion.RetryPushed);
 				m_pRetryButton.SetAutoSizeToRegion(false);
-				GameUtils.ApplyGameObjectSpriteToScaleFactor(m_pRetryButton, (int)TextureSpriteType.GUI_BUTTON_RETRY, 1.0f);
+				GameUtils.ApplyGameObjectSpriteToScaleFactor(m_pRetryButton, (int)AssetDefines.UICommon_TextureRegion.Retry, 1.0f);
 			}
 			if (m_pShopButton == null)
 			{
-				m_pShopButton = MelbeTor.Engine.ObjectSpawnSpriteBtn(null, eObjectCategory.OBJECT_GUI, (int)eRenderLayer.RENDER_UI_ELEMENT, 0, null, 0);
-				m_pShopButton.SetNormalTexture(Globals.g_pAsset.GetTexture((int)TextureSlotType.TEXTURE_SLOT_GUI), (int)TextureSpriteType.GUI_BUTTON_SHOP);
-				m_pShopButton.SetSelectedTexture(Globals.g_pAsset.GetTexture((int)TextureSlotType.TEXTURE_SLOT_GUI), (int)TextureSpriteType.GUI_BUTTON_SHOP_DOWN);
+				m_pShopButton = MelbeTor.Engine.ObjectSpawnSpriteBtn(null, eObjectCategory.OBJECT_GUI, (int)GameDefines.LAYER_UI_MID2, 0, null, 0);
+				m_pShopButton.SetNormalTexture(Globals.g_pAsset.GetTexture((int)AssetDefines.Texture.UICommon), (int)AssetDefines.UICommon_TextureRegion.Shop);
+				m_pShopButton.SetSelectedTexture(Globals.g_pAsset.GetTexture((int)AssetDefines.Texture.UICommon), (int)AssetDefines.UICommon_TextureRegion.ShopPushed);
 				m_pShopButton.SetAutoSizeToRegion(false);
-				GameUtils.ApplyGameObjectSpriteToScaleFactor(m_pShopButton, (int)TextureSpriteType.GUI_BUTTON_SHOP, 1.0f);
+				GameUtils.ApplyGameObjectSpriteToScaleFactor(m_pShopButton, (int)AssetDefines.UICommon_TextureRegion.Shop, 1.0f);
 			}
 			if (m_pLevelSelectButton == null)
 			{
-				m_pLevelSelectButton = MelbeTor.Engine.ObjectSpawnSpriteBtn(null, eObjectCategory.OBJECT_GUI, (int)eRenderLayer.RENDER_UI_ELEMENT, 0, null, 0);
-				m_pLevelSelectButton.SetNormalTexture(Globals.g_pAsset.GetTexture((int)TextureSlotType.TEXTURE_SLOT_GUI), (int)TextureSpriteType.GUI_BUTTON_LEVELS);
-				m_pLevelSelectButton.SetSelectedTexture(Globals.g_pAsset.GetTexture((int)TextureSlotType.TEXTURE_SLOT_GUI), (int)TextureSpriteType.GUI_BUTTON_LEVELS_DOWN);
+				m_pLevelSelectButton = MelbeTor.Engine.ObjectSpawnSpriteBtn(null, eObjectCategory.OBJECT_GUI, (int)GameDefines.LAYER_UI_MID2, 0, null, 0);
+				m_pLevelSelectButton.SetNormalTexture(Globals.g_pAsset.GetTexture((int)AssetDefines.Texture.UICommon), (int)AssetDefines.UICommon_TextureRegion.Levels);
+				m_pLevelSelectButton.SetSelectedTexture(Globals.g_pAsset.GetTexture((int)AssetDefines.Texture.UICommon), (int)AssetDefines.UICommon_TextureRegion.LevelsPushed);
 				m_pLevelSelectButton.SetAutoSizeToRegion(false);
-				GameUtils.ApplyGameObjectSpriteToScaleFactor(m_pLevelSelectButton, (int)TextureSpriteType.GUI_BUTTON_LEVELS, 1.0f);
+				GameUtils.ApplyGameObjectSpriteToScaleFactor(m_pLevelSelectButton, (int)AssetDefines.UICommon_TextureRegion.Levels, 1.0f);
 			}
 			if (m_pNextButton == null)
 			{
-				m_pNextButton = MelbeTor.Engine.ObjectSpawnSpriteBtn(null, eObjectCategory.OBJECT_GUI, (int)eRenderLayer.RENDER_UI_ELEMENT, 0, null, 0);
-				m_pNextButton.SetNormalTexture(Globals.g_pAsset.GetTexture((int)TextureSlotType.TEXTURE_SLOT_GUI), (int)TextureSpriteType.GUI_BUTTON_NEXT);
-				m_pNextButton.SetSelectedTexture(Globals.g_pAsset.GetTexture((int)TextureSlotType.TEXTURE_SLOT_GUI), (int)TextureSpriteType.GUI_BUTTON_NEXT_DOWN);
+				m_pNextButton = MelbeTor.Engine.ObjectSpawnSpriteBtn(null, eObjectCategory.OBJECT_GUI, (int)GameDefines.LAYER_UI_MID2, 0, null, 0);
+				m_pNextButton.SetNormalTexture(Globals.g_pAsset.GetTexture((int)AssetDefines.Texture.UICommon), (int)AssetDefines.UICommon_TextureRegion.Next);
+				m_pNextButton.SetSelectedTexture(Globals.g_pAsset.GetTexture((int)AssetDefines.Texture.UICommon), (int)AssetDefines.UICommon_TextureRegion.NextPushed);
 				m_pNextButton.SetAutoSizeToRegion(false);
-				GameUtils.ApplyGameObjectSpriteToScaleFactor(m_pNextButton, (int)TextureSpriteType.GUI_BUTTON_NEXT, 1.0f);
+				GameUtils.ApplyGameObjectSpriteToScaleFactor(m_pNextButton, (int)AssetDefines.UICommon_TextureRegion.Next, 1.0f);
 				if (!Globals.g_pGameManager.IfNextLevelExist())
 				{
 					m_pNextButton.SetAlpha(0.0f);
@@ -101,9 +101,9 @@ namespace TractorTrails
 			}
 			if (m_pLock == null)
 			{
-				m_pLock = MelbeTor.Engine.ObjectSpawnSprite(Globals.g_pAsset.GetTexture((int)TextureSlotType.TEXTURE_SLOT_GUI), eObjectCategory.OBJECT_GUI, (int)eRenderLayer.RENDER_UI_ELEMENT, 0);
-				m_pLock.SetDisplayedRegion((int)TextureSpriteType.GUI_BADGE_LOCKED, false);
-				GameUtils.ApplyGameObjectSpriteToScaleFactor(m_pLock, (int)TextureSpriteType.GUI_BADGE_LOCKED, 1.0f);
+				m_pLock = MelbeTor.Engine.ObjectSpawnSprite(Globals.g_pAsset.GetTexture((int)AssetDefines.Texture.UICommon), eObjectCategory.OBJECT_GUI, (int)GameDefines.LAYER_UI_MID2, 0);
+				m_pLock.SetDisplayedRegion((int)AssetDefines.UICommon_TextureRegion.Lock, false);
+				GameUtils.ApplyGameObjectSpriteToScaleFactor(m_pLock, (int)AssetDefines.UICommon_TextureRegion.Lock, 1.0f);
 			}
 		}
 		

@@ -121,7 +121,7 @@ namespace TractorTrails
 					m_pSymbolPanel[i] = new LevelEndStarSymbolPanel();
 					m_pSymbolPanel[i].SetParent(this);
 					m_pSymbolPanel[i].SetPosition((float)posx, (float)posy, 0.0f);
-					m_pSymbolPanel[i].SetRegion((int)TextureSpriteType.STAR0 + i);
+					m_pSymbolPanel[i].SetRegion((int)AssetDefines.UICommon_TextureRegion.StarSymbol + i);
 					m_pSymbolPanel[i].SetStarType(i);
 					m_pSymbolPanel[i].Create();
 					m_pSymbolPanel[i].Hide();
@@ -233,7 +233,7 @@ namespace TractorTrails
 				Social pSocial = Globals.g_pGameManager.GetSocial();
 				if (pSocial != null)
 				{
-					pSocial.SubmitScore((int)LeaderBoardLevel.SUPER_SCORE, pData.superScore);
+					pSocial.SubmitScore((int)LeaderboardType.SuperScore, pData.superScore);
 				}
 			}
 		}
@@ -292,7 +292,7 @@ namespace TractorTrails
 				Int32 numOfCoins = (Int32)Globals.g_pGameManager.GetPlayerNumOfCoins();
 				int itemNumOfCoins;
 				ItemType itemType = Globals.g_pGameManager.GetCheapestItem(out itemNumOfCoins);
-				if (itemType != ItemType.NONE)
+				if (itemType != ItemType.None)
 				{
 					if (numOfCoins >= (itemNumOfCoins + 5))
 					{

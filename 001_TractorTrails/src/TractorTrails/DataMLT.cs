@@ -10,6 +10,7 @@ namespace TractorTrails
 {
 	public enum DataMLTLanguageType
 	{
+		NotSet = 0,
 		English = 2,
 		French = 3,
 		German = 4,

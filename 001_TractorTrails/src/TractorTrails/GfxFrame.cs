@@ -63,7 +63,7 @@ namespace TractorTrails
 				return;
 			}
 			
-			context.DrawTexTriangles( m_matrix, m_vertices, m_texture, (int)RegionIndex.Region0, false );
+			context.DrawTexTriangles( m_matrix, m_vertices, m_texture, 0, false );
 		}	
 	}
 }

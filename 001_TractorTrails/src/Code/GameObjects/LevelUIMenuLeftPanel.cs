@@ -97,20 +97,20 @@ namespace TractorTrails
             {
                 m_pRetryButton = MelbeTor.Engine.ObjectSpawnSpriteBtn(null);
                 m_pRetryButton.SetAutoSizeToRegion(false);
-                m_pRetryButton.SetNormalTexture(Globals.g_pAsset.GetTexture(2), (int)eObject2D.retry);
-                m_pRetryButton.SetSelectedTexture(Globals.g_pAsset.GetTexture(2), (int)eObject2D.retry_down);
+                m_pRetryButton.SetNormalTexture(Globals.g_pAsset.GetTexture(2), (int)AssetDefines.UICommon_TextureRegion.Retry);
+                m_pRetryButton.SetSelectedTexture(Globals.g_pAsset.GetTexture(2), (int)AssetDefines.UICommon_TextureRegion.RetryPushed);
                 m_pRetryButton.SetAlpha(0.0f);
                 m_pRetryButton.SetAutoSizeToRegion(false);
-                GameUtils.ApplyGameObjectSpriteToScaleFactor(m_pRetryButton, (int)eObject2D.retry);
+                GameUtils.ApplyGameObjectSpriteToScaleFactor(m_pRetryButton, (int)AssetDefines.UICommon_TextureRegion.Retry);
             }
 
             if (m_pTimeBack == null)
             {
                 m_pTimeBack = MelbeTor.Engine.ObjectSpawnSprite(Globals.g_pAsset.GetTexture(2));
-                m_pTimeBack.SetDisplayedRegion((int)eObject2D.timer);
+                m_pTimeBack.SetDisplayedRegion((int)AssetDefines.UICommon_TextureRegion.Timer);
                 m_pTimeBack.SetApplyHalfTexelFix(true);
                 m_pTimeBack.SetAlpha(0.0f);
-                GameUtils.ApplyGameObjectSpriteToScaleFactor(m_pTimeBack, (int)eObject2D.timer);
+                GameUtils.ApplyGameObjectSpriteToScaleFactor(m_pTimeBack, (int)AssetDefines.UICommon_TextureRegion.Timer);
             }
 
             OEVector2 pos = new OEVector2();
@@ -203,7 +203,7 @@ namespace TractorTrails
                     if (m_timeSize >= 1.0f)
                         m_timeSize = 1.0f;
                     update = true;
-                    GameUtils.ApplyGameObjectSpriteToScaleFactor(m_pTimeBack, (int)eObject2D.timer, m_timeSize);
+                    GameUtils.ApplyGameObjectSpriteToScaleFactor(m_pTimeBack, (int)AssetDefines.UICommon_TextureRegion.Timer, m_timeSize);
                 }
             }
             else
@@ -214,7 +214,7 @@ namespace TractorTrails
                     if (m_timeSize <= 0.0f)
                         m_timeSize = 0.0f;
                     update = true;
-                    GameUtils.ApplyGameObjectSpriteToScaleFactor(m_pTimeBack, (int)eObject2D.timer, m_timeSize);
+                    GameUtils.ApplyGameObjectSpriteToScaleFactor(m_pTimeBack, (int)AssetDefines.UICommon_TextureRegion.Timer, m_timeSize);
                     m_canCountdown = false;
                 }
             }
@@ -293,7 +293,7 @@ namespace TractorTrails
                 m_verts[j + 2] = 0.0f;
                 angle += angleStep;
             }
-            MakeTexCoords(m_verts, 36, pAsset, (int)eObject2D.timer_pie, m_texCoords, 24);
+            MakeTexCoords(m_verts, 36, pAsset, (int)AssetDefines.UICommon_TextureRegion.TimerPie, m_texCoords, 24);
 
             float scaleOfST = GameUtils.ApplyValueToScaleFactor(pAsset, m_timeSize);
             OEMaths.Matrix43_ComputeScale(ref mat, scaleOfST, scaleOfST, 0.0f);
@@ -306,7 +306,7 @@ namespace TractorTrails
 
         public override void UIDraw(int layer)
         {
-            if (layer == (int)eObjectLayers.UIBack)
+            if (layer == (int)GameDefines.LAYER_UI_FOREGOUND1)
             {
                 PSSGfxContext gfxCont = MelbeTorPSS.GfxContext;
                 if (gfxCont == null)
@@ -325,8 +325,8 @@ namespace TractorTrails
                         if (drawLen > 0)
                         {
                             Globals.g_color.Set(0.9f, 0.6f, 0.3f, m_timeAlpha * m_showCoef * 0.75f);
-                            Globals.g_pVertBuffer.SetVertices((int)eShaderRegisters.Vertices, m_verts, 0, 0, 12);
-                            Globals.g_pVertBuffer.SetVertices((int)eShaderRegisters.TexCoords, m_texCoords, 0, 0, 12);
+                            Globals.g_pVertBuffer.SetVertices(0, m_verts, 0, 0, 12);
+                            Globals.g_pVertBuffer.SetVertices(1, m_texCoords, 0, 0, 12);
                             gfxCont.DrawTexTriangles(Utils.Matrix44toMatrix4(Globals.g_idenMat), Globals.g_pVertBuffer, ((DataTexturePSS)pText).Tex2D, Globals.g_color, drawLen / 3);
                         }
                     }

@@ -45,11 +45,11 @@ namespace TractorTrails
             if (m_pPauseButton == null)
             {
                 m_pPauseButton = MelbeTor.Engine.ObjectSpawnSpriteBtn(null);
-                m_pPauseButton.SetNormalTexture(Globals.g_pAsset.GetTexture(2), (int)eObject2D.pause);
-                m_pPauseButton.SetSelectedTexture(Globals.g_pAsset.GetTexture(2), (int)eObject2D.pause_down);
+                m_pPauseButton.SetNormalTexture(Globals.g_pAsset.GetTexture(2), (int)AssetDefines.UICommon_TextureRegion.Pause);
+                m_pPauseButton.SetSelectedTexture(Globals.g_pAsset.GetTexture(2), (int)AssetDefines.UICommon_TextureRegion.PausePushed);
                 m_pPauseButton.SetAlpha(0.0f);
                 m_pPauseButton.SetAutoSizeToRegion(false);
-                GameUtils.ApplyGameObjectSpriteToScaleFactor(m_pPauseButton, (int)eObject2D.pause);
+                GameUtils.ApplyGameObjectSpriteToScaleFactor(m_pPauseButton, (int)AssetDefines.UICommon_TextureRegion.Pause);
             }
 
             OEVector2 pos = new OEVector2();
@@ -200,11 +200,11 @@ namespace TractorTrails
             if (m_pDialogButton == null)
             {
                 m_pDialogButton = MelbeTor.Engine.ObjectSpawnSpriteBtn(null);
-                m_pDialogButton.SetNormalTexture(Globals.g_pAsset.GetTexture(2), (int)eObject2D.dialog);
-                m_pDialogButton.SetSelectedTexture(Globals.g_pAsset.GetTexture(2), (int)eObject2D.dialog_down);
+                m_pDialogButton.SetNormalTexture(Globals.g_pAsset.GetTexture(2), (int)AssetDefines.UICommon_TextureRegion.Dialog);
+                m_pDialogButton.SetSelectedTexture(Globals.g_pAsset.GetTexture(2), (int)AssetDefines.UICommon_TextureRegion.DialogPushed);
                 m_pDialogButton.SetAlpha(0.0f);
                 m_pDialogButton.SetAutoSizeToRegion(false);
-                GameUtils.ApplyGameObjectSpriteToScaleFactor(m_pDialogButton, (int)eObject2D.dialog);
+                GameUtils.ApplyGameObjectSpriteToScaleFactor(m_pDialogButton, (int)AssetDefines.UICommon_TextureRegion.Dialog);
             }
         }
     }

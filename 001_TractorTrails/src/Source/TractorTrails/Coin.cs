@@ -344,7 +344,7 @@ namespace TractorTrails
 
 		protected void OnAnim(CallbackData pData)
 		{
-			int pAnimID = pData.param1;
+			int pAnimID = (int)pData.param1;
 		}
 	}
 }

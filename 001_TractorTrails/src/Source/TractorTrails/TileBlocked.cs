@@ -16,7 +16,7 @@ namespace TractorTrails
 		
 		public override TileType GetTileType()
 		{
-			return TileType.None;
+			return TileType.Blocked;
 		}
 
 		public override bool CanWalkOn()

@@ -64,10 +64,10 @@ namespace TractorTrails
 			Globals.g_pLevelManager = this;
 			
 			MelbeTor.Engine.RegisterExternalUpdateObject (this);
-			MelbeTor.Engine.RegisterExternalDrawObject (this, (int)DrawLayer.DrawLayer_Default);
-			MelbeTor.Engine.RegisterExternalDrawUIObject (this, (int)UIDrawLayerPSS.UIDrawLayerPSS_Default);
-			MelbeTor.Engine.RegisterExternalDrawUIObject (this, (int)UIDrawLayerPSS.UIDrawLayerPSS_TouchIndicator);
-			MelbeTor.Engine.RegisterExternalDrawUIObject (this, (int)UIDrawLayerPSS.UIDrawLayerPSS_FadeOut);
+			MelbeTor.Engine.RegisterExternalDrawObject (this, (int)GameDefines.LAYER_WORLD);
+			MelbeTor.Engine.RegisterExternalDrawUIObject (this, (int)GameDefines.LAYER_UI_BACKGROUND2);
+			MelbeTor.Engine.RegisterExternalDrawUIObject (this, (int)GameDefines.LAYER_UI_MID1);
+			MelbeTor.Engine.RegisterExternalDrawUIObject (this, (int)GameDefines.LAYER_UI_FOREGOUND1);
 			
 			m_pCamera = null;
 			m_pWorld = null;
@@ -273,7 +273,7 @@ namespace TractorTrails
 					{
 						m_playAmbientSound = true;
 						LevelConfig pLevelConfig = Globals.g_pGameManager.GetLevelConfig();
-						if ( pLevelConfig.packIndex == (int) GameMenuID.Pack1 )
+						if ( pLevelConfig.packIndex == (int) PackID.Pack_1 )
 						{
 							LevelSoundManager pLevelSoundManager = Globals.g_pGameManager.GetLevelSoundManager();
 							if ( pLevelSoundManager != null )
@@ -282,7 +282,7 @@ namespace TractorTrails
 								pLevelSoundManager.Play( LevelSoundType.Birds );
 							}
 						}
-						else if ( pLevelConfig.packIndex == (int) GameMenuID.Pack2 || pLevelConfig.packIndex == (int) GameMenuID.Pack5 )
+						else if ( pLevelConfig.packIndex == (int) PackID.Pack_2 || pLevelConfig.packIndex == (int) PackID.Pack_5 )
 						{
 							LevelSoundManager pLevelSoundManager = Globals.g_pGameManager.GetLevelSoundManager();
 							if ( pLevelSoundManager != null )
@@ -291,7 +291,7 @@ namespace TractorTrails
 								pLevelSoundManager.Play( LevelSoundType.Windy );
 							}
 						}
-						else if ( pLevelConfig.packIndex == (int) GameMenuID.Pack3 )
+						else if ( pLevelConfig.packIndex == (int) PackID.Pack_3 )
 						{
 							LevelSoundManager pLevelSoundManager = Globals.g_pGameManager.GetLevelSoundManager();
 							if ( pLevelSoundManager != null )
@@ -300,7 +300,7 @@ namespace TractorTrails
 								pLevelSoundManager.Play( LevelSoundType.Snow );
 							}
 						}
-						else if ( pLevelConfig.packIndex == (int) GameMenuID.Pack4 )
+						else if ( pLevelConfig.packIndex == (int) PackID.Pack_4 )
 						{
 							LevelSoundManager pLevelSoundManager = Globals.g_pGameManager.GetLevelSoundManager();
 							if ( pLevelSoundManager != null )
@@ -335,7 +335,7 @@ namespace TractorTrails
 						GameData pGameData = Globals.g_pGameManager.GetGameData();
 						if ( pLevelConfig != null && pGameData != null 
 							&& pLevelConfig.packIndex >= 0 && pLevelConfig.packIndex < 6
-							&& pLevelConfig.levelIndex >= 0 && pLevelConfig.levelIndex < GameDef.NumberOfLevelsPerPack )
+							&& pLevelConfig.levelIndex >= 0 && pLevelConfig.levelIndex < GameDefines.DATA_MAX_LEVELS )
 						{
 							if ( pGameData.bestTreeDiff[pLevelConfig.packIndex,pLevelConfig.levelIndex] < 0 
 								|| numOfFieldTilesLeft < pGameData.bestTreeDiff[pLevelConfig.packIndex,pLevelConfig.levelIndex] )
@@ -398,7 +398,7 @@ namespace TractorTrails
 							GameData pGameData = Globals.g_pGameManager.GetGameData();
 							if ( pLevelConfig != null && pGameData != null 
 								&& pLevelConfig.packIndex >= 0 && pLevelConfig.packIndex < 6
-								&& pLevelConfig.levelIndex >= 0 && pLevelConfig.levelIndex < GameDef.NumberOfLevelsPerPack )
+								&& pLevelConfig.levelIndex >= 0 && pLevelConfig.levelIndex < GameDefines.DATA_MAX_LEVELS )
 							{
 								if ( pGameData.highestScore[pLevelConfig.packIndex,pLevelConfig.levelIndex] < curScore )
 								{
@@ -567,7 +567,7 @@ namespace TractorTrails
 			PSSGfxContext pGfxContext = MelbeTorPSS.GfxContext;
 			if ( pGfxContext == null ) return;
 			
-			if ( layer == (int) DrawLayer.DrawLayer_Default )
+			if ( layer == (int) GameDefines.LAYER_WORLD )
 			{
 				if ( m_renderState == LevelManagerRenderState.None )
 				{								
@@ -1096,7 +1096,7 @@ namespace TractorTrails
 			{
 				GameData pGameData = Globals.g_pGameManager.GetGameData();
 				if ( pGameData != null && pLevelConfig.packIndex >= 0 && pLevelConfig.packIndex < 6
-					&& pLevelConfig.levelIndex >= 0 && pLevelConfig.levelIndex < GameDef.NumberOfLevelsPerPack )
+					&& pLevelConfig.levelIndex >= 0 && pLevelConfig.levelIndex < GameDefines.DATA_MAX_LEVELS )
 				{
 					pGameData.replayCount[pLevelConfig.packIndex,pLevelConfig.levelIndex]++;
 				}
@@ -1108,23 +1108,23 @@ namespace TractorTrails
 				{
 					char[] levelStr = new char[32];
 					levelStr = String.Format( "{0:D}", pLevelConfig.levelIndex + 1 ).ToCharArray();
-					if ( pLevelConfig.packIndex == (int)GameMenuID.Pack1 )
+					if ( pLevelConfig.packIndex == (int)PackID.Pack_1 )
 					{
 						pLogisticManager.LogEventParam( LogisticType.RetryPack1, "LEVEL", new String(levelStr) );
 					}
-					else if ( pLevelConfig.packIndex == (int)GameMenuID.Pack2 )
+					else if ( pLevelConfig.packIndex == (int)PackID.Pack_2 )
 					{
 						pLogisticManager.LogEventParam( LogisticType.RetryPack2, "LEVEL", new String(levelStr) );
 					}
-					else if ( pLevelConfig.packIndex == (int)GameMenuID.Pack3 )
+					else if ( pLevelConfig.packIndex == (int)PackID.Pack_3 )
 					{
 						pLogisticManager.LogEventParam( LogisticType.RetryPack3, "LEVEL", new String(levelStr) );
 					}
-					else if ( pLevelConfig.packIndex == (int)GameMenuID.Pack4 )
+					else if ( pLevelConfig.packIndex == (int)PackID.Pack_4 )
 					{
 						pLogisticManager.LogEventParam( LogisticType.RetryPack4, "LEVEL", new String(levelStr) );
 					}
-					else if ( pLevelConfig.packIndex == (int)GameMenuID.Pack5 )
+					else if ( pLevelConfig.packIndex == (int)PackID.Pack_5 )
 					{
 						pLogisticManager.LogEventParam( LogisticType.RetryPack5, "LEVEL", new String(levelStr) );
 					}
@@ -1170,7 +1170,7 @@ namespace TractorTrails
 				Social pSocial = Globals.g_pGameManager.GetSocial();
 				if ( pSocial != null )
 				{
-					pSocial.UnlockAchievement( (int)AchievementID.GOLDTRACTORTRAILSERSHOALFWAY );
+					pSocial.UnlockAchievement( (int)AchievementType.CollectLevelCorn );
 				}
 			}
 			
@@ -1199,7 +1199,7 @@ namespace TractorTrails
 					}
 						
 					if ( pLevelConfig.packIndex >= 0 && pLevelConfig.packIndex < 6 
-						&& pLevelConfig.levelIndex >= 0 && pLevelConfig.levelIndex < GameDef.NumberOfLevelsPerPack )
+						&& pLevelConfig.levelIndex >= 0 && pLevelConfig.levelIndex < GameDefines.DATA_MAX_LEVELS )
 					{
 						pGameData.coinPickUpCount[pLevelConfig.packIndex,pLevelConfig.levelIndex]++;
 					
@@ -1418,7 +1418,7 @@ namespace TractorTrails
 					pGameData.gameOverTotalCount++;
 						
 					if ( pLevelConfig.packIndex >= 0 && pLevelConfig.packIndex < 6 
-						&& pLevelConfig.levelIndex >= 0 && pLevelConfig.levelIndex < GameDef.NumberOfLevelsPerPack )
+						&& pLevelConfig.levelIndex >= 0 && pLevelConfig.levelIndex < GameDefines.DATA_MAX_LEVELS )
 					{
 						pGameData.gameOverCount[pLevelConfig.packIndex,pLevelConfig.levelIndex]++;
 					}
@@ -1450,49 +1450,49 @@ namespace TractorTrails
 				LevelConfig pLevelConfig = Globals.g_pGameManager.GetLevelConfig();
 				if ( pLevelConfig != null )
 				{
-					if ( pLevelConfig.packIndex == (int)GameMenuID.Pack1 && pLevelConfig.levelIndex == GameDef.NumberOfLevelsPerPack - 1 )
+					if ( pLevelConfig.packIndex == (int)PackID.Pack_1 && pLevelConfig.levelIndex == GameDefines.DATA_MAX_LEVELS - 1 )
 					{
 						// Pack 1 Level 26
 						float targetTime = 11.0f;
 						if ( m_clearedTime < targetTime )
 						{
-							pSocial.UnlockAchievement( (int)AchievementID.CRACKPACK1 );
+							pSocial.UnlockAchievement( (int)AchievementType.SpeedRun01_26 );
 						}
 					}
-					else if ( pLevelConfig.packIndex == (int)GameMenuID.Pack2 && pLevelConfig.levelIndex == GameDef.NumberOfLevelsPerPack - 1 )
+					else if ( pLevelConfig.packIndex == (int)PackID.Pack_2 && pLevelConfig.levelIndex == GameDefines.DATA_MAX_LEVELS - 1 )
 					{
 						// Pack 2 Level 26
 						float targetTime = 20.0f;
 						if ( m_clearedTime < targetTime )
 						{
-							pSocial.UnlockAchievement( (int)AchievementID.CRACKPACK2 );
+							pSocial.UnlockAchievement( (int)AchievementType.SpeedRun02_26 );
 						}
 					}
-					else if ( pLevelConfig.packIndex == (int)GameMenuID.Pack3 && pLevelConfig.levelIndex == GameDef.NumberOfLevelsPerPack - 1 )
+					else if ( pLevelConfig.packIndex == (int)PackID.Pack_3 && pLevelConfig.levelIndex == GameDefines.DATA_MAX_LEVELS - 1 )
 					{
 						// Pack 3 Level 26
 						float targetTime = 27.0f;
 						if ( m_clearedTime < targetTime )
 						{
-							pSocial.UnlockAchievement( (int)AchievementID.CRACKPACK3 );
+							pSocial.UnlockAchievement( (int)AchievementType.SpeedRun03_26 );
 						}
 					}
-					else if ( pLevelConfig.packIndex == (int)GameMenuID.Pack4 && pLevelConfig.levelIndex == GameDef.NumberOfLevelsPerPack - 1 )
+					else if ( pLevelConfig.packIndex == (int)PackID.Pack_4 && pLevelConfig.levelIndex == GameDefines.DATA_MAX_LEVELS - 1 )
 					{
 						// Pack 4 Level 26
 						float targetTime = 17.0f;
 						if ( m_clearedTime < targetTime )
 						{
-							pSocial.UnlockAchievement( (int)AchievementID.CRACKPACK4 );
+							pSocial.UnlockAchievement( (int)AchievementType.SpeedRun04_26 );
 						}
 					}
-					else if ( pLevelConfig.packIndex == (int)GameMenuID.Pack5 && pLevelConfig.levelIndex == GameDef.NumberOfLevelsPerPack - 1 )
+					else if ( pLevelConfig.packIndex == (int)PackID.Pack_5 && pLevelConfig.levelIndex == GameDefines.DATA_MAX_LEVELS - 1 )
 					{
 						// Pack 5 Level 26
 						float targetTime = 24.0f;
 						if ( m_clearedTime < targetTime )
 						{
-							pSocial.UnlockAchievement( (int)AchievementID.CRACKPACK5 );
+							pSocial.UnlockAchievement( (int)AchievementType.SpeedRun05_26 );
 						}
 					}
 				}
@@ -1506,7 +1506,7 @@ namespace TractorTrails
 				
 				if ( pLevelConfig != null && pGameData != null 
 					&& pLevelConfig.packIndex >= 0 && pLevelConfig.packIndex < 6
-					&& pLevelConfig.levelIndex >= 0 && pLevelConfig.levelIndex < GameDef.NumberOfLevelsPerPack )
+					&& pLevelConfig.levelIndex >= 0 && pLevelConfig.levelIndex < GameDefines.DATA_MAX_LEVELS )
 				{
 					pGameData.completedCount[pLevelConfig.packIndex,pLevelConfig.levelIndex]++;
 					

@@ -23,12 +23,12 @@ namespace TractorTrails
 		{			
 			if (m_pBackButton == null) 
 			{
-				m_pBackButton = MelbeTor.Engine.ObjectSpawnSpriteBtn((DataTexture)null, eObjectCategory.GAME_SPRITE, (int)GameUtils.eProfileLayers.MENU_CONTENT,
+				m_pBackButton = MelbeTor.Engine.ObjectSpawnSpriteBtn((DataTexture)null, eObjectCategory.GAME_SPRITE, (int)GameDefines.LAYER_UI_MID2,
 								0, (DataTexture)null, 0);
-				m_pBackButton.SetNormalTexture(Globals.g_pAsset.GetTexture((int)GameUtils.eProfileTextures.SPRITESHEET), (int)GameUtils.eProfileRegions.BACK);
-				m_pBackButton.SetSelectedTexture(Globals.g_pAsset.GetTexture((int)GameUtils.eProfileTextures.SPRITESHEET), (int)GameUtils.eProfileRegions.BACK_HI);
+				m_pBackButton.SetNormalTexture(Globals.g_pAsset.GetTexture((int)AssetDefines.Texture.UICommon), (int)AssetDefines.UICommon_TextureRegion.ButtonBack);
+				m_pBackButton.SetSelectedTexture(Globals.g_pAsset.GetTexture((int)AssetDefines.Texture.UICommon), (int)AssetDefines.UICommon_TextureRegion.ButtonBackPushed);
 				m_pBackButton.SetAutoSizeToRegion(false);
-				GameUtils.ApplyGameObjectSpriteToScaleFactor(m_pBackButton, (int)GameUtils.eProfileRegions.BACK, 1.0f);
+				GameUtils.ApplyGameObjectSpriteToScaleFactor(m_pBackButton, (int)AssetDefines.UICommon_TextureRegion.ButtonBack, 1.0f);
 			}
 		}
 
@@ -68,13 +68,13 @@ namespace TractorTrails
 				LogisticManager pLogMan = Globals.g_pGameManager.GetLogisticManager();
 				if (pLogMan != null) 
 				{
-					pLogMan.LogEventParam((int)LogisticManager.eEvent.ABOUTSCREEN, "PRESS", "BACK");
+					pLogMan.LogEventParam((int)LogisticType.AboutUI, "PRESS", "BACK");
 				}		
 
 				CommonSoundManager pSoundMgr = Globals.g_pGameManager.GetCommonSoundManager();
 				if (pSoundMgr != null) 
 				{
-					pSoundMgr.Play((int)CommonSoundManager.eSounds.SELECT);
+					pSoundMgr.Play((int)CommonSoundType.UIButton);
 				}				
 			}
 		}

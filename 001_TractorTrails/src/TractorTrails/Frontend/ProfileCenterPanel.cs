@@ -47,8 +47,8 @@ namespace TractorTrails
 			
 			if (m_pName == null) 
 			{
-				m_pName = MelbeTor.Engine.ObjectSpawnText(Globals.g_pAsset.GetTexture((int)GameUtils.eProfileTextures.TEXT), 
-				                eObjectCategory.GAME_SPRITE, (int)GameUtils.eProfileLayers.MENU_CONTENT);
+				m_pName = MelbeTor.Engine.ObjectSpawnText(Globals.g_pAsset.GetTexture((int)AssetDefines.Texture.UIFont), 
+				                eObjectCategory.GAME_SPRITE, (int)GameDefines.LAYER_UI_MID2);
 				m_pName.SetText(GameUtils.MLT("Profile & Options"));
 				m_pName.SetJustification(eTextJustifyType.CENTER);
 				GameUtils.ApplyGameObjectTextToScaleFactor(m_pName, 1.0f);

@@ -73,17 +73,17 @@ namespace TractorTrails
 				
 				partData.Init();	
 				
-				partData.layer = (int)GameUtils.eProfileParticleLayers.BACK;
+				partData.layer = (int)GameDefines.LAYER_UI_FOREGOUND1;
 				
 				int[] region = new int[3]
 				{
-					(int)GameUtils.eProfileRegions.CLOUD,
-					(int)GameUtils.eProfileRegions.CLOUD1,
-					(int)GameUtils.eProfileRegions.CLOUD2,
+					(int)AssetDefines.UIFrontendA_TextureRegion.Cloud1,
+					(int)AssetDefines.UIFrontendA_TextureRegion.Cloud2,
+					(int)AssetDefines.UIFrontendA_TextureRegion.Cloud3,
 				};
 				
 				partData.stateCount = 4;
-				partData.texture = (int)GameUtils.eProfileTextures.SPRITESHEET;
+				partData.texture = (int)AssetDefines.Texture.UIFrontendA;
 				partData.region = region[m_cloudRegion];
 				
 				m_cloudRegion = ((m_cloudRegion + 1) % 3);

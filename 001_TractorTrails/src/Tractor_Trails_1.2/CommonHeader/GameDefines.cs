@@ -178,6 +178,19 @@ namespace TractorTrails
 
 		public const int LEVEL_SELECT_PANEL_MAX_STARS		= 3;
 
+		public const float LEVEL_BUTTON_TEXT_CENTER_Y		= 4f;
+		public const float LEVEL_BUTTON_STAR_X_OFFSET		= 8f;
+		public const float LEVEL_BUTTON_STAR_Y_OFFSET		= 0f;
+		public const float LEVEL_BUTTON_STAR_X_SPACING		= -8f;
+
+		public const float LEVEL_SELECT_PART_FRAME_WIDTH	= 16f;
+		public const float LEVEL_SELECT_PART_FRAME_HEIGHT	= 16f;
+		public const float LEVEL_SELECT_PART_LOCK_FROM_EDGE_X	= -24f;
+		public const float LEVEL_SELECT_PART_LOCK_FROM_EDGE_Y	= 24f;
+		public const float LEVEL_SELECT_PART_STAR_LOCK_X_OFFSET	= 64f;
+		public const float LEVEL_SELECT_PART_STAR_LOCK_Y_OFFSET	= 0f;
+		public const float LEVEL_SELECT_PART_STAR_TEXT_OFFSET	= 20f;
+
 		// Defines UI Defines AchievementPanel, Defines in Data.cs ...........................................//
 		public const int ACHIEVEMENT_PANEL_MAX_ITEMS		= 64;
 		public const float ACHIEVEMENT_PANEL_ICON_WIDTH		= 48f;
@@ -199,6 +212,7 @@ namespace TractorTrails
 		public const float SHOP_PANEL_FRAME_LARGE_HEIGHT	= 260f;
 		public const float SHOP_PANEL_ITEM_BTN_WIDTH_GAP	= 40f;
 		public const float SHOP_PANEL_ITEM_BTN_HEIGHT_GAP	= 60f;
+		public const float SHOP_PANEL_ITEM_BTN_INIT_POS_Y	= 96f;
 		public const float SHOP_PANEL_GROW_TIME				= 0.15f;
 
 		public const int SHOP_PANEL_IAP_MAX_BUTTONS			= 3;
@@ -334,12 +348,17 @@ namespace TractorTrails
 		public const int DATA_MAX_LEVELS					= 26;
 		public const int DATA_MAX_ITEMS						= 16;
 		public const int DATA_MAX_EQUIP_ITEMS				= 8;
+		public const int DATA_MIN_EQUIP_ITEMS				= 1;
 		public const int DATA_MAX_DIALOGS					= 64;
 		public const int DATA_MAX_IAP_COINS					= 3;
 
 		public const int STAR_FLAG_PICKUP					= 1 << 1;
 		public const int STAR_FLAG_PERFECT					= 1 << 2;
 		public const int STAR_FLAG_TIME						= 1 << 3;
+
+		public const int SCORE_STARS_ONE_STAR				= 500;
+		public const int SCORE_STARS_TREE					= 10;
+		public const int SCORE_STARS_TIME					= 100;
 
 		public const int PACK_FLAG_SUN_RAY					= 1 << 1;
 		public const int PACK_FLAG_CLOUDS					= 1 << 2;		

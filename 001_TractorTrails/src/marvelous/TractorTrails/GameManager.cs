@@ -101,9 +101,9 @@ namespace TractorTrails
             Globals.g_pGameManager = this;
             
             MelbeTor.Engine.RegisterExternalUpdateObject(this);
-            MelbeTor.Engine.RegisterExternalDrawUIObject(this, (int)RenderLayer.Worldspace);
-            MelbeTor.Engine.RegisterExternalDrawUIObject(this, (int)RenderLayer.User);
-            MelbeTor.Engine.RegisterExternalDrawUIObject(this, (int)RenderLayer.Hud);
+            MelbeTor.Engine.RegisterExternalDrawUIObject(this, (int)GameDefines.LAYER_UI_DIALOG_FRAMES);
+            MelbeTor.Engine.RegisterExternalDrawUIObject(this, (int)GameDefines.LAYER_UI_SOCIAL_FRAMES);
+            MelbeTor.Engine.RegisterExternalDrawUIObject(this, (int)GameDefines.LAYER_UI_ABOVE_FADE);
             MelbeTor.Engine.RegisterExternalTouchHandler(this);
 
             // Create the asset as it'll never change
@@ -695,7 +695,7 @@ namespace TractorTrails
                     CommonSoundManager commonSoundManager = Globals.g_pGameManager.GetCommonSoundManager();
                     if (commonSoundManager != null)
                     {
-                        commonSoundManager.Play((int)CommonSoundType.FadeInSound);
+                        commonSoundManager.Play((int)CommonSoundType.UIFadeIn);
                     }                
                 }
             }
@@ -710,7 +710,7 @@ namespace TractorTrails
                     CommonSoundManager commonSoundManager = Globals.g_pGameManager.GetCommonSoundManager();
                     if (commonSoundManager != null)
                     {
-                        commonSoundManager.Play((int)CommonSoundType.FadeOutSound);
+                        commonSoundManager.Play((int)CommonSoundType.UIFadeOut);
                     }                
                 }
             }
@@ -1024,7 +1024,7 @@ namespace TractorTrails
                 LogisticManager logisticManager = Globals.g_pGameManager.GetLogisticManager();
                 if (logisticManager != null)
                 {
-                    logisticManager.LogEventParam((int)LogisticCloudEventPackIndex.Settings, "PRESS", "ENABLE_HD");
+                    logisticManager.LogEventParam((int)LogisticType.ProfileUI, "PRESS", "ENABLE_HD");
                 }
             }
             else
@@ -1037,7 +1037,7 @@ namespace TractorTrails
                 LogisticManager logisticManager = Globals.g_pGameManager.GetLogisticManager();
                 if (logisticManager != null)
                 {
-                    logisticManager.LogEventParam((int)LogisticCloudEventPackIndex.Settings, "PRESS", "DISABLE_HD");
+                    logisticManager.LogEventParam((int)LogisticType.ProfileUI, "PRESS", "DISABLE_HD");
                 }
             }
             
@@ -1062,7 +1062,7 @@ namespace TractorTrails
 
         public void GetLevelName(int packIndex, int levelIndex, out String pPathOut)
         {
-            if (packIndex < 0 || packIndex >= GameDefines.PACK_MAX_NUMBER_OF_PACKS)
+            if (packIndex < 0 || packIndex >= GameDefines.DATA_MAX_PACKS)
             {
                 pPathOut = String.Format("");
                 return;
@@ -1084,7 +1084,7 @@ namespace TractorTrails
         {
             pPathOut = String.Format("");
             
-            if (packIndex < 0 || packIndex >= GameDefines.PACK_MAX_NUMBER_OF_PACKS)
+            if (packIndex < 0 || packIndex >= GameDefines.DATA_MAX_PACKS)
             {
                 return;
             }
@@ -1201,7 +1201,7 @@ namespace TractorTrails
 
             if (m_pLoadText == null)
             {
-                m_pLoadText = MelbeTor.Engine.ObjectSpawnText(Globals.g_pAsset.GetTexture((int)RenderTextureType.Loading), eObjectCategory.Ui, (int)RenderLayer.Hud);
+                m_pLoadText = MelbeTor.Engine.ObjectSpawnText(Globals.g_pAsset.GetTexture((int)AssetDefines.Texture.FarmLoad), eObjectCategory.Ui, (int)GameDefines.LAYER_UI_ABOVE_FADE);
                 m_pLoadText.SetPosition(config.screenWidth * 0.1f, config.screenHeight * 0.06f, 0.0f);
                 m_pLoadText.SetJustification(eTextJustifyType.TopLeft);
                 m_pLoadText.SetText("0%");
@@ -1210,7 +1210,7 @@ namespace TractorTrails
             
             if (m_pLoadSprite == null)
             {
-                m_pLoadSprite = MelbeTor.Engine.ObjectSpawnSprite(Globals.g_pAsset.GetTexture((int)RenderTextureType.Loading), eObjectCategory.Ui, (int)RenderLayer.Hud, 0);
+                m_pLoadSprite = MelbeTor.Engine.ObjectSpawnSprite(Globals.g_pAsset.GetTexture((int)AssetDefines.Texture.FarmLoad), eObjectCategory.Ui, (int)GameDefines.LAYER_UI_ABOVE_FADE, 0);
                 m_pLoadSprite.SetDisplayedRegion(10, false);
                 m_pLoadSprite.SetPosition(config.screenWidth * 0.05f, config.screenHeight * 0.06f, 0.0f);
                 m_pLoadSprite.SetSize(64.0f, 56.0f);
@@ -1240,7 +1240,7 @@ namespace TractorTrails
                 
                 if (m_pFPSText == null)
                 {
-                    m_pFPSText = MelbeTor.Engine.ObjectSpawnText(Globals.g_pAsset.GetTexture((int)RenderTextureType.Common1), eObjectCategory.Ui, (int)RenderLayer.Hud);
+                    m_pFPSText = MelbeTor.Engine.ObjectSpawnText(Globals.g_pAsset.GetTexture((int)AssetDefines.Texture.UIFont), eObjectCategory.Ui, (int)GameDefines.LAYER_UI_ABOVE_FADE);
                     m_pFPSText.SetPosition(config.screenWidth * 0.0125f, config.screenHeight * 0.975f, 0.0f);
                     m_pFPSText.SetJustification(eTextJustifyType.TopLeft);
                 }
@@ -1305,7 +1305,7 @@ namespace TractorTrails
             
             writer.WriteAttributeString("hotRodEnbd", Convert.ToInt32(pGameData.hotRodEnabled).ToString());
             
-            for (int i = 0; i < (int)ItemSlotType.Max; i++)
+            for (int i = 0; i < (int)GameDefines.DATA_MAX_EQUIP_ITEMS; i++)
             {
                 String attrib = new String('\0', 64);
                 attrib = String.Format("itmEqpd{0:D}", i);
@@ -1315,12 +1315,12 @@ namespace TractorTrails
 
             writer.WriteStartElement("Packs");
 
-            for (int p = 0; p < GameDefines.PACK_MAX_NUMBER_OF_PACKS; p++)
+            for (int p = 0; p < GameDefines.DATA_MAX_PACKS; p++)
             {
                 writer.WriteStartElement("Pack");
                 writer.WriteAttributeString("idx", p.ToString());
             
-                for (int l = 0; l < GameDefines.PACK_MAX_NUMBER_OF_LEVELS; l++)
+                for (int l = 0; l < GameDefines.DATA_MAX_LEVELS; l++)
                 {
                     writer.WriteStartElement("Level");
                     
@@ -1352,9 +1352,9 @@ namespace TractorTrails
             
             writer.WriteStartElement("Items");
 
-            for (int i = 0; i < (int)ItemType.Count; i++)
+            for (int i = 0; i < (int)ItemType.Max; i++)
             {
-                if (i < (int)GameDefines.ITEM_TYPE_MAX + 1)
+                if (i < (int)ItemType.Max)
                 {
                     writer.WriteStartElement("Item");
                     writer.WriteAttributeString("idx", i.ToString());
@@ -1373,7 +1373,7 @@ namespace TractorTrails
 
             for (int i = 0; i < (int)DialogID.Max; i++)
             {
-                if (i < (int)GameDefines.DIALOG_ID_MAX + 1)
+                if (i < (int)DialogID.Max)
                 {
                     writer.WriteStartElement("Dialog");
                     writer.WriteAttributeString("dialogID", GameDefines.g_gameDialogList[i].ToString());
@@ -1387,7 +1387,7 @@ namespace TractorTrails
             
             writer.WriteStartElement("IAPs");
 
-            for (int i = 0; i < GameDefines.GAME_IAP_COIN_NUM_OF_BUYS; i++)
+            for (int i = 0; i < GameDefines.DATA_MAX_IAP_COINS; i++)
             {
                 writer.WriteStartElement("IAPCoin");
                 writer.WriteAttributeString("prc", m_gameData.IAPCoinPrice[i].ToString());
@@ -1432,12 +1432,12 @@ namespace TractorTrails
             writer.WriteAttributeString("scrowHit", pGameData.scarecrowHitTotalCount.ToString());
             writer.WriteAttributeString("scrowDes", pGameData.scarecrowDestroyTotalCount.ToString());
             
-            for (int p = 0; p < GameDefines.PACK_MAX_NUMBER_OF_PACKS; p++)
+            for (int p = 0; p < GameDefines.DATA_MAX_PACKS; p++)
             {
                 writer.WriteStartElement("Pack");
                 writer.WriteAttributeString("idx", p.ToString());
             
-                for (int l = 0; l < GameDefines.PACK_MAX_NUMBER_OF_LEVELS; l++)
+                for (int l = 0; l < GameDefines.DATA_MAX_LEVELS; l++)
                 {
                     writer.WriteStartElement("Level");
                     
@@ -1601,7 +1601,7 @@ namespace TractorTrails
                 pGameData.hotRodEnabled = Convert.ToBoolean(Convert.ToInt32(atrib.Value));
             }
             
-            for (int i = 0; i < (int)ItemSlotType.Max; i++)
+            for (int i = 0; i < (int)GameDefines.DATA_MAX_EQUIP_ITEMS; i++)
             {
                 String attrib = new String('\0', 64);
                 attrib = String.Format("itmEqpd{0:D}", i);
@@ -1651,7 +1651,7 @@ namespace TractorTrails
                             }
                             
                             l++;
-                            if (l >= GameDefines.PACK_MAX_NUMBER_OF_LEVELS)
+                            if (l >= GameDefines.DATA_MAX_LEVELS)
                             {
                                 break;
                             }
@@ -1677,7 +1677,7 @@ namespace TractorTrails
                         }
                         
                         p++;
-                        if (p >= GameDefines.PACK_MAX_NUMBER_OF_PACKS)
+                        if (p >= GameDefines.DATA_MAX_PACKS)
                         {
                             break;
                         }
@@ -1717,7 +1717,7 @@ namespace TractorTrails
                             }
                             else if (String.Compare(atrib.Value, "ItemTypeCoinTime") == 0)
                             {
-                                j = (int)ItemType.CornTime;
+                                j = (int)ItemType.CoinTime;
                             }
                             else if (String.Compare(atrib.Value, "ItemTypeItemSlot") == 0)
                             {
@@ -1737,7 +1737,7 @@ namespace TractorTrails
                             }
                         }
                         
-                        if (j > (int)ItemType.None && j < (int)ItemType.Count && j < (int)GameDefines.ITEM_TYPE_MAX + 1)
+                        if (j > (int)ItemType.None && j < (int)ItemType.Max && j < (int)ItemType.Max)
                         {
                             atrib = node.Attributes["posC"];
                             if (atrib != null)
@@ -1859,7 +1859,7 @@ namespace TractorTrails
                             }
                         }
                         
-                        if (j > (int)DialogID.None && j < (int)DialogID.Max && j < (int)GameDefines.DIALOG_ID_MAX + 1)
+                        if (j > (int)DialogID.None && j < (int)DialogID.Max && j < (int)DialogID.Max)
                         {
                             atrib = node.Attributes["plyd"];
                             if (atrib != null)
@@ -1882,7 +1882,7 @@ namespace TractorTrails
                     {
                         XmlNode node = list[i];
                         
-                        if (IAPCoinIndex < GameDefines.GAME_IAP_COIN_NUM_OF_BUYS)
+                        if (IAPCoinIndex < GameDefines.DATA_MAX_IAP_COINS)
                         {
                             atrib = node.Attributes["prc"];
                             if (atrib != null)
@@ -2055,14 +2055,14 @@ namespace TractorTrails
                             }
                             
                             l++;
-                            if (l >= GameDefines.PACK_MAX_NUMBER_OF_LEVELS)
+                            if (l >= GameDefines.DATA_MAX_LEVELS)
                             {
                                 break;
                             }
                         }
                         
                         p++;
-                        if (p >= GameDefines.PACK_MAX_NUMBER_OF_PACKS)
+                        if (p >= GameDefines.DATA_MAX_PACKS)
                         {
                             break;
                         }
@@ -2156,7 +2156,7 @@ namespace TractorTrails
                         CommonSoundManager commonSoundManager = Globals.g_pGameManager.GetCommonSoundManager();
                         if (commonSoundManager != null)
                         {
-                            commonSoundManager.Play((int)CommonSoundType.FadeOutSound);
+                            commonSoundManager.Play((int)CommonSoundType.UIFadeOut);
                         }
                     }
                     
@@ -2179,23 +2179,23 @@ namespace TractorTrails
                 temp = String.Format("{0:D}", pLevelConfig.levelIndex + 1);
                 if (pLevelConfig.packIndex == 1)
                 {
-                    logisticManager.LogEventParam((int)LogisticCloudEventPackIndex.Pack_1, "LEVEL", temp);
+                    logisticManager.LogEventParam((int)LogisticType.LevelUI1, "LEVEL", temp);
                 }
                 else if (pLevelConfig.packIndex == 2)
                 {
-                    logisticManager.LogEventParam((int)LogisticCloudEventPackIndex.Pack_2, "LEVEL", temp);
+                    logisticManager.LogEventParam((int)LogisticType.LevelUI2, "LEVEL", temp);
                 }
                 else if (pLevelConfig.packIndex == 3)
                 {
-                    logisticManager.LogEventParam((int)LogisticCloudEventPackIndex.Pack_3, "LEVEL", temp);
+                    logisticManager.LogEventParam((int)LogisticType.LevelUI3, "LEVEL", temp);
                 }
                 else if (pLevelConfig.packIndex == 4)
                 {
-                    logisticManager.LogEventParam((int)LogisticCloudEventPackIndex.Pack_4, "LEVEL", temp);
+                    logisticManager.LogEventParam((int)LogisticType.LevelUI4, "LEVEL", temp);
                 }
                 else if (pLevelConfig.packIndex == 5)
                 {
-                    logisticManager.LogEventParam((int)LogisticCloudEventPackIndex.Pack_5, "LEVEL", temp);
+                    logisticManager.LogEventParam((int)LogisticType.LevelUI5, "LEVEL", temp);
                 }
             }
         }
@@ -2205,11 +2205,11 @@ namespace TractorTrails
             int pPackIndex = m_levelConfig.packIndex;
             int pLevelIndex = m_levelConfig.levelIndex + 1;
             
-            if (pPackIndex < 0 || pPackIndex >= GameDefines.PACK_MAX_NUMBER_OF_PACKS)
+            if (pPackIndex < 0 || pPackIndex >= GameDefines.DATA_MAX_PACKS)
             {
                 return false;
             }
-            if (pLevelIndex < 0 || pLevelIndex >= GameDefines.PACK_MAX_NUMBER_OF_LEVELS || pLevelIndex >= GetNumOfLevelsInPack(pPackIndex))
+            if (pLevelIndex < 0 || pLevelIndex >= GameDefines.DATA_MAX_LEVELS || pLevelIndex >= GetNumOfLevelsInPack(pPackIndex))
             {
                 return false;
             }
@@ -2222,7 +2222,7 @@ namespace TractorTrails
             int pPackIndex = m_levelConfig.packIndex;
             int pLevelIndex = m_levelConfig.levelIndex + 1;
             
-            if (pPackIndex < 0 || pPackIndex >= GameDefines.PACK_MAX_NUMBER_OF_PACKS)
+            if (pPackIndex < 0 || pPackIndex >= GameDefines.DATA_MAX_PACKS)
             {
                 return false;
             }
@@ -2265,7 +2265,7 @@ namespace TractorTrails
         
         public int GetNumOfLevelsInPack(int packIndex)
         {
-            if (packIndex < 0 || packIndex >= GameDefines.PACK_MAX_NUMBER_OF_PACKS)
+            if (packIndex < 0 || packIndex >= GameDefines.DATA_MAX_PACKS)
             {
                 return 0;
             }
@@ -2327,7 +2327,7 @@ namespace TractorTrails
         
         public int GetItemSlotCount()
         {
-            int count = (int)ItemSlotType.Min;
+            int count = (int)GameDefines.DATA_MIN_EQUIP_ITEMS;
             
             count += GetItemCount(ItemType.ItemSlot);
             
@@ -2345,11 +2345,11 @@ namespace TractorTrails
         
         public bool IsPackLevelValid(int packIndex, int levelIndex)
         {
-            if (packIndex < 0 || packIndex >= GameDefines.PACK_MAX_NUMBER_OF_PACKS)
+            if (packIndex < 0 || packIndex >= GameDefines.DATA_MAX_PACKS)
             {
                 return false;
             }
-            if (levelIndex < 0 || levelIndex >= GameDefines.PACK_MAX_NUMBER_OF_LEVELS || levelIndex >= GetNumOfLevelsInPack(packIndex))
+            if (levelIndex < 0 || levelIndex >= GameDefines.DATA_MAX_LEVELS || levelIndex >= GetNumOfLevelsInPack(packIndex))
             {
                 return false;
             }
@@ -2359,17 +2359,17 @@ namespace TractorTrails
 
         public int NumOfStarsUnlockedInPackLevel(int packIndex, int levelIndex)
         {
-            if (packIndex < 0 || packIndex >= GameDefines.PACK_MAX_NUMBER_OF_PACKS)
+            if (packIndex < 0 || packIndex >= GameDefines.DATA_MAX_PACKS)
             {
                 return 0;
             }
-            if (levelIndex < 0 || levelIndex >= GameDefines.PACK_MAX_NUMBER_OF_LEVELS || levelIndex >= GetNumOfLevelsInPack(packIndex))
+            if (levelIndex < 0 || levelIndex >= GameDefines.DATA_MAX_LEVELS || levelIndex >= GetNumOfLevelsInPack(packIndex))
             {
                 return 0;
             }
             
             int partIndex = GetPartFromPackLevelIndex(packIndex, levelIndex);
-            if (partIndex < 0 || partIndex >= GameDefines.PACK_MAX_NUMBER_OF_PARTS)
+            if (partIndex < 0 || partIndex >= GameDefines.DATA_MAX_PARTS)
             {
                 return 0;
             }
@@ -2379,7 +2379,7 @@ namespace TractorTrails
         
         public int NumOfStarsUnlockedInPack(int packIndex)
         {
-            if (packIndex < 0 || packIndex >= GameDefines.PACK_MAX_NUMBER_OF_PACKS)
+            if (packIndex < 0 || packIndex >= GameDefines.DATA_MAX_PACKS)
             {
                 return 0;
             }
@@ -2401,11 +2401,11 @@ namespace TractorTrails
         
         public int NumOfStarsUnlockedInPackPart(int packIndex, int partIndex)
         {
-            if (packIndex < 0 || packIndex >= GameDefines.PACK_MAX_NUMBER_OF_PACKS)
+            if (packIndex < 0 || packIndex >= GameDefines.DATA_MAX_PACKS)
             {
                 return 0;
             }
-            if (partIndex < 0 || partIndex >= GameDefines.PACK_MAX_NUMBER_OF_PARTS)
+            if (partIndex < 0 || partIndex >= GameDefines.DATA_MAX_PARTS)
             {
                 return 0;
             }
@@ -2432,7 +2432,7 @@ namespace TractorTrails
         
         public int NumOfStarsCanUnlockInPack(int packIndex)
         {
-            if (packIndex < 0 || packIndex >= GameDefines.PACK_MAX_NUMBER_OF_PACKS)
+            if (packIndex < 0 || packIndex >= GameDefines.DATA_MAX_PACKS)
             {
                 return 0;
             }
@@ -2443,7 +2443,7 @@ namespace TractorTrails
             {
                 if (IsLevelUnlocked(packIndex, i) == true)
                 {
-                    starCount += GameDefines.LEVEL_MAX_NUMBER_OF_STARS_PER_LEVEL;
+                    starCount += GameDefines.LEVEL_SELECT_PANEL_MAX_STARS;
                 }
             }
 
@@ -2452,7 +2452,7 @@ namespace TractorTrails
         
         public bool IsPackPlayable(int packIndex)
         {
-            if (packIndex < 0 || packIndex >= GameDefines.PACK_MAX_NUMBER_OF_PACKS)
+            if (packIndex < 0 || packIndex >= GameDefines.DATA_MAX_PACKS)
             {
                 return false;
             }
@@ -2475,11 +2475,11 @@ namespace TractorTrails
         
         public bool IsPackUnlocked(int packIndex, int partIndex)
         {
-            if (packIndex < 0 || packIndex >= GameDefines.PACK_MAX_NUMBER_OF_PACKS)
+            if (packIndex < 0 || packIndex >= GameDefines.DATA_MAX_PACKS)
             {
                 return false;
             }
-            if (partIndex < 0 || partIndex >= GameDefines.PACK_MAX_NUMBER_OF_PARTS)
+            if (partIndex < 0 || partIndex >= GameDefines.DATA_MAX_PARTS)
             {
                 return false;
             }
@@ -2493,28 +2493,28 @@ namespace TractorTrails
             {
                 if (packIndex == (int)PackID.Pack_1)
                 {
-                    if (partIndex == (int)PackPart.Pack_Part_Red || partIndex == (int)PackPart.Pack_Part_Green || partIndex == (int)PackPart.Pack_Part_Yellow)
+                    if (partIndex == (int)GamePackType.Part1 || partIndex == (int)GamePackType.Part2 || partIndex == (int)GamePackType.Part3)
                     {
                         return true;
                     }
                 }
                 else if (packIndex == (int)PackID.Pack_2)
                 {
-                    if (partIndex == (int)PackPart.Pack_Part_Red || partIndex == (int)PackPart.Pack_Part_Green)
+                    if (partIndex == (int)GamePackType.Part1 || partIndex == (int)GamePackType.Part2)
                     {
                         return true;
                     }
                 }
                 else if (packIndex == (int)PackID.Pack_3)
                 {
-                    if (partIndex == (int)PackPart.Pack_Part_Red || partIndex == (int)PackPart.Pack_Part_Green)
+                    if (partIndex == (int)GamePackType.Part1 || partIndex == (int)GamePackType.Part2)
                     {
                         return true;
                     }
                 }
                 else if (packIndex == (int)PackID.Pack_4)
                 {
-                    if (partIndex == (int)PackPart.Pack_Part_Red)
+                    if (partIndex == (int)GamePackType.Part1)
                     {
                         return true;
                     }
@@ -2543,17 +2543,17 @@ namespace TractorTrails
 
         public bool IsLevelUnlocked(int packIndex, int levelIndex)
         {
-            if (packIndex < 0 || packIndex >= GameDefines.PACK_MAX_NUMBER_OF_PACKS)
+            if (packIndex < 0 || packIndex >= GameDefines.DATA_MAX_PACKS)
             {
                 return false;
             }
-            if (levelIndex < 0 || levelIndex >= GameDefines.PACK_MAX_NUMBER_OF_LEVELS || levelIndex >= GetNumOfLevelsInPack(packIndex))
+            if (levelIndex < 0 || levelIndex >= GameDefines.DATA_MAX_LEVELS || levelIndex >= GetNumOfLevelsInPack(packIndex))
             {
                 return false;
             }
 
             int partIndex = GetPartFromPackLevelIndex(packIndex, levelIndex);
-            if (partIndex < 0 || partIndex >= GameDefines.PACK_MAX_NUMBER_OF_PARTS)
+            if (partIndex < 0 || partIndex >= GameDefines.DATA_MAX_PARTS)
             {
                 return false;
             }
@@ -2563,17 +2563,17 @@ namespace TractorTrails
 
         public void UnlockStarsInPackLevel(int packIndex, int levelIndex, uint flag)
         {
-            if (packIndex < 0 || packIndex >= GameDefines.PACK_MAX_NUMBER_OF_PACKS)
+            if (packIndex < 0 || packIndex >= GameDefines.DATA_MAX_PACKS)
             {
                 return;
             }
-            if (levelIndex < 0 || levelIndex >= GameDefines.PACK_MAX_NUMBER_OF_LEVELS || levelIndex >= GetNumOfLevelsInPack(packIndex))
+            if (levelIndex < 0 || levelIndex >= GameDefines.DATA_MAX_LEVELS || levelIndex >= GetNumOfLevelsInPack(packIndex))
             {
                 return;
             }
             
             int partIndex = GetPartFromPackLevelIndex(packIndex, levelIndex);
-            if (partIndex < 0 || partIndex >= GameDefines.PACK_MAX_NUMBER_OF_PARTS)
+            if (partIndex < 0 || partIndex >= GameDefines.DATA_MAX_PARTS)
             {
                 return;
             }
@@ -2581,15 +2581,15 @@ namespace TractorTrails
             m_gameData.lastStarFlag[packIndex, levelIndex] = flag;
             
             int numOfStars = 0;
-            if ((m_gameData.lastStarFlag[packIndex, levelIndex] & GameDefines.PLAYER_STAR_FLAG_BIT_1) == GameDefines.PLAYER_STAR_FLAG_BIT_1)
+            if ((m_gameData.lastStarFlag[packIndex, levelIndex] & GameDefines.STAR_FLAG_PICKUP) == GameDefines.STAR_FLAG_PICKUP)
             {
                 numOfStars++;
             }
-            if ((m_gameData.lastStarFlag[packIndex, levelIndex] & GameDefines.PLAYER_STAR_FLAG_BIT_2) == GameDefines.PLAYER_STAR_FLAG_BIT_2)
+            if ((m_gameData.lastStarFlag[packIndex, levelIndex] & GameDefines.STAR_FLAG_PERFECT) == GameDefines.STAR_FLAG_PERFECT)
             {
                 numOfStars++;
             }
-            if ((m_gameData.lastStarFlag[packIndex, levelIndex] & GameDefines.PLAYER_STAR_FLAG_BIT_3) == GameDefines.PLAYER_STAR_FLAG_BIT_3)
+            if ((m_gameData.lastStarFlag[packIndex, levelIndex] & GameDefines.STAR_FLAG_TIME) == GameDefines.STAR_FLAG_TIME)
             {
                 numOfStars++;
             }
@@ -2600,7 +2600,7 @@ namespace TractorTrails
             
             int starCount = 0;
             int starTempCount = 0;
-            for (int i = (int)PackID.Pack_1; i < GameDefines.PACK_MAX_NUMBER_OF_PACKS; i++)
+            for (int i = (int)PackID.Pack_1; i < GameDefines.DATA_MAX_PACKS; i++)
             {
                 starTempCount = NumOfStarsUnlockedInPack(i);
                 starCount += starTempCount;
@@ -2625,26 +2625,26 @@ namespace TractorTrails
             
             int[] packAchievements =
             {
-                (int)PackAchievement.None,
-                (int)PackAchievement.PackFarmCompleted,
-                (int)PackAchievement.PackValleyCompleted,
-                (int)PackAchievement.PackMountainHighCompleted,
-                (int)PackAchievement.PackMountainSnowCompleted,
-                (int)PackAchievement.PackDesertCompleted,
-                (int)PackAchievement.None,
+                -1,
+                (int)AchievementType.Unlock01,
+                (int)AchievementType.Unlock02,
+                (int)AchievementType.Unlock03,
+                (int)AchievementType.Unlock04,
+                (int)AchievementType.Unlock05,
+                -1,
             };
             int[] packStarAchievements =
             {
-                (int)PackAchievement.None,
-                (int)PackAchievement.PackFarmStarsCompleted,
-                (int)PackAchievement.PackValleyStarsCompleted,
-                (int)PackAchievement.PackMountainHighStarsCompleted,
-                (int)PackAchievement.PackMountainSnowStarsCompleted,
-                (int)PackAchievement.PackDesertStarsCompleted,
-                (int)PackAchievement.None,
+                -1,
+                (int)AchievementType.Perfect01,
+                (int)AchievementType.Perfect02,
+                (int)AchievementType.Perfect03,
+                (int)AchievementType.Perfect04,
+                (int)AchievementType.Perfect05,
+                -1,
             };
             
-            for (int i = 0; i < GameDefines.PACK_MAX_NUMBER_OF_PACKS; i++)
+            for (int i = 0; i < GameDefines.DATA_MAX_PACKS; i++)
             {
                 if (IsPackPlayable(i) == false)
                 {
@@ -2652,7 +2652,7 @@ namespace TractorTrails
                 }
                 
                 bool passed = true;
-                for (int j = 0; j < GameDefines.PACK_MAX_NUMBER_OF_PARTS; j++)
+                for (int j = 0; j < GameDefines.DATA_MAX_PARTS; j++)
                 {
                     if (Globals.g_pGameManager.IsPackUnlocked(i, j) == false)
                     {
@@ -2661,7 +2661,7 @@ namespace TractorTrails
                     }
                 }
                 
-                if (passed == true && packAchievements[i] > (int)PackAchievement.None)
+                if (passed == true && packAchievements[i] > -1)
                 {
                     m_pSocial.UnlockAchievement(packAchievements[i]);
                 }
@@ -2669,7 +2669,7 @@ namespace TractorTrails
                 // check stars
                 int maxOfStars = GetNumOfLevelsInPack(i) * 3;
                 int count = NumOfStarsUnlockedInPack(i);
-                if (count >= maxOfStars && packStarAchievements[i] > (int)PackAchievement.None)
+                if (count >= maxOfStars && packStarAchievements[i] > -1)
                 {
                     m_pSocial.UnlockAchievement(packStarAchievements[i]);
                 }
@@ -2681,9 +2681,9 @@ namespace TractorTrails
             int numOfAvailableItems = 0;
             int numOfItems = 0;
             
-            for (int i = 0; i < (int)ItemType.Count; i++)
+            for (int i = 0; i < (int)ItemType.Max; i++)
             {
-                if ((GameDefines.g_itemInfoList.list[i].flag & GameDefines.ITEM_LIST_FLAG_AVAILABLE) == GameDefines.ITEM_LIST_FLAG_AVAILABLE)
+                if ((GameDefines.g_itemInfoList.list[i].flag & GameDefines.ITEM_FLAG_PURCHASABLE) == GameDefines.ITEM_FLAG_PURCHASABLE)
                 {
                     numOfAvailableItems++;
                     
@@ -2698,7 +2698,7 @@ namespace TractorTrails
             {
                 if (m_pSocial != null)
                 {
-                    m_pSocial.UnlockAchievement((int)Achievement.AllItems);
+                    m_pSocial.UnlockAchievement((int)AchievementType.BuyAllItems);
                 }
             }
         }
@@ -2709,14 +2709,14 @@ namespace TractorTrails
             int plevelToOut = 0;
             bool unlockedNewAreaNotify = false;
             
-            for (int p = 0; p < GameDefines.PACK_MAX_NUMBER_OF_PACKS; p++)
+            for (int p = 0; p < GameDefines.DATA_MAX_PACKS; p++)
             {
                 if (IsPackPlayable(p) == false)
                 {
                     continue;
                 }
                 
-                for (int i = 0; i < (int)PackPart.Pack_Part_Max; i++)
+                for (int i = 0; i < (int)GamePackType.Max; i++)
                 {
                     if (m_gameData.partUnlocked[p, i] == true)
                     {
@@ -2727,7 +2727,7 @@ namespace TractorTrails
                     {
                         m_gameData.partUnlocked[p, i] = true;
                         
-                        if (i > (int)PackPart.Pack_Part_Red)
+                        if (i > (int)GamePackType.Part1)
                         {
                             unlockedNewAreaNotify = true;
                         }
@@ -2751,23 +2751,23 @@ namespace TractorTrails
                             tempS = String.Format("PART_{0:D}", i + 1);
                             if (p == (int)PackID.Pack_1)
                             {
-                                logisticManager.LogEventParam((int)LogisticCloudEventPackIndex.PackPart_1, tempS, playerCoinsI);
+                                logisticManager.LogEventParam((int)LogisticType.UnlockPack1, tempS, playerCoinsI);
                             }
                             else if (p == (int)PackID.Pack_2)
                             {
-                                logisticManager.LogEventParam((int)LogisticCloudEventPackIndex.PackPart_2, tempS, playerCoinsI);
+                                logisticManager.LogEventParam((int)LogisticType.UnlockPack2, tempS, playerCoinsI);
                             }
                             else if (p == (int)PackID.Pack_3)
                             {
-                                logisticManager.LogEventParam((int)LogisticCloudEventPackIndex.PackPart_3, tempS, playerCoinsI);
+                                logisticManager.LogEventParam((int)LogisticType.UnlockPack3, tempS, playerCoinsI);
                             }
                             else if (p == (int)PackID.Pack_4)
                             {
-                                logisticManager.LogEventParam((int)LogisticCloudEventPackIndex.PackPart_4, tempS, playerCoinsI);
+                                logisticManager.LogEventParam((int)LogisticType.UnlockPack4, tempS, playerCoinsI);
                             }
                             else if (p == (int)PackID.Pack_5)
                             {
-                                logisticManager.LogEventParam((int)LogisticCloudEventPackIndex.PackPart_5, tempS, playerCoinsI);
+                                logisticManager.LogEventParam((int)LogisticType.UnlockPack5, tempS, playerCoinsI);
                             }
                         }
                     }
@@ -2785,12 +2785,12 @@ namespace TractorTrails
         
         public bool IsTherePartUnplayedInPack(int packIndex)
         {
-            if (packIndex < 0 || packIndex >= GameDefines.PACK_MAX_NUMBER_OF_PACKS)
+            if (packIndex < 0 || packIndex >= GameDefines.DATA_MAX_PACKS)
             {
                 return false;
             }
             
-            for (int i = 0; i < GameDefines.PACK_MAX_NUMBER_OF_PARTS; i++)
+            for (int i = 0; i < GameDefines.DATA_MAX_PARTS; i++)
             {
                 if (IsPackPartUnplayed(packIndex, i) == true)
                 {
@@ -2803,12 +2803,12 @@ namespace TractorTrails
         
         public bool IsPackPartUnplayed(int packIndex, int partIndex)
         {
-            if (packIndex < 0 || packIndex >= GameDefines.PACK_MAX_NUMBER_OF_PACKS)
+            if (packIndex < 0 || packIndex >= GameDefines.DATA_MAX_PACKS)
             {
                 return false;
             }
             
-            if (partIndex < 0 || partIndex >= GameDefines.PACK_MAX_NUMBER_OF_PARTS)
+            if (partIndex < 0 || partIndex >= GameDefines.DATA_MAX_PARTS)
             {
                 return false;
             }
@@ -2839,9 +2839,9 @@ namespace TractorTrails
             int cost;
             ItemType cheapestItem = ItemType.None;
             
-            for (int i = 0; i < (int)ItemType.Count; i++)
+            for (int i = 0; i < (int)ItemType.Max; i++)
             {
-                if ((GameDefines.g_itemInfoList.list[i].flag & GameDefines.ITEM_LIST_FLAG_AVAILABLE) == GameDefines.ITEM_LIST_FLAG_AVAILABLE)
+                if ((GameDefines.g_itemInfoList.list[i].flag & GameDefines.ITEM_FLAG_PURCHASABLE) == GameDefines.ITEM_FLAG_PURCHASABLE)
                 {
                     cost = GetItemCost((ItemType)i);
                     if (cost < cheapestCost)
@@ -2890,7 +2890,7 @@ namespace TractorTrails
                 
                 if (m_pSocial != null)
                 {
-                    m_pSocial.UnlockAchievement((int)Achievement.BuyItem);
+                    m_pSocial.UnlockAchievement((int)AchievementType.BuyItem);
                 }
                 
                 CheckAllItemsAchievement();
@@ -2907,7 +2907,7 @@ namespace TractorTrails
             {
                 return false;
             }
-            if ((GameDefines.g_itemInfoList.list[(int)itemType].flag & GameDefines.ITEM_LIST_FLAG_USE_EQUIP_SLOT) != GameDefines.ITEM_LIST_FLAG_USE_EQUIP_SLOT)
+            if ((GameDefines.g_itemInfoList.list[(int)itemType].flag & GameDefines.ITEM_FLAG_EQUIP) != GameDefines.ITEM_FLAG_EQUIP)
             {
                 return false;
             }
@@ -2920,7 +2920,7 @@ namespace TractorTrails
             if (CanEquipItem(itemType) == true)
             {
                 int equippedCount = 0;
-                for (int i = 0; i < (int)ItemSlotType.Max; i++)
+                for (int i = 0; i < (int)GameDefines.DATA_MAX_EQUIP_ITEMS; i++)
                 {
                     if (m_gameData.itemEquipped[i] == (int)itemType)
                     {
@@ -2930,7 +2930,7 @@ namespace TractorTrails
                 
                 if (equippedCount >= GetItemCount(itemType))
                 {
-                    for (int i = 0; i < (int)ItemSlotType.Max; i++)
+                    for (int i = 0; i < (int)GameDefines.DATA_MAX_EQUIP_ITEMS; i++)
                     {
                         if (m_gameData.itemEquipped[i] == (int)itemType)
                         {
@@ -2965,7 +2965,7 @@ namespace TractorTrails
 
         public void RemoveEquippedItem(int index)
         {
-            if (index < 0 || index >= (int)ItemSlotType.Max)
+            if (index < 0 || index >= (int)GameDefines.DATA_MAX_EQUIP_ITEMS)
             {
                 return;
             }
@@ -2986,7 +2986,7 @@ namespace TractorTrails
             }
             
             int itemTotalEquipped = 0;
-            for (int i = 0; i < (int)ItemSlotType.Max; i++)
+            for (int i = 0; i < (int)GameDefines.DATA_MAX_EQUIP_ITEMS; i++)
             {
                 if (m_gameData.itemEquipped[i] == (int)itemType)
                 {
@@ -3038,7 +3038,7 @@ namespace TractorTrails
             
             if (m_pSocial != null && m_gameData.coinPickUpTotalCount >= 2000)
             {
-                m_pSocial.UnlockAchievement((int)Achievement.CollectCorn);
+                m_pSocial.UnlockAchievement((int)AchievementType.CollectCorn);
             }
         }
         
@@ -3111,9 +3111,9 @@ namespace TractorTrails
         {
             ulong superScore = 0;
             
-            for (int p = 0; p < GameDefines.PACK_MAX_NUMBER_OF_PACKS; p++)
+            for (int p = 0; p < GameDefines.DATA_MAX_PACKS; p++)
             {
-                for (int l = 0; l < GameDefines.PACK_MAX_NUMBER_OF_LEVELS; l++)
+                for (int l = 0; l < GameDefines.DATA_MAX_LEVELS; l++)
                 {
                     if (exceptPackIndex == p && exceptLevelIndex == l)
                     {
@@ -3167,7 +3167,7 @@ namespace TractorTrails
         
         public int GetItemCount(ItemType type)
         {
-            if ((int)type < (int)ItemType.None || (int)type >= (int)GameDefines.ITEM_TYPE_MAX + 1)
+            if ((int)type < (int)ItemType.None || (int)type >= (int)ItemType.Max)
             {
                 return 0;
             }
@@ -3181,7 +3181,7 @@ namespace TractorTrails
         
         public void SetItemCount(ItemType type, int amount)
         {
-            if ((int)type < (int)ItemType.None || (int)type >= (int)GameDefines.ITEM_TYPE_MAX + 1)
+            if ((int)type < (int)ItemType.None || (int)type >= (int)ItemType.Max)
             {
                 return;
             }
@@ -3306,7 +3306,7 @@ namespace TractorTrails
                 m_pDialogManager.Show(DialogID.IAPSuccessful, 0.0f, false);
             }
             
-            if (IAPPurchaseProductIndex == (int)IAPPurchase.IAPPurchase_IAP1)
+            if (IAPPurchaseProductIndex == (int)IAP_PRODUCT.COINPACK1)
             {
                 Globals.g_pGameManager.BuyIAP(IAPItemType.Coins1);
                 Save();
@@ -3314,16 +3314,16 @@ namespace TractorTrails
                 LogisticManager logisticManager = Globals.g_pGameManager.GetLogisticManager();
                 if (logisticManager != null)
                 {
-                    logisticManager.LogEventParam((int)LogisticCloudEventPackIndex.Misc, "BUY", "CORN_1");
+                    logisticManager.LogEventParam((int)LogisticType.IAP, "BUY", "CORN_1");
                 }
                 
                 CommonSoundManager commonSoundManager = Globals.g_pGameManager.GetCommonSoundManager();
                 if (commonSoundManager != null)
                 {
-                    commonSoundManager.Play((int)CommonSoundType.IAPDone);
+                    commonSoundManager.Play((int)CommonSoundType.UIPurchase);
                 }   
             }
-            else if (IAPPurchaseProductIndex == (int)IAPPurchase.IAPPurchase_IAP2)
+            else if (IAPPurchaseProductIndex == (int)IAP_PRODUCT.COINPACK2)
             {
                 Globals.g_pGameManager.BuyIAP(IAPItemType.Coins2);
                 Save();
@@ -3331,16 +3331,16 @@ namespace TractorTrails
                 LogisticManager logisticManager = Globals.g_pGameManager.GetLogisticManager();
                 if (logisticManager != null)
                 {
-                    logisticManager.LogEventParam((int)LogisticCloudEventPackIndex.Misc, "BUY", "CORN_2");
+                    logisticManager.LogEventParam((int)LogisticType.IAP, "BUY", "CORN_2");
                 }
                 
                 CommonSoundManager commonSoundManager = Globals.g_pGameManager.GetCommonSoundManager();
                 if (commonSoundManager != null)
                 {
-                    commonSoundManager.Play((int)CommonSoundType.IAPDone);
+                    commonSoundManager.Play((int)CommonSoundType.UIPurchase);
                 }                
             }
-            else if (IAPPurchaseProductIndex == (int)IAPPurchase.IAPPurchase_IAP3)
+            else if (IAPPurchaseProductIndex == (int)IAP_PRODUCT.COINPACK3)
             {
                 Globals.g_pGameManager.BuyIAP(IAPItemType.Coins3);
                 Save();
@@ -3348,16 +3348,16 @@ namespace TractorTrails
                 LogisticManager logisticManager = Globals.g_pGameManager.GetLogisticManager();
                 if (logisticManager != null)
                 {
-                    logisticManager.LogEventParam((int)LogisticCloudEventPackIndex.Misc, "BUY", "CORN_3");
+                    logisticManager.LogEventParam((int)LogisticType.IAP, "BUY", "CORN_3");
                 }
                 
                 CommonSoundManager commonSoundManager = Globals.g_pGameManager.GetCommonSoundManager();
                 if (commonSoundManager != null)
                 {
-                    commonSoundManager.Play((int)CommonSoundType.IAPDone);
+                    commonSoundManager.Play((int)CommonSoundType.UIPurchase);
                 }
             }
-            else if (IAPPurchaseProductIndex == (int)IAPPurchase.IAPPurchase_Special1)
+            else if (IAPPurchaseProductIndex == (int)IAP_PRODUCT.UNLOCKLEVELS)
             {
                 m_gameData.unlockAllLevels = true;
                 Save();
@@ -3371,13 +3371,13 @@ namespace TractorTrails
                 LogisticManager logisticManager = Globals.g_pGameManager.GetLogisticManager();
                 if (logisticManager != null)
                 {
-                    logisticManager.LogEventParam((int)LogisticCloudEventPackIndex.Misc, "BUY", "UNLOCK_LEVELS");
+                    logisticManager.LogEventParam((int)LogisticType.IAP, "BUY", "UNLOCK_LEVELS");
                 }
 
                 CommonSoundManager commonSoundManager = Globals.g_pGameManager.GetCommonSoundManager();
                 if (commonSoundManager != null)
                 {
-                    commonSoundManager.Play((int)CommonSoundType.IAPDone);
+                    commonSoundManager.Play((int)CommonSoundType.UIPurchase);
                 }                
             }
         }
@@ -3388,27 +3388,27 @@ namespace TractorTrails
             {
                 m_pDialogManager.Clear();
                 
-                if (error == (int)TractorTrails.IAPError.IAPError_FAILED)
+                if (error == (int)TractorTrails.IAP_ERROR.USER_CANCELLED)
                 {
                     // a failed purchase shows no dialog
                 }
-                else if (error == (int)TractorTrails.IAPError.IAPError_DISCONNECTED)
+                else if (error == (int)TractorTrails.IAP_ERROR.CONNECTION_PROBLEM)
                 {
                     m_pDialogManager.Show(DialogID.IAPErrorConnection, 0.0f, false);
                 }
-                else if (error == (int)TractorTrails.IAPError.IAPError_RETRIEVING)
+                else if (error == (int)TractorTrails.IAP_ERROR.PRODUCT_RETRIEVAL)
                 {
                     m_pDialogManager.Show(DialogID.IAPErrorRetrieval, 0.0f, false);
                 }
-                else if (error == (int)TractorTrails.IAPError.IAPError_NOPRODUCT)
+                else if (error == (int)TractorTrails.IAP_ERROR.NO_PRODUCT)
                 {
                     m_pDialogManager.Show(DialogID.IAPErrorNoProduct, 0.0f, false);
                 }
-                else if (error == (int)TractorTrails.IAPError.IAPError_NOSTORE)
+                else if (error == (int)TractorTrails.IAP_ERROR.APPSTORE_UNAVAILABLE)
                 {
                     m_pDialogManager.Show(DialogID.IAPErrorNoStore, 0.0f, false);
                 }
-                else if (error == (int)TractorTrails.IAPError.IAPError_DISABLED)
+                else if (error == (int)TractorTrails.IAP_ERROR.USER_IAP_DISABLED)
                 {
                     m_pDialogManager.Show(DialogID.IAPErrorIAPDisabled, 0.0f, false);
                 }
@@ -3429,7 +3429,7 @@ namespace TractorTrails
         
         public void AssetLoaderEvent(int eventID)
         {
-            if (eventID == (int)AssetLoader.AssetLoaderEventID.UpdateTotalCount)
+            if (eventID == (int)AssetLoader.EVENT_ASSET_LOADED)
             {
                 if (m_pLoadText != null)
                 {

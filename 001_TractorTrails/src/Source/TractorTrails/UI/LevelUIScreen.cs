@@ -302,7 +302,7 @@ namespace TractorTrails
 
 						// show message
 						GamePackModeType modeType = Globals.g_pGameManager.GetPackModeType();
-						if (modeType == GamePackModeType.None) { return; }
+						if (modeType == GamePackModeType.Normal) { return; }
 						if (modeType == GamePackModeType.PlantFirst && m_allTreesPlanted == false)	// the first time
 						{
 								if (m_pItemPanel != null && m_pItemPanel.GetUnsusedItemCount() == 0)

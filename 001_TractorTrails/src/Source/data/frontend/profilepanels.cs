@@ -38,13 +38,13 @@ namespace TractorTrails
             if (m_pBackButton == null)
             {
                 // Back button
-                m_pBackButton = MelbeTor.Engine.ObjectSpawnSpriteBtn(null, eObjectCategory.HUD, RenderLayers.HUD);
+                m_pBackButton = MelbeTor.Engine.ObjectSpawnSpriteBtn(null, eObjectCategory.HUD, GameDefines.LAYER_UI_MID2);
 
-                m_pBackButton.SetNormalTexture(Globals.g_pAsset.GetTexture((ushort)TextureID.HUD), TectorTrailsHUDTexture.BackButton);
-                m_pBackButton.SetSelectedTexture(Globals.g_pAsset.GetTexture((ushort)TextureID.HUD), TectorTrailsHUDTexture.BackButtonSelected);
+                m_pBackButton.SetNormalTexture(Globals.g_pAsset.GetTexture((ushort)AssetDefines.Texture.UICommon), (int)AssetDefines.UICommon_TextureRegion.ButtonBack);
+                m_pBackButton.SetSelectedTexture(Globals.g_pAsset.GetTexture((ushort)AssetDefines.Texture.UICommon), (int)AssetDefines.UICommon_TextureRegion.ButtonBackPushed);
 
                 m_pBackButton.SetAutoSizeToRegion(false);
-                GameUtils.ApplyGameObjectSpriteToScaleFactor(m_pBackButton, TectorTrailsHUDTexture.BackButton);
+                GameUtils.ApplyGameObjectSpriteToScaleFactor(m_pBackButton, (int)AssetDefines.UICommon_TextureRegion.ButtonBack);
             }
         }
 
@@ -102,13 +102,13 @@ namespace TractorTrails
                 LogisticManager pLogisticManager = Globals.g_pGameManager.GetLogisticManager();
 
                 if (pLogisticManager != null)
-                    pLogisticManager.LogEventParam(Events.PRESS, "PRESS", "BACK");
+                    pLogisticManager.LogEventParam(LogisticType.ProfileUI, "PRESS", "BACK");
 
                 // Sounds
                 CommonSoundManager pCMSManager = Globals.g_pGameManager.GetCommonSoundManager();
 
                 if (pCMSManager != null)
-                    pCMSManager.Play(CommonSoundIDs.Back);
+                    pCMSManager.Play(CommonSoundType.UIButtonBack);
             }
         }
 
@@ -175,7 +175,7 @@ namespace TractorTrails
                 // Desc
                 if (m_pStatsDesc[i] == null)
                 {
-                    m_pStatsDesc[i] = MelbeTor.Engine.ObjectSpawnText(Globals.g_pAsset.GetTexture((ushort)TextureID.HUDScore), eObjectCategory.HUD, RenderLayers.HUD);
+                    m_pStatsDesc[i] = MelbeTor.Engine.ObjectSpawnText(Globals.g_pAsset.GetTexture((ushort)AssetDefines.Texture.UIFont), eObjectCategory.HUD, GameDefines.LAYER_UI_MID2);
                     m_pStatsDesc[i].SetJustification(eTextJustifyType.eTextJustify_Left);
                     m_pStatsDesc[i].SetApplyHalfTexelFix(true);
                     GameUtils.ApplyGameObjectTextToScaleFactor(m_pStatsDesc[i]);
@@ -184,7 +184,7 @@ namespace TractorTrails
                 // Value
                 if (m_pStats[i] == null)
                 {
-                    m_pStats[i] = MelbeTor.Engine.ObjectSpawnText(Globals.g_pAsset.GetTexture((ushort)TextureID.HUD), eObjectCategory.HUD, RenderLayers.HUD);
+                    m_pStats[i] = MelbeTor.Engine.ObjectSpawnText(Globals.g_pAsset.GetTexture((ushort)AssetDefines.Texture.UICommon), eObjectCategory.HUD, GameDefines.LAYER_UI_MID2);
                     m_pStats[i].SetJustification(eTextJustifyType.eTextJustify_Right);
                     m_pStats[i].SetApplyHalfTexelFix(true);
                     GameUtils.ApplyGameObjectTextToScaleFactor(m_pStats[i], 0.5f);
@@ -468,19 +468,19 @@ namespace TractorTrails
             if (m_pResetButton == null)
             {
                 // Reset button
-                m_pResetButton = MelbeTor.Engine.ObjectSpawnSpriteBtn(null, eObjectCategory.HUD, RenderLayers.HUD);
+                m_pResetButton = MelbeTor.Engine.ObjectSpawnSpriteBtn(null, eObjectCategory.HUD, GameDefines.LAYER_UI_MID2);
 
-                m_pResetButton.SetNormalTexture(Globals.g_pAsset.GetTexture((ushort)TextureID.HUD), TectorTrailsHUDTexture.ResetButton1);
-                m_pResetButton.SetSelectedTexture(Globals.g_pAsset.GetTexture((ushort)TextureID.HUD), TectorTrailsHUDTexture.ResetButton2);
+                m_pResetButton.SetNormalTexture(Globals.g_pAsset.GetTexture((ushort)AssetDefines.Texture.UICommon), (int)AssetDefines.UICommon_TextureRegion.Button);
+                m_pResetButton.SetSelectedTexture(Globals.g_pAsset.GetTexture((ushort)AssetDefines.Texture.UICommon), (int)AssetDefines.UICommon_TextureRegion.ButtonPushed);
 
                 m_pResetButton.SetAutoSizeToRegion(false);
-                GameUtils.ApplyGameObjectSpriteToScaleFactor(m_pResetButton, TectorTrailsHUDTexture.ResetButton1);
+                GameUtils.ApplyGameObjectSpriteToScaleFactor(m_pResetButton, (int)AssetDefines.UICommon_TextureRegion.Button);
             }
 
             if (m_pResetText == null)
             {
                 // Reset text
-                m_pResetText = MelbeTor.Engine.ObjectSpawnText(Globals.g_pAsset.GetTexture((ushort)TextureID.HUDScore), eObjectCategory.HUD, RenderLayers.HUD);
+                m_pResetText = MelbeTor.Engine.ObjectSpawnText(Globals.g_pAsset.GetTexture((ushort)AssetDefines.Texture.UIFont), eObjectCategory.HUD, GameDefines.LAYER_UI_MID2);
 
                 m_pResetText.SetText(GameUtils.MLT("Reset Progress"));
                 m_pResetText.SetJustification(eTextJustifyType.eTextJustify_Center);
@@ -493,19 +493,19 @@ namespace TractorTrails
             if (m_pAchievementButton == null)
             {
                 // Achievement button
-                m_pAchievementButton = MelbeTor.Engine.ObjectSpawnSpriteBtn(null, eObjectCategory.HUD, RenderLayers.HUD);
+                m_pAchievementButton = MelbeTor.Engine.ObjectSpawnSpriteBtn(null, eObjectCategory.HUD, GameDefines.LAYER_UI_MID2);
 
-                m_pAchievementButton.SetNormalTexture(Globals.g_pAsset.GetTexture((ushort)TextureID.HUD), TectorTrailsHUDTexture.ResetButton1);
-                m_pAchievementButton.SetSelectedTexture(Globals.g_pAsset.GetTexture((ushort)TextureID.HUD), TectorTrailsHUDTexture.ResetButton2);
+                m_pAchievementButton.SetNormalTexture(Globals.g_pAsset.GetTexture((ushort)AssetDefines.Texture.UICommon), (int)AssetDefines.UICommon_TextureRegion.Button);
+                m_pAchievementButton.SetSelectedTexture(Globals.g_pAsset.GetTexture((ushort)AssetDefines.Texture.UICommon), (int)AssetDefines.UICommon_TextureRegion.ButtonPushed);
 
                 m_pAchievementButton.SetAutoSizeToRegion(false);
-                GameUtils.ApplyGameObjectSpriteToScaleFactor(m_pAchievementButton, TectorTrailsHUDTexture.ResetButton1);
+                GameUtils.ApplyGameObjectSpriteToScaleFactor(m_pAchievementButton, (int)AssetDefines.UICommon_TextureRegion.Button);
             }
 
             if (m_pAchievementText == null)
             {
                 // Achievement text
-                m_pAchievementText = MelbeTor.Engine.ObjectSpawnText(Globals.g_pAsset.GetTexture((ushort)TextureID.HUDScore), eObjectCategory.HUD, RenderLayers.HUD);
+                m_pAchievementText = MelbeTor.Engine.ObjectSpawnText(Globals.g_pAsset.GetTexture((ushort)AssetDefines.Texture.UIFont), eObjectCategory.HUD, GameDefines.LAYER_UI_MID2);
 
                 m_pAchievementText.SetText(GameUtils.MLT("Trophies"));
                 m_pAchievementText.SetJustification(eTextJustifyType.eTextJustify_Center);
@@ -608,7 +608,7 @@ namespace TractorTrails
                 LogisticManager pLogisticManager1 = Globals.g_pGameManager.GetLogisticManager();
 
                 if (pLogisticManager1 != null)
-                    pLogisticManager1.LogEventParam(Events.PRESS, "PRESS", "RESET");
+                    pLogisticManager1.LogEventParam(LogisticType.ProfileUI, "PRESS", "RESET");
 
                 // Sounds
                 CommonSoundManager pCMSManager1 = Globals.g_pGameManager.GetCommonSoundManager();
@@ -631,7 +631,7 @@ namespace TractorTrails
                 LogisticManager pLogisticManager1 = Globals.g_pGameManager.GetLogisticManager();
 
                 if (pLogisticManager1 != null)
-                    pLogisticManager1.LogEventParam(Events.PRESS, "PRESS", "ACHIEVEMENTS");
+                    pLogisticManager1.LogEventParam(LogisticType.ProfileUI, "PRESS", "ACHIEVEMENTS");
 
                 // Sounds
                 CommonSoundManager pCMSManager2 = Globals.g_pGameManager.GetCommonSoundManager();
@@ -694,42 +694,42 @@ namespace TractorTrails
 
             if (m_pMusicButton == null)
             {
-                m_pMusicButton = MelbeTor.Engine.ObjectSpawnSpriteBtn(null, eObjectCategory.HUD, RenderLayers.HUD);
+                m_pMusicButton = MelbeTor.Engine.ObjectSpawnSpriteBtn(null, eObjectCategory.HUD, GameDefines.LAYER_UI_MID2);
 
                 if (g_pGameData.musicMute == true)
                 {
-                    m_pMusicButton.SetNormalTexture(Globals.g_pAsset.GetTexture((ushort)TextureID.HUD), TectorTrailsHUDTexture.MusicButtonMute);
+                    m_pMusicButton.SetNormalTexture(Globals.g_pAsset.GetTexture((ushort)AssetDefines.Texture.UICommon), (int)AssetDefines.UICommon_TextureRegion.MusicMute);
                 }
                 else
                 {
-                    m_pMusicButton.SetNormalTexture(Globals.g_pAsset.GetTexture((ushort)TextureID.HUD), TectorTrailsHUDTexture.MusicButton);
+                    m_pMusicButton.SetNormalTexture(Globals.g_pAsset.GetTexture((ushort)AssetDefines.Texture.UICommon), (int)AssetDefines.UICommon_TextureRegion.Music);
                 }
 
-                m_pMusicButton.SetSelectedTexture(Globals.g_pAsset.GetTexture((ushort)TextureID.HUD), TectorTrailsHUDTexture.MusicButtonSelected);
+                m_pMusicButton.SetSelectedTexture(Globals.g_pAsset.GetTexture((ushort)AssetDefines.Texture.UICommon), (int)AssetDefines.UICommon_TextureRegion.MusicPushed);
 
                 m_pMusicButton.SetAutoSizeToRegion(false);
-                GameUtils.ApplyGameObjectSpriteToScaleFactor(m_pMusicButton, TectorTrailsHUDTexture.MusicButtonMute);
+                GameUtils.ApplyGameObjectSpriteToScaleFactor(m_pMusicButton, (int)AssetDefines.UICommon_TextureRegion.MusicMute);
             }
 
             // ***
 
             if (m_pSoundButton == null)
             {
-                m_pSoundButton = MelbeTor.Engine.ObjectSpawnSpriteBtn(null, eObjectCategory.HUD, RenderLayers.HUD);
+                m_pSoundButton = MelbeTor.Engine.ObjectSpawnSpriteBtn(null, eObjectCategory.HUD, GameDefines.LAYER_UI_MID2);
 
                 if (g_pGameData.soundMute == true)
                 {
-                    m_pSoundButton.SetNormalTexture(Globals.g_pAsset.GetTexture((ushort)TextureID.HUD), TectorTrailsHUDTexture.SoundButtonMute);
+                    m_pSoundButton.SetNormalTexture(Globals.g_pAsset.GetTexture((ushort)AssetDefines.Texture.UICommon), (int)AssetDefines.UICommon_TextureRegion.SoundMute);
                 }
                 else
                 {
-                    m_pSoundButton.SetNormalTexture(Globals.g_pAsset.GetTexture((ushort)TextureID.HUD), TectorTrailsHUDTexture.SoundButton);
+                    m_pSoundButton.SetNormalTexture(Globals.g_pAsset.GetTexture((ushort)AssetDefines.Texture.UICommon), (int)AssetDefines.UICommon_TextureRegion.Sound);
                 }
 
-                m_pSoundButton.SetSelectedTexture(Globals.g_pAsset.GetTexture((ushort)TextureID.HUD), TectorTrailsHUDTexture.SoundButtonSelected);
+                m_pSoundButton.SetSelectedTexture(Globals.g_pAsset.GetTexture((ushort)AssetDefines.Texture.UICommon), (int)AssetDefines.UICommon_TextureRegion.SoundPushed);
 
                 m_pSoundButton.SetAutoSizeToRegion(false);
-                GameUtils.ApplyGameObjectSpriteToScaleFactor(m_pSoundButton, TectorTrailsHUDTexture.SoundButtonMute);
+                GameUtils.ApplyGameObjectSpriteToScaleFactor(m_pSoundButton, (int)AssetDefines.UICommon_TextureRegion.SoundMute);
             }
 
             // ***
@@ -740,13 +740,13 @@ namespace TractorTrails
             {
                 if (m_pGCButton == null)
                 {
-                    m_pGCButton = MelbeTor.Engine.ObjectSpawnSpriteBtn(null, eObjectCategory.HUD, RenderLayers.HUD);
+                    m_pGCButton = MelbeTor.Engine.ObjectSpawnSpriteBtn(null, eObjectCategory.HUD, GameDefines.LAYER_UI_MID2);
 
-                    m_pGCButton.SetNormalTexture(Globals.g_pAsset.GetTexture((ushort)TextureID.HUD), TectorTrailsHUDTexture.GCButton);
-                    m_pGCButton.SetSelectedTexture(Globals.g_pAsset.GetTexture((ushort)TextureID.HUD), TectorTrailsHUDTexture.GCButtonSelected);
+                    m_pGCButton.SetNormalTexture(Globals.g_pAsset.GetTexture((ushort)AssetDefines.Texture.UICommon), (int)AssetDefines.UICommon_TextureRegion.GameCenter);
+                    m_pGCButton.SetSelectedTexture(Globals.g_pAsset.GetTexture((ushort)AssetDefines.Texture.UICommon), (int)AssetDefines.UICommon_TextureRegion.GameCenterPushed);
 
                     m_pGCButton.SetAutoSizeToRegion(false);
-                    GameUtils.ApplyGameObjectSpriteToScaleFactor(m_pGCButton, TectorTrailsHUDTexture.GCButton);
+                    GameUtils.ApplyGameObjectSpriteToScaleFactor(m_pGCButton, (int)AssetDefines.UICommon_TextureRegion.GameCenter);
                 }
             }
         }
@@ -863,7 +863,7 @@ namespace TractorTrails
                 LogisticManager pLogisticManager1 = Globals.g_pGameManager.GetLogisticManager();
 
                 if (pLogisticManager1 != null)
-                    pLogisticManager1.LogEventParam(Events.PRESS, "PRESS", "GAME_CENTER");
+                    pLogisticManager1.LogEventParam(LogisticType.ProfileUI, "PRESS", "GAME_CENTER");
 
                 // Sounds
                 CommonSoundManager pCMSManager = Globals.g_pGameManager.GetCommonSoundManager();
@@ -888,15 +888,15 @@ namespace TractorTrails
 
                         if (m_pMusicButton != null)
                         {
-                            m_pMusicButton.SetNormalTexture(Globals.g_pAsset.GetTexture((ushort)TextureID.HUD), TectorTrailsHUDTexture.MusicButton);
-                            GameUtils.ApplyGameObjectSpriteToScaleFactor(m_pMusicButton, TectorTrailsHUDTexture.MusicButton);
+                            m_pMusicButton.SetNormalTexture(Globals.g_pAsset.GetTexture((ushort)AssetDefines.Texture.UICommon), (int)AssetDefines.UICommon_TextureRegion.Music);
+                            GameUtils.ApplyGameObjectSpriteToScaleFactor(m_pMusicButton, (int)AssetDefines.UICommon_TextureRegion.Music);
                         }
 
                         // Analytics
                         LogisticManager pLogisticManager1 = Globals.g_pGameManager.GetLogisticManager();
 
                         if (pLogisticManager1 != null)
-                            pLogisticManager1.LogEventParam(Events.PRESS, "PRESS", "MUSIC_ON");
+                            pLogisticManager1.LogEventParam(LogisticType.ProfileUI, "PRESS", "MUSIC_ON");
                     }
                     else
                     if (g_pGameData2.musicMute == false)
@@ -909,15 +909,15 @@ namespace TractorTrails
 
                         if (m_pMusicButton != null)
                         {
-                            m_pMusicButton.SetNormalTexture(Globals.g_pAsset.GetTexture((ushort)TextureID.HUD), TectorTrailsHUDTexture.MusicButtonMute);
-                            GameUtils.ApplyGameObjectSpriteToScaleFactor(m_pMusicButton, TectorTrailsHUDTexture.MusicButtonMute);
+                            m_pMusicButton.SetNormalTexture(Globals.g_pAsset.GetTexture((ushort)AssetDefines.Texture.UICommon), (int)AssetDefines.UICommon_TextureRegion.MusicMute);
+                            GameUtils.ApplyGameObjectSpriteToScaleFactor(m_pMusicButton, (int)AssetDefines.UICommon_TextureRegion.MusicMute);
                         }
 
                         // Analytics
                         LogisticManager pLogisticManager1 = Globals.g_pGameManager.GetLogisticManager();
 
                         if (pLogisticManager1 != null)
-                            pLogisticManager1.LogEventParam(Events.PRESS, "PRESS", "MUSIC_OFF");
+                            pLogisticManager1.LogEventParam(LogisticType.ProfileUI, "PRESS", "MUSIC_OFF");
                     }
                 }
 
@@ -946,15 +946,15 @@ namespace TractorTrails
 
                         if (m_pSoundButton != null)
                         {
-                            m_pSoundButton.SetNormalTexture(Globals.g_pAsset.GetTexture((ushort)TextureID.HUD), TectorTrailsHUDTexture.SoundButton);
-                            GameUtils.ApplyGameObjectSpriteToScaleFactor(m_pSoundButton, TectorTrailsHUDTexture.SoundButton);
+                            m_pSoundButton.SetNormalTexture(Globals.g_pAsset.GetTexture((ushort)AssetDefines.Texture.UICommon), (int)AssetDefines.UICommon_TextureRegion.Sound);
+                            GameUtils.ApplyGameObjectSpriteToScaleFactor(m_pSoundButton, (int)AssetDefines.UICommon_TextureRegion.Sound);
                         }
 
                         // Analytics
                         LogisticManager pLogisticManager1 = Globals.g_pGameManager.GetLogisticManager();
 
                         if (pLogisticManager1 != null)
-                            pLogisticManager1.LogEventParam(Events.PRESS, "PRESS", "SOUND_ON");
+                            pLogisticManager1.LogEventParam(LogisticType.ProfileUI, "PRESS", "SOUND_ON");
                     }
                     else
                     if (g_pGameData2.soundMute == false)
@@ -967,15 +967,15 @@ namespace TractorTrails
 
                         if (m_pSoundButton != null)
                         {
-                            m_pSoundButton.SetNormalTexture(Globals.g_pAsset.GetTexture((ushort)TextureID.HUD), TectorTrailsHUDTexture.SoundButtonMute);
-                            GameUtils.ApplyGameObjectSpriteToScaleFactor(m_pSoundButton, TectorTrailsHUDTexture.SoundButtonMute);
+                            m_pSoundButton.SetNormalTexture(Globals.g_pAsset.GetTexture((ushort)AssetDefines.Texture.UICommon), (int)AssetDefines.UICommon_TextureRegion.SoundMute);
+                            GameUtils.ApplyGameObjectSpriteToScaleFactor(m_pSoundButton, (int)AssetDefines.UICommon_TextureRegion.SoundMute);
                         }
 
                         // Analytics
                         LogisticManager pLogisticManager1 = Globals.g_pGameManager.GetLogisticManager();
 
                         if (pLogisticManager1 != null)
-                            pLogisticManager1.LogEventParam(Events.PRESS, "PRESS", "SOUND_OFF");
+                            pLogisticManager1.LogEventParam(LogisticType.ProfileUI, "PRESS", "SOUND_OFF");
                     }
                 }
 

@@ -9,7 +9,7 @@ namespace TractorTrails
 		protected GameObjectSpriteBtn	m_pFacebookButton;
 		protected GameObjectSpriteBtn	m_pTwitterButton;
 		protected GameObjectSpriteBtn	m_pTelrebexButton;
-		protected GameObjectText[]		m_pText = new GameObjectText[(int)(TextID.NumText)];
+		protected GameObjectText[]		m_pText = new GameObjectText[(int)(AboutTextType.Max)];
 
 		public static string[] creditsString = new string[]
 		{
@@ -32,7 +32,7 @@ namespace TractorTrails
 
 		public AboutCenterPanel()
 		{
-			for(int i = 0; i < (int)(TextID.NumText); i++)
+			for(int i = 0; i < (int)(AboutTextType.Max); i++)
 			{
 				m_pText[i]	= null;
 			}
@@ -50,7 +50,7 @@ namespace TractorTrails
 
 		public override void Dispose()
 		{
-			for(int i = 0; i < (int)(TextID.NumText); i++)
+			for(int i = 0; i < (int)(AboutTextType.Max); i++)
 			{
 				if(m_pText[i] != null)
 				{
@@ -89,98 +89,98 @@ namespace TractorTrails
 		public override void Create()
 		{
 			///init texts
-			DataTexture	pTexture = Globals.g_pAsset.GetTexture((int)(DataResource.Font));
+			DataTexture	pTexture = Globals.g_pAsset.GetTexture((int)(AssetDefines.Texture.UIFont));
 
 			OEColor4	tempColor = new OEColor4();
 			tempColor.Set(1.0f, 0.85f, 0.2f, 1.0f);
 		
-			if(m_pText[(int)(TextID.Version)] == null)
+			if(m_pText[(int)(AboutTextType.Version)] == null)
 			{
-				m_pText[(int)(TextID.Version)] = MelbeTor.Engine.ObjectSpawnText(pTexture, eObjectCategory.eObject_Layer2, (int)Sorting.MsgTextSpr0);
-				m_pText[(int)(TextID.Version)].SetJustification(eTextJustifyType.eTextJustify_Right);
-				GameUtils.ApplyGameObjectTextToScaleFactor(m_pText[(int)(TextID.Version)], 0.75f);
+				m_pText[(int)(AboutTextType.Version)] = MelbeTor.Engine.ObjectSpawnText(pTexture, eObjectCategory.eObject_Layer2, (int)GameDefines.LAYER_UI_MID2);
+				m_pText[(int)(AboutTextType.Version)].SetJustification(eTextJustifyType.eTextJustify_Right);
+				GameUtils.ApplyGameObjectTextToScaleFactor(m_pText[(int)(AboutTextType.Version)], 0.75f);
 			}
 
-			if(m_pText[(int)(TextID.ConceptCode)] == null)
+			if(m_pText[(int)(AboutTextType.CodeDesc)] == null)
 			{
-				m_pText[(int)(TextID.ConceptCode)] = MelbeTor.Engine.ObjectSpawnText(pTexture, eObjectCategory.eObject_Layer2, (int)Sorting.MsgTextSpr0);
-				m_pText[(int)(TextID.ConceptCode)].SetJustification(eTextJustifyType.eTextJustify_Left);
-				m_pText[(int)(TextID.ConceptCode)].SetColor(tempColor);
-				GameUtils.ApplyGameObjectTextToScaleFactor(m_pText[(int)(TextID.ConceptCode)], 0.75f);
+				m_pText[(int)(AboutTextType.CodeDesc)] = MelbeTor.Engine.ObjectSpawnText(pTexture, eObjectCategory.eObject_Layer2, (int)GameDefines.LAYER_UI_MID2);
+				m_pText[(int)(AboutTextType.CodeDesc)].SetJustification(eTextJustifyType.eTextJustify_Left);
+				m_pText[(int)(AboutTextType.CodeDesc)].SetColor(tempColor);
+				GameUtils.ApplyGameObjectTextToScaleFactor(m_pText[(int)(AboutTextType.CodeDesc)], 0.75f);
 			}
 		
-			if(m_pText[(int)(TextID.Raz)] == null)
+			if(m_pText[(int)(AboutTextType.Code)] == null)
 			{
-				m_pText[(int)(TextID.Raz)] = MelbeTor.Engine.ObjectSpawnText(pTexture, eObjectCategory.eObject_Layer2, (int)Sorting.MsgTextSpr0);
-				m_pText[(int)(TextID.Raz)].SetJustification(eTextJustifyType.eTextJustify_Left);
-				GameUtils.ApplyGameObjectTextToScaleFactor(m_pText[(int)(TextID.Raz)], 1.0f);
+				m_pText[(int)(AboutTextType.Code)] = MelbeTor.Engine.ObjectSpawnText(pTexture, eObjectCategory.eObject_Layer2, (int)GameDefines.LAYER_UI_MID2);
+				m_pText[(int)(AboutTextType.Code)].SetJustification(eTextJustifyType.eTextJustify_Left);
+				GameUtils.ApplyGameObjectTextToScaleFactor(m_pText[(int)(AboutTextType.Code)], 1.0f);
 			}
 
-			if(m_pText[(int)(TextID.GraphicsDesign)] == null)
+			if(m_pText[(int)(AboutTextType.ArtDesc)] == null)
 			{
-				m_pText[(int)(TextID.GraphicsDesign)] = MelbeTor.Engine.ObjectSpawnText(pTexture, eObjectCategory.eObject_Layer2, (int)Sorting.MsgTextSpr0);
-				m_pText[(int)(TextID.GraphicsDesign)].SetJustification(eTextJustifyType.eTextJustify_Left);
-				m_pText[(int)(TextID.GraphicsDesign)].SetColor(tempColor);
-				GameUtils.ApplyGameObjectTextToScaleFactor(m_pText[(int)(TextID.GraphicsDesign)], 0.75f);
+				m_pText[(int)(AboutTextType.ArtDesc)] = MelbeTor.Engine.ObjectSpawnText(pTexture, eObjectCategory.eObject_Layer2, (int)GameDefines.LAYER_UI_MID2);
+				m_pText[(int)(AboutTextType.ArtDesc)].SetJustification(eTextJustifyType.eTextJustify_Left);
+				m_pText[(int)(AboutTextType.ArtDesc)].SetColor(tempColor);
+				GameUtils.ApplyGameObjectTextToScaleFactor(m_pText[(int)(AboutTextType.ArtDesc)], 0.75f);
 			}
 
-			if(m_pText[(int)(TextID.Laurence)] == null)
+			if(m_pText[(int)(AboutTextType.Art)] == null)
 			{
-				m_pText[(int)(TextID.Laurence)] = MelbeTor.Engine.ObjectSpawnText(pTexture, eObjectCategory.eObject_Layer2, (int)Sorting.MsgTextSpr0);
-				m_pText[(int)(TextID.Laurence)].SetJustification(eTextJustifyType.eTextJustify_Left);
-				GameUtils.ApplyGameObjectTextToScaleFactor(m_pText[(int)(TextID.Laurence)], 1.0f);
+				m_pText[(int)(AboutTextType.Art)] = MelbeTor.Engine.ObjectSpawnText(pTexture, eObjectCategory.eObject_Layer2, (int)GameDefines.LAYER_UI_MID2);
+				m_pText[(int)(AboutTextType.Art)].SetJustification(eTextJustifyType.eTextJustify_Left);
+				GameUtils.ApplyGameObjectTextToScaleFactor(m_pText[(int)(AboutTextType.Art)], 1.0f);
 			}
 
-			if(m_pText[(int)(TextID.TelrebexLegals)] == null)
+			if(m_pText[(int)(AboutTextType.Thanks)] == null)
 			{
-				m_pText[(int)(TextID.TelrebexLegals)] = MelbeTor.Engine.ObjectSpawnText(pTexture, eObjectCategory.eObject_Layer2, (int)Sorting.MsgTextSpr0);
-				m_pText[(int)(TextID.TelrebexLegals)].SetJustification(eTextJustifyType.eTextJustify_Left);
-				m_pText[(int)(TextID.TelrebexLegals)].SetColor(tempColor);
-				GameUtils.ApplyGameObjectTextToScaleFactor(m_pText[(int)(TextID.TelrebexLegals)], 0.75f);
+				m_pText[(int)(AboutTextType.Thanks)] = MelbeTor.Engine.ObjectSpawnText(pTexture, eObjectCategory.eObject_Layer2, (int)GameDefines.LAYER_UI_MID2);
+				m_pText[(int)(AboutTextType.Thanks)].SetJustification(eTextJustifyType.eTextJustify_Left);
+				m_pText[(int)(AboutTextType.Thanks)].SetColor(tempColor);
+				GameUtils.ApplyGameObjectTextToScaleFactor(m_pText[(int)(AboutTextType.Thanks)], 0.75f);
 			}
 
-			if(m_pText[(int)(TextID.Legals)] == null)
+			if(m_pText[(int)(AboutTextType.People1)] == null)
 			{
-				m_pText[(int)(TextID.Legals)] = MelbeTor.Engine.ObjectSpawnText(pTexture, eObjectCategory.eObject_Layer2, (int)Sorting.MsgTextSpr0);
-				m_pText[(int)(TextID.Legals)].SetJustification(eTextJustifyType.eTextJustify_Left);
-				GameUtils.ApplyGameObjectTextToScaleFactor(m_pText[(int)(TextID.Legals)], 1.0f);
+				m_pText[(int)(AboutTextType.People1)] = MelbeTor.Engine.ObjectSpawnText(pTexture, eObjectCategory.eObject_Layer2, (int)GameDefines.LAYER_UI_MID2);
+				m_pText[(int)(AboutTextType.People1)].SetJustification(eTextJustifyType.eTextJustify_Left);
+				GameUtils.ApplyGameObjectTextToScaleFactor(m_pText[(int)(AboutTextType.People1)], 1.0f);
 			}
 
-			if(m_pText[(int)(TextID.OriginOpen)] == null)
+			if(m_pText[(int)(AboutTextType.People2)] == null)
 			{
-				m_pText[(int)(TextID.OriginOpen)] = MelbeTor.Engine.ObjectSpawnText(pTexture, eObjectCategory.eObject_Layer2, (int)Sorting.MsgTextSpr0);
-				m_pText[(int)(TextID.OriginOpen)].SetJustification(eTextJustifyType.eTextJustify_Left);
-				m_pText[(int)(TextID.OriginOpen)].SetColor(tempColor);
-				GameUtils.ApplyGameObjectTextToScaleFactor(m_pText[(int)(TextID.OriginOpen)], 0.75f);
+				m_pText[(int)(AboutTextType.People2)] = MelbeTor.Engine.ObjectSpawnText(pTexture, eObjectCategory.eObject_Layer2, (int)GameDefines.LAYER_UI_MID2);
+				m_pText[(int)(AboutTextType.People2)].SetJustification(eTextJustifyType.eTextJustify_Left);
+				m_pText[(int)(AboutTextType.People2)].SetColor(tempColor);
+				GameUtils.ApplyGameObjectTextToScaleFactor(m_pText[(int)(AboutTextType.People2)], 0.75f);
 			}
 
-			if(m_pText[(int)(TextID.OriginName)] == null)
+			if(m_pText[(int)(AboutTextType.People3)] == null)
 			{
-				m_pText[(int)(TextID.OriginName)] = MelbeTor.Engine.ObjectSpawnText(pTexture, eObjectCategory.eObject_Layer2, (int)Sorting.MsgTextSpr0);
-				m_pText[(int)(TextID.OriginName)].SetJustification(eTextJustifyType.eTextJustify_Left);
-				GameUtils.ApplyGameObjectTextToScaleFactor(m_pText[(int)(TextID.OriginName)], 1.0f);
+				m_pText[(int)(AboutTextType.People3)] = MelbeTor.Engine.ObjectSpawnText(pTexture, eObjectCategory.eObject_Layer2, (int)GameDefines.LAYER_UI_MID2);
+				m_pText[(int)(AboutTextType.People3)].SetJustification(eTextJustifyType.eTextJustify_Left);
+				GameUtils.ApplyGameObjectTextToScaleFactor(m_pText[(int)(AboutTextType.People3)], 1.0f);
 			}
 
-			if(m_pText[(int)(TextID.Music)] == null)
+			if(m_pText[(int)(AboutTextType.AudioDesc)] == null)
 			{
-				m_pText[(int)(TextID.Music)] = MelbeTor.Engine.ObjectSpawnText(pTexture, eObjectCategory.eObject_Layer2, (int)Sorting.MsgTextSpr0);
-				m_pText[(int)(TextID.Music)].SetJustification(eTextJustifyType.eTextJustify_Left);
-				m_pText[(int)(TextID.Music)].SetColor(tempColor);
-				GameUtils.ApplyGameObjectTextToScaleFactor(m_pText[(int)(TextID.Music)], 0.75f);
+				m_pText[(int)(AboutTextType.AudioDesc)] = MelbeTor.Engine.ObjectSpawnText(pTexture, eObjectCategory.eObject_Layer2, (int)GameDefines.LAYER_UI_MID2);
+				m_pText[(int)(AboutTextType.AudioDesc)].SetJustification(eTextJustifyType.eTextJustify_Left);
+				m_pText[(int)(AboutTextType.AudioDesc)].SetColor(tempColor);
+				GameUtils.ApplyGameObjectTextToScaleFactor(m_pText[(int)(AboutTextType.AudioDesc)], 0.75f);
 			}
 
-			if(m_pText[(int)(TextID.Paul)] == null)
+			if(m_pText[(int)(AboutTextType.Audio)] == null)
 			{
-				m_pText[(int)(TextID.Paul)] = MelbeTor.Engine.ObjectSpawnText(pTexture, eObjectCategory.eObject_Layer2, (int)Sorting.MsgTextSpr0);
-				m_pText[(int)(TextID.Paul)].SetJustification(eTextJustifyType.eTextJustify_Left);
-				GameUtils.ApplyGameObjectTextToScaleFactor(m_pText[(int)(TextID.Paul)], 1.0f);
+				m_pText[(int)(AboutTextType.Audio)] = MelbeTor.Engine.ObjectSpawnText(pTexture, eObjectCategory.eObject_Layer2, (int)GameDefines.LAYER_UI_MID2);
+				m_pText[(int)(AboutTextType.Audio)].SetJustification(eTextJustifyType.eTextJustify_Left);
+				GameUtils.ApplyGameObjectTextToScaleFactor(m_pText[(int)(AboutTextType.Audio)], 1.0f);
 			}
 
-			if(m_pText[(int)(TextID.TelrebexSite)] == null)
+			if(m_pText[(int)(AboutTextType.People4)] == null)
 			{
-				m_pText[(int)(TextID.TelrebexSite)] = MelbeTor.Engine.ObjectSpawnText(pTexture, eObjectCategory.eObject_Layer2, (int)Sorting.MsgTextSpr0);
-				m_pText[(int)(TextID.TelrebexSite)].SetJustification(eTextJustifyType.eTextJustify_Left);
-				GameUtils.ApplyGameObjectTextToScaleFactor(m_pText[(int)(TextID.TelrebexSite)], 1.0f);
+				m_pText[(int)(AboutTextType.People4)] = MelbeTor.Engine.ObjectSpawnText(pTexture, eObjectCategory.eObject_Layer2, (int)GameDefines.LAYER_UI_MID2);
+				m_pText[(int)(AboutTextType.People4)].SetJustification(eTextJustifyType.eTextJustify_Left);
+				GameUtils.ApplyGameObjectTextToScaleFactor(m_pText[(int)(AboutTextType.People4)], 1.0f);
 			}
 
 			// If there's a browser enabled for this platform spawn some text
@@ -188,67 +188,67 @@ namespace TractorTrails
 
 			if(pSystem != null && pSystem.CanLaunchBrowser())
 			{
-				if(m_pText[(int)(TextID.Battle)] == null)
+				if(m_pText[(int)(AboutTextType.FollowUs)] == null)
 				{
-					m_pText[(int)(TextID.Battle)] = MelbeTor.Engine.ObjectSpawnText(pTexture, eObjectCategory.eObject_Layer2, (int)Sorting.MsgTextSpr0);
-					m_pText[(int)(TextID.Battle)].SetJustification(eTextJustifyType.eTextJustify_Center);
-					m_pText[(int)(TextID.Battle)].SetColor(tempColor);
-					GameUtils.ApplyGameObjectTextToScaleFactor(m_pText[(int)(TextID.Battle)], 0.75f);
+					m_pText[(int)(AboutTextType.FollowUs)] = MelbeTor.Engine.ObjectSpawnText(pTexture, eObjectCategory.eObject_Layer2, (int)GameDefines.LAYER_UI_MID2);
+					m_pText[(int)(AboutTextType.FollowUs)].SetJustification(eTextJustifyType.eTextJustify_Center);
+					m_pText[(int)(AboutTextType.FollowUs)].SetColor(tempColor);
+					GameUtils.ApplyGameObjectTextToScaleFactor(m_pText[(int)(AboutTextType.FollowUs)], 0.75f);
 				}
 
 				if(m_pFacebookButton == null)
 				{
-					m_pFacebookButton = MelbeTor.Engine.ObjectSpawnSpriteBtn(null, eObjectCategory.eObject_Layer2, (int)Sorting.MsgSpr0, 0, null, (int)SpecialTouchID.Undefined);
-					m_pFacebookButton.SetNormalTexture(Globals.g_pAsset.GetTexture((int)(DataResource.Frontend)), (int)FrontendRegion.SocialMedia_FBB);
-					m_pFacebookButton.SetSelectedTexture(Globals.g_pAsset.GetTexture((int)(DataResource.Frontend)), (int)FrontendRegion.SocialMedia_FBB1);
+					m_pFacebookButton = MelbeTor.Engine.ObjectSpawnSpriteBtn(null, eObjectCategory.eObject_Layer2, (int)GameDefines.LAYER_UI_MID1, 0, null, 0);
+					m_pFacebookButton.SetNormalTexture(Globals.g_pAsset.GetTexture((int)(AssetDefines.Texture.UIFrontendA)), (int)AssetDefines.UIFrontendA_TextureRegion.Facebook);
+					m_pFacebookButton.SetSelectedTexture(Globals.g_pAsset.GetTexture((int)(AssetDefines.Texture.UIFrontendA)), (int)AssetDefines.UIFrontendA_TextureRegion.FacebookPushed);
 					m_pFacebookButton.SetAutoSizeToRegion(false);
 
-					GameUtils.ApplyGameObjectSpriteToScaleFactor(m_pFacebookButton, (int)FrontendRegion.SocialMedia_FBB, 1.0f);
+					GameUtils.ApplyGameObjectSpriteToScaleFactor(m_pFacebookButton, (int)AssetDefines.UIFrontendA_TextureRegion.Facebook, 1.0f);
 				}
 
 				if(m_pTwitterButton == null)
 				{
-					m_pTwitterButton = MelbeTor.Engine.ObjectSpawnSpriteBtn(null, eObjectCategory.eObject_Layer2, (int)Sorting.MsgSpr0, 0, null, (int)SpecialTouchID.Undefined);
-					m_pTwitterButton.SetNormalTexture(Globals.g_pAsset.GetTexture((int)(DataResource.Frontend)), (int)FrontendRegion.SocialMedia_TWB);
-					m_pTwitterButton.SetSelectedTexture(Globals.g_pAsset.GetTexture((int)(DataResource.Frontend)), (int)FrontendRegion.SocialMedia_TWB1);
+					m_pTwitterButton = MelbeTor.Engine.ObjectSpawnSpriteBtn(null, eObjectCategory.eObject_Layer2, (int)GameDefines.LAYER_UI_MID1, 0, null, 0);
+					m_pTwitterButton.SetNormalTexture(Globals.g_pAsset.GetTexture((int)(AssetDefines.Texture.UIFrontendA)), (int)AssetDefines.UIFrontendA_TextureRegion.Twitter);
+					m_pTwitterButton.SetSelectedTexture(Globals.g_pAsset.GetTexture((int)(AssetDefines.Texture.UIFrontendA)), (int)AssetDefines.UIFrontendA_TextureRegion.TwitterPushed);
 					m_pTwitterButton.SetAutoSizeToRegion(false);
 
-					GameUtils.ApplyGameObjectSpriteToScaleFactor(m_pTwitterButton, (int)FrontendRegion.SocialMedia_TWB, 1.0f);
+					GameUtils.ApplyGameObjectSpriteToScaleFactor(m_pTwitterButton, (int)AssetDefines.UIFrontendA_TextureRegion.Twitter, 1.0f);
 				}
 			}
 
-			if(m_pText[(int)(TextID.MoreGames)] == null)
+			if(m_pText[(int)(AboutTextType.MoreGames)] == null)
 			{
-				m_pText[(int)(TextID.MoreGames)] = MelbeTor.Engine.ObjectSpawnText(pTexture, eObjectCategory.eObject_Layer2, (int)Sorting.MsgTextSpr0);
-				m_pText[(int)(TextID.MoreGames)].SetJustification(eTextJustifyType.eTextJustify_Center);
-				GameUtils.ApplyGameObjectTextToScaleFactor(m_pText[(int)(TextID.MoreGames)], 0.75f);
+				m_pText[(int)(AboutTextType.MoreGames)] = MelbeTor.Engine.ObjectSpawnText(pTexture, eObjectCategory.eObject_Layer2, (int)GameDefines.LAYER_UI_MID2);
+				m_pText[(int)(AboutTextType.MoreGames)].SetJustification(eTextJustifyType.eTextJustify_Center);
+				GameUtils.ApplyGameObjectTextToScaleFactor(m_pText[(int)(AboutTextType.MoreGames)], 0.75f);
 			}
 
 			if(m_pTelrebexButton == null)
 			{
-				m_pTelrebexButton = MelbeTor.Engine.ObjectSpawnSpriteBtn(null, eObjectCategory.eObject_Layer2, (int)Sorting.MsgSpr0, 0, null, (int)SpecialTouchID.Undefined);
-				m_pTelrebexButton.SetNormalTexture(Globals.g_pAsset.GetTexture((int)(DataResource.Logo)), (int)LogoRegions.Telrebex);
-				m_pTelrebexButton.SetSelectedTexture(Globals.g_pAsset.GetTexture((int)(DataResource.Logo)), (int)LogoRegions.Telrebexfx);
+				m_pTelrebexButton = MelbeTor.Engine.ObjectSpawnSpriteBtn(null, eObjectCategory.eObject_Layer2, (int)GameDefines.LAYER_UI_MID1, 0, null, 0);
+				m_pTelrebexButton.SetNormalTexture(Globals.g_pAsset.GetTexture((int)(AssetDefines.Texture.UIFrontendA)), (int)AssetDefines.UIFrontendA_TextureRegion.Telrebex);
+				m_pTelrebexButton.SetSelectedTexture(Globals.g_pAsset.GetTexture((int)(AssetDefines.Texture.UIFrontendA)), (int)AssetDefines.UIFrontendA_TextureRegion.TelrebexPushed);
 				m_pTelrebexButton.SetApplyHalfTexelFix(true);
 				m_pTelrebexButton.SetAutoSizeToRegion(false);
 
-				GameUtils.ApplyGameObjectSpriteToScaleFactor(m_pTelrebexButton, (int)LogoRegions.Telrebex, 1.0f);
+				GameUtils.ApplyGameObjectSpriteToScaleFactor(m_pTelrebexButton, (int)AssetDefines.UIFrontendA_TextureRegion.Telrebex, 1.0f);
 			}
 
 			if(m_pSelratorLogo == null)
 			{
-				m_pSelratorLogo = MelbeTor.Engine.ObjectSpawnSprite(Globals.g_pAsset.GetTexture((int)DataResource.Logo), eObjectCategory.eObject_Layer2, (int)Sorting.MsgSpr0, 0);
-				m_pSelratorLogo.SetDisplayedRegion((int)LogoRegions.RT, true);
+				m_pSelratorLogo = MelbeTor.Engine.ObjectSpawnSprite(Globals.g_pAsset.GetTexture((int)AssetDefines.Texture.UIFrontendA), eObjectCategory.eObject_Layer2, (int)GameDefines.LAYER_UI_MID1, 0);
+				m_pSelratorLogo.SetDisplayedRegion((int)AssetDefines.UIFrontendA_TextureRegion.Logo, true);
 				m_pSelratorLogo.SetApplyHalfTexelFix(true);
 
-				GameUtils.ApplyGameObjectSpriteToScaleFactor(m_pSelratorLogo, (int)LogoRegions.RT, 1.0f);
+				GameUtils.ApplyGameObjectSpriteToScaleFactor(m_pSelratorLogo, (int)AssetDefines.UIFrontendA_TextureRegion.Logo, 1.0f);
 			}
 
 			// Now scroll through the strings for the credits and legal text
-			for(int i = 0; i < (int)(TextID.NumText); i++)
+			for(int i = 0; i < (int)(AboutTextType.Max); i++)
 			{
 				// Skip the versiom
-				if(i != (int)TextID.Version)
+				if(i != (int)AboutTextType.Version)
 				{
 					if(m_pText[i] != null)
 					{
@@ -257,10 +257,10 @@ namespace TractorTrails
 				}
 			}
 
-			if(m_pText[(int)(TextID.Version)] != null)
+			if(m_pText[(int)(AboutTextType.Version)] != null)
 			{
 				string temptemp = string.Format("v1.01");
-				m_pText[(int)(TextID.Version)].SetText(temptemp);
+				m_pText[(int)(AboutTextType.Version)].SetText(temptemp);
 			}
 		}
 
@@ -300,104 +300,104 @@ namespace TractorTrails
 			}
 
 			// Update the version number
-			if(m_pText[(int)(TextID.Version)] != null)
+			if(m_pText[(int)(AboutTextType.Version)] != null)
 			{
 				emptypos.x = m_pParent.GetWidth() - ((float)(64)*screenScaleFactor*0.0625f);
 				emptypos.y = m_pParent.GetHeight() - ((float)(20)*screenScaleFactor);
 				
 				OEMaths.Matrix43_SetPosition(ref tmpMat, emptypos);
-				Utils.Matrix43_MultMatrix43(m_pText[(int)TextID.Version], tmpMat, m_mat);
+				Utils.Matrix43_MultMatrix43(m_pText[(int)AboutTextType.Version], tmpMat, m_mat);
 			}
 
 			// Update first block of text
-			if(m_pText[(int)(TextID.ConceptCode)] != null)
+			if(m_pText[(int)(AboutTextType.CodeDesc)] != null)
 			{
 				emptypos.x = m_pParent.GetWidth() * 0.025f;
 				emptypos.y -= jumpSmall;
 				
 				OEMaths.Matrix43_SetPosition(ref tmpMat, emptypos);
-				Utils.Matrix43_MultMatrix43(m_pText[(int)TextID.ConceptCode], tmpMat, m_mat);
+				Utils.Matrix43_MultMatrix43(m_pText[(int)AboutTextType.CodeDesc], tmpMat, m_mat);
 			}
 
-			if(m_pText[(int)(TextID.Raz)] != null)
+			if(m_pText[(int)(AboutTextType.Code)] != null)
 			{
 				emptypos.y -= jumpLarge;
 				
 				OEMaths.Matrix43_SetPosition(ref tmpMat, emptypos);
-				Utils.Matrix43_MultMatrix43(m_pText[(int)TextID.Raz], tmpMat, m_mat);
+				Utils.Matrix43_MultMatrix43(m_pText[(int)AboutTextType.Code], tmpMat, m_mat);
 			}
 
-			if(m_pText[(int)(TextID.GraphicsDesign)] != null)
+			if(m_pText[(int)(AboutTextType.ArtDesc)] != null)
 			{
 				emptypos.y -= jumpSmall;
 				
 				OEMaths.Matrix43_SetPosition(ref tmpMat, emptypos);
-				Utils.Matrix43_MultMatrix43(m_pText[(int)TextID.GraphicsDesign], tmpMat, m_mat);
+				Utils.Matrix43_MultMatrix43(m_pText[(int)AboutTextType.ArtDesc], tmpMat, m_mat);
 			}
 
-			if(m_pText[(int)(TextID.Laurence)] != null)
+			if(m_pText[(int)(AboutTextType.Art)] != null)
 			{
 				emptypos.y -= jumpLarge;
 				
 				OEMaths.Matrix43_SetPosition(ref tmpMat, emptypos);
-				Utils.Matrix43_MultMatrix43(m_pText[(int)TextID.Laurence], tmpMat, m_mat);
+				Utils.Matrix43_MultMatrix43(m_pText[(int)AboutTextType.Art], tmpMat, m_mat);
 			}
 
-			if(m_pText[(int)(TextID.TelrebexLegals)] != null)
+			if(m_pText[(int)(AboutTextType.Thanks)] != null)
 			{
 				emptypos.y -= jumpSmall;
 				
 				OEMaths.Matrix43_SetPosition(ref tmpMat, emptypos);
-				Utils.Matrix43_MultMatrix43(m_pText[(int)TextID.TelrebexLegals], tmpMat, m_mat);
+				Utils.Matrix43_MultMatrix43(m_pText[(int)AboutTextType.Thanks], tmpMat, m_mat);
 			}
 
-			if(m_pText[(int)(TextID.Legals)] != null)
+			if(m_pText[(int)(AboutTextType.People1)] != null)
 			{
 				emptypos.y -= jumpLarge;
 				
 				OEMaths.Matrix43_SetPosition(ref tmpMat, emptypos);
-				Utils.Matrix43_MultMatrix43(m_pText[(int)TextID.Legals], tmpMat, m_mat);
+				Utils.Matrix43_MultMatrix43(m_pText[(int)AboutTextType.People1], tmpMat, m_mat);
 			}
 
-			if(m_pText[(int)(TextID.OriginOpen)] != null)
+			if(m_pText[(int)(AboutTextType.People2)] != null)
 			{
 				emptypos.y -= jumpSmall;
 				
 				OEMaths.Matrix43_SetPosition(ref tmpMat, emptypos);
-				Utils.Matrix43_MultMatrix43(m_pText[(int)TextID.OriginOpen], tmpMat, m_mat);
+				Utils.Matrix43_MultMatrix43(m_pText[(int)AboutTextType.People2], tmpMat, m_mat);
 			}
 
-			if(m_pText[(int)(TextID.OriginName)] != null)
+			if(m_pText[(int)(AboutTextType.People3)] != null)
 			{
 				emptypos.y -= jumpLarge;
 				
 				OEMaths.Matrix43_SetPosition(ref tmpMat, emptypos);
-				Utils.Matrix43_MultMatrix43(m_pText[(int)TextID.OriginName], tmpMat, m_mat);
+				Utils.Matrix43_MultMatrix43(m_pText[(int)AboutTextType.People3], tmpMat, m_mat);
 			}
 
-			if(m_pText[(int)(TextID.Music)] != null)
+			if(m_pText[(int)(AboutTextType.AudioDesc)] != null)
 			{
 				emptypos.y -= jumpSmall;
 				
 				OEMaths.Matrix43_SetPosition(ref tmpMat, emptypos);
-				Utils.Matrix43_MultMatrix43(m_pText[(int)TextID.Music], tmpMat, m_mat);
+				Utils.Matrix43_MultMatrix43(m_pText[(int)AboutTextType.AudioDesc], tmpMat, m_mat);
 			}
 
-			if(m_pText[(int)(TextID.Paul)] != null)
+			if(m_pText[(int)(AboutTextType.Audio)] != null)
 			{
 				emptypos.y -= jumpLarge;
 				
 				OEMaths.Matrix43_SetPosition(ref tmpMat, emptypos);
-				Utils.Matrix43_MultMatrix43(m_pText[(int)TextID.Paul], tmpMat, m_mat);
+				Utils.Matrix43_MultMatrix43(m_pText[(int)AboutTextType.Audio], tmpMat, m_mat);
 			}
 
 			// Update origin link
-			if(m_pText[(int)(TextID.TelrebexSite)] != null)
+			if(m_pText[(int)(AboutTextType.People4)] != null)
 			{
 				emptypos.y -= jumpLarge;
 				
 				OEMaths.Matrix43_SetPosition(ref tmpMat, emptypos);
-				Utils.Matrix43_MultMatrix43(m_pText[(int)TextID.TelrebexSite], tmpMat, m_mat);
+				Utils.Matrix43_MultMatrix43(m_pText[(int)AboutTextType.People4], tmpMat, m_mat);
 			}
 
 			OEVector3 tempPos = new OEVector3();
@@ -408,10 +408,10 @@ namespace TractorTrails
 
 			tempPos = emptypos;
 
-			if(m_pText[(int)(TextID.Battle)] != null)
+			if(m_pText[(int)(AboutTextType.FollowUs)] != null)
 			{
 				OEMaths.Matrix43_SetPosition(ref tmpMat, tempPos);
-				Utils.Matrix43_MultMatrix43(m_pText[(int)TextID.Battle], tmpMat, m_mat);
+				Utils.Matrix43_MultMatrix43(m_pText[(int)AboutTextType.FollowUs], tmpMat, m_mat);
 
 			}
 
@@ -432,13 +432,13 @@ namespace TractorTrails
 			}
 
 			// Update more games
-			if(m_pText[(int)(TextID.MoreGames)] != null)
+			if(m_pText[(int)(AboutTextType.MoreGames)] != null)
 			{
 				emptypos.x = m_pParent.GetWidth() * 0.5f;
 				emptypos.y = jumpLarge * 0.5f;
 
 				OEMaths.Matrix43_SetPosition(ref tmpMat, emptypos);
-				Utils.Matrix43_MultMatrix43(m_pText[(int)TextID.MoreGames], tmpMat, m_mat);
+				Utils.Matrix43_MultMatrix43(m_pText[(int)AboutTextType.MoreGames], tmpMat, m_mat);
 
 			}
 
@@ -468,7 +468,7 @@ namespace TractorTrails
 				LogisticManager		pLog = Globals.g_pGameManager.GetLogisticManager();
 				if(pLog != null)
 				{
-					pLog.LogEventParam((int)OmnitureEvents.EventPressCreditsButton, "PRESS", "TWITTER");
+					pLog.LogEventParam((int)LogisticType.AboutUI, "PRESS", "TWITTER");
 				}
 
 				// Play a sound
@@ -491,7 +491,7 @@ namespace TractorTrails
 				LogisticManager		pLog = Globals.g_pGameManager.GetLogisticManager();
 				if(pLog != null)
 				{
-					pLog.LogEventParam((int)OmnitureEvents.EventPressCreditsButton, "PRESS", "FACEBOOK");
+					pLog.LogEventParam((int)LogisticType.AboutUI, "PRESS", "FACEBOOK");
 				}
 
 				// Play a sound
@@ -514,7 +514,7 @@ namespace TractorTrails
 				LogisticManager		pLog = Globals.g_pGameManager.GetLogisticManager();
 				if(pLog != null)
 				{
-					pLog.LogEventParam((int)OmnitureEvents.EventPressCreditsButton, "PRESS", "TELREBEX");
+					pLog.LogEventParam((int)LogisticType.AboutUI, "PRESS", "TELREBEX");
 				}
 
 				// Play a sound

@@ -58,7 +58,7 @@ namespace TractorTrails
 			if(pLog != null)
 			{
 				// Log opening the Credits to omniture
-				pLog.LogEvent((int)OmnitureEvents.EventOpenCreditsScreen);
+				pLog.LogEvent((int)LogisticType.ViewAbout);
 			}
 		}
 
@@ -130,14 +130,14 @@ namespace TractorTrails
 			LogisticManager		pLog = Globals.g_pGameManager.GetLogisticManager();
 			if(pLog != null)
 			{
-				pLog.LogEventParam((int)OmnitureEvents.EventFrontEndButtonPress, "PRESS", "BACK_HARDWARE");
+				pLog.LogEventParam((int)LogisticType.AboutUI, "PRESS", "BACK_HARDWARE");
 			}
 
 			// Play a sound
 			CommonSoundManager		pSfx = Globals.g_pGameManager.GetCommonSoundManager();
 			if(pSfx != null)
 			{
-				pSfx.Play((int)CommonSoundType.UICancel);
+				pSfx.Play((int)CommonSoundType.UIButtonBack);
 			}
 		}
 

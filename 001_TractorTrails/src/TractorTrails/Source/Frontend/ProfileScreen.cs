@@ -73,7 +73,7 @@ namespace TractorTrails
 			if(pLog != null)
 			{
 				// Log opening the Profile to omniture
-				pLog.LogEvent((int)OmnitureEvents.EventOpenProfileScreen);
+				pLog.LogEvent((int)LogisticType.ViewProfile);
 			}
 
 
@@ -158,14 +158,14 @@ namespace TractorTrails
 			LogisticManager		pLog = Globals.g_pGameManager.GetLogisticManager();
 			if(pLog != null)
 			{
-				pLog.LogEventParam((int)OmnitureEvents.EventFrontEndButtonPress, "PRESS", "BACK_HARDWARE");
+				pLog.LogEventParam((int)LogisticType.ProfileUI, "PRESS", "BACK_HARDWARE");
 			}
 
 			// Play a sound
 			CommonSoundManager		pSfx = Globals.g_pGameManager.GetCommonSoundManager();
 			if(pSfx != null)
 			{
-				pSfx.Play((int)CommonSoundType.UICancel);
+				pSfx.Play((int)CommonSoundType.UIButtonBack);
 			}
 		}
 

@@ -118,10 +118,10 @@ namespace TractorTrails
                 m_pLeftBack = MelbeTor.Engine.ObjectSpawnSprite(Globals.g_pAsset.GetTexture(2),
                     eObjectCategory.GOC_OverlayUI, 6, 0);
 
-                m_pLeftBack.SetDisplayedRegion((int)AssetRegion2.HighScoresOverlay, true);
+                m_pLeftBack.SetDisplayedRegion((int)AssetDefines.UICommon_TextureRegion.ScorePanel, true);
                 m_pLeftBack.SetApplyHalfTexelFix(true);
                 GameUtils.ApplyGameObjectSpriteToScaleFactor(m_pLeftBack,
-                    (int)AssetRegion2.HighScoresOverlay, 1.0f);
+                    (int)AssetDefines.UICommon_TextureRegion.ScorePanel, 1.0f);
             }
             if (m_pLeftScoreText == null) {
                 m_pLeftScoreText = MelbeTor.Engine.ObjectSpawnText(Globals.g_pAsset.GetTexture(1),
@@ -143,10 +143,10 @@ namespace TractorTrails
                 m_pRightBack = MelbeTor.Engine.ObjectSpawnSprite(Globals.g_pAsset.GetTexture(2),
                     eObjectCategory.GOC_OverlayUI, 6, 0);
 
-                m_pRightBack.SetDisplayedRegion((int)AssetRegion2.HighScoresOverlay, true);
+                m_pRightBack.SetDisplayedRegion((int)AssetDefines.UICommon_TextureRegion.ScorePanel, true);
                 m_pRightBack.SetApplyHalfTexelFix(true);
                 GameUtils.ApplyGameObjectSpriteToScaleFactor(m_pRightBack,
-                    (int)AssetRegion2.HighScoresOverlay, 1.0f);
+                    (int)AssetDefines.UICommon_TextureRegion.ScorePanel, 1.0f);
             }
             if (m_pRightScoreText1 == null) {
                 m_pRightScoreText1 = MelbeTor.Engine.ObjectSpawnText(Globals.g_pAsset.GetTexture(1),
@@ -484,9 +484,9 @@ namespace TractorTrails
                 m_detailScore = Globals.g_pGameManager.GetStarScore();
 
                 if (m_pMiniIcon != null) {
-                    m_pMiniIcon.SetDisplayedRegion((int)AssetRegion2.HighScoresOverlayStar, true);
+                    m_pMiniIcon.SetDisplayedRegion((int)AssetDefines.UICommon_TextureRegion.Star, true);
                     GameUtils.ApplyGameObjectSpriteToScaleFactor(m_pMiniIcon,
-                        (int)AssetRegion2.HighScoresOverlayStar, 1.0f);
+                        (int)AssetDefines.UICommon_TextureRegion.Star, 1.0f);
                 }
             }
             else if (state == 1) {
@@ -499,9 +499,9 @@ namespace TractorTrails
                 }
 
                 if (m_pMiniIcon != null) {
-                    m_pMiniIcon.SetDisplayedRegion((int)AssetRegion2.HighScoresOverlayTree, true);
+                    m_pMiniIcon.SetDisplayedRegion((int)AssetDefines.UICommon_TextureRegion.IconTree, true);
                     GameUtils.ApplyGameObjectSpriteToScaleFactor(m_pMiniIcon,
-                        (int)AssetRegion2.HighScoresOverlayTree, 1.0f);
+                        (int)AssetDefines.UICommon_TextureRegion.IconTree, 1.0f);
                 }
             }
             else if (state == 2) {
@@ -517,9 +517,9 @@ namespace TractorTrails
                 }
 
                 if (m_pMiniIcon != null) {
-                    m_pMiniIcon.SetDisplayedRegion((int)AssetRegion2.HighScoresOverlayClock, true);
+                    m_pMiniIcon.SetDisplayedRegion((int)AssetDefines.UICommon_TextureRegion.IconClock, true);
                     GameUtils.ApplyGameObjectSpriteToScaleFactor(m_pMiniIcon,
-                        (int)AssetRegion2.HighScoresOverlayClock, 1.0f);
+                        (int)AssetDefines.UICommon_TextureRegion.IconClock, 1.0f);
                 }
             }
             else if (state == 3) {

@@ -47,9 +47,9 @@ namespace TractorTrails
 		    for (int i=0; i<8; i++) {
                 if (m_pDirections[i] == null)
                 {
-                    m_pDirections[i] = MelbeTor.Engine.ObjectSpawnSprite(Globals.g_pAsset.GetTexture(UITexturesInSpriteSheets.ID), eObjectCategory.UI, (int)UILayers.AlwaysOnTopInverse, (int)eObjectGroup.DontCare);
-                    if (i == (int)VehicleQueue.Now) m_pDirections[i].SetDisplayedRegion(UITexturesInSpriteSheets.PLOWING_DIR_OFF_RUBY, true);
-                    else m_pDirections[i].SetDisplayedRegion(UITexturesInSpriteSheets.PLOWING_DIR_ON, true);
+                    m_pDirections[i] = MelbeTor.Engine.ObjectSpawnSprite(Globals.g_pAsset.GetTexture(AssetDefines.Texture.UICommon), eObjectCategory.UI, (int)GameDefines.LAYER_UI_BACKGROUND1, 0);
+                    if (i == 0) m_pDirections[i].SetDisplayedRegion((int)AssetDefines.UICommon_TextureRegion.DirectionNow, true);
+                    else m_pDirections[i].SetDisplayedRegion((int)AssetDefines.UICommon_TextureRegion.Direction, true);
                     m_pDirections[i].SetApplyHalfTexelFix(true);
                     m_pDirections[i].SetAlpha(0.0f);
                 }
@@ -151,9 +151,9 @@ namespace TractorTrails
 
             // needs this info
             float width = 0.0f;
-            DataTexture pArrowTex = Globals.g_pAsset.GetTexture(UITexturesInSpriteSheets.ID);
+            DataTexture pArrowTex = Globals.g_pAsset.GetTexture(AssetDefines.Texture.UICommon);
             if (pArrowTex != null)
-                width = pArrowTex.GetRegionSourceWidth(UITexturesInSpriteSheets.PLOWING_DIR_ON);
+                width = pArrowTex.GetRegionSourceWidth((int)AssetDefines.UICommon_TextureRegion.Direction);
             float gapWidth = 0.0f;
 
             // Calculate top left position
@@ -209,8 +209,8 @@ namespace TractorTrails
 
                 for (int i = 0; i < m_directionCount; i++) {
                     if (m_pDirections[i] != null) {
-                        if (i == (int)VehicleQueue.Now) m_pDirections[i].SetDisplayedRegion(UITexturesInSpriteSheets.PLOWING_DIR_OFF_TANZANITE, true);
-                        else m_pDirections[i].SetDisplayedRegion(UITexturesInSpriteSheets.PLOWING_DIR_OFF, true);
+                        if (i == 0) m_pDirections[i].SetDisplayedRegion((int)AssetDefines.UICommon_TextureRegion.DirectionNowOff, true);
+                        else m_pDirections[i].SetDisplayedRegion((int)AssetDefines.UICommon_TextureRegion.DirectionOff, true);
                     }
                 }
 
@@ -218,8 +218,8 @@ namespace TractorTrails
                 for (int i = 0; i < m_directionCount; i++) {
                     if (iArrowOnCount <= 0) break;
                     if (m_pDirections[i] != null) {
-                        if (i == (int)VehicleQueue.Now) m_pDirections[i].SetDisplayedRegion(UITexturesInSpriteSheets.PLOWING_DIR_OFF_RUBY, true);
-                        else m_pDirections[i].SetDisplayedRegion(UITexturesInSpriteSheets.PLOWING_DIR_ON, true);
+                        if (i == 0) m_pDirections[i].SetDisplayedRegion((int)AssetDefines.UICommon_TextureRegion.DirectionNow, true);
+                        else m_pDirections[i].SetDisplayedRegion((int)AssetDefines.UICommon_TextureRegion.Direction, true);
                     }
                     --iArrowOnCount;
                 }

@@ -100,36 +100,36 @@ namespace TractorTrails
             // create attributes
             if (m_pMusicButton == null)
             {
-                m_pMusicButton = MelbeTor.Engine.ObjectSpawnSpriteBtn(null, eObjectCategory.UI, (int)UILayers.JustAboveModal, (int)eObjectGroup.DontCare);
+                m_pMusicButton = MelbeTor.Engine.ObjectSpawnSpriteBtn(null, eObjectCategory.UI, (int)GameDefines.LAYER_UI_MID2, 0);
                 if (gameData.musicMute)
-                    m_pMusicButton.SetNormalTexture(Globals.g_pAsset.GetTexture(UITexturesInSpriteSheets.ID), UITexturesInSpriteSheets.BTN_MUSIC_UNCHECKED);
+                    m_pMusicButton.SetNormalTexture(Globals.g_pAsset.GetTexture(AssetDefines.Texture.UICommon), (int)AssetDefines.UICommon_TextureRegion.MusicMute);
                 else
-                    m_pMusicButton.SetNormalTexture(Globals.g_pAsset.GetTexture(UITexturesInSpriteSheets.ID), UITexturesInSpriteSheets.BTN_MUSIC_CHECKED);
-                m_pMusicButton.SetSelectedTexture(Globals.g_pAsset.GetTexture(UITexturesInSpriteSheets.ID), UITexturesInSpriteSheets.BTN_MUSIC_PRESSED);
+                    m_pMusicButton.SetNormalTexture(Globals.g_pAsset.GetTexture(AssetDefines.Texture.UICommon), (int)AssetDefines.UICommon_TextureRegion.Music);
+                m_pMusicButton.SetSelectedTexture(Globals.g_pAsset.GetTexture(AssetDefines.Texture.UICommon), (int)AssetDefines.UICommon_TextureRegion.MusicPushed);
                 m_pMusicButton.SetAutoSizeToRegion(false);
-                GameUtils.ApplyGameObjectSpriteToScaleFactor(m_pMusicButton, UITexturesInSpriteSheets.BTN_MUSIC_UNCHECKED);
+                GameUtils.ApplyGameObjectSpriteToScaleFactor(m_pMusicButton, (int)AssetDefines.UICommon_TextureRegion.MusicMute);
             }
 
             if (m_pSoundButton == null)
             {
-                m_pSoundButton = MelbeTor.Engine.ObjectSpawnSpriteBtn(null, eObjectCategory.UI, (int)UILayers.JustAboveModal, (int)eObjectGroup.DontCare);
+                m_pSoundButton = MelbeTor.Engine.ObjectSpawnSpriteBtn(null, eObjectCategory.UI, (int)GameDefines.LAYER_UI_MID2, 0);
                 if (gameData.soundMute)
-                    m_pSoundButton.SetNormalTexture(Globals.g_pAsset.GetTexture(UITexturesInSpriteSheets.ID), UITexturesInSpriteSheets.BTN_SOUND_UNCHECKED);
+                    m_pSoundButton.SetNormalTexture(Globals.g_pAsset.GetTexture(AssetDefines.Texture.UICommon), (int)AssetDefines.UICommon_TextureRegion.SoundMute);
                 else
-                    m_pSoundButton.SetNormalTexture(Globals.g_pAsset.GetTexture(UITexturesInSpriteSheets.ID), UITexturesInSpriteSheets.BTN_SOUND_CHECKED);
-                m_pSoundButton.SetSelectedTexture(Globals.g_pAsset.GetTexture(UITexturesInSpriteSheets.ID), UITexturesInSpriteSheets.BTN_SOUND_PRESSED);
+                    m_pSoundButton.SetNormalTexture(Globals.g_pAsset.GetTexture(AssetDefines.Texture.UICommon), (int)AssetDefines.UICommon_TextureRegion.Sound);
+                m_pSoundButton.SetSelectedTexture(Globals.g_pAsset.GetTexture(AssetDefines.Texture.UICommon), (int)AssetDefines.UICommon_TextureRegion.SoundPushed);
                 m_pSoundButton.SetAutoSizeToRegion(false);
-                GameUtils.ApplyGameObjectSpriteToScaleFactor(m_pSoundButton, UITexturesInSpriteSheets.BTN_SOUND_UNCHECKED);
+                GameUtils.ApplyGameObjectSpriteToScaleFactor(m_pSoundButton, (int)AssetDefines.UICommon_TextureRegion.SoundMute);
             }
 
             Social social = Globals.g_pGameManager.GetSocial();
             if ((social != null) && social.CanSupportiGameCenter() && (m_pGCButton == null))
             {
-                m_pGCButton = MelbeTor.Engine.ObjectSpawnSpriteBtn(null, eObjectCategory.UI, (int)UILayers.JustAboveModal, (int)eObjectGroup.DontCare);
-                m_pGCButton.SetNormalTexture(Globals.g_pAsset.GetTexture(UITexturesInSpriteSheets.ID), UITexturesInSpriteSheets.BTN_GAMECENTER_NORMAL);
-                m_pGCButton.SetSelectedTexture(Globals.g_pAsset.GetTexture(UITexturesInSpriteSheets.ID), UITexturesInSpriteSheets.BTN_GAMECENTER_PRESSED);
+                m_pGCButton = MelbeTor.Engine.ObjectSpawnSpriteBtn(null, eObjectCategory.UI, (int)GameDefines.LAYER_UI_MID2, 0);
+                m_pGCButton.SetNormalTexture(Globals.g_pAsset.GetTexture(AssetDefines.Texture.UICommon), (int)AssetDefines.UICommon_TextureRegion.GameCenter);
+                m_pGCButton.SetSelectedTexture(Globals.g_pAsset.GetTexture(AssetDefines.Texture.UICommon), (int)AssetDefines.UICommon_TextureRegion.GameCenterPushed);
                 m_pGCButton.SetAutoSizeToRegion(false);
-                GameUtils.ApplyGameObjectSpriteToScaleFactor(m_pGCButton, UITexturesInSpriteSheets.BTN_GAMECENTER_NORMAL);
+                GameUtils.ApplyGameObjectSpriteToScaleFactor(m_pGCButton, (int)AssetDefines.UICommon_TextureRegion.GameCenter);
             }
 
             // Temp Color
@@ -137,33 +137,33 @@ namespace TractorTrails
 
             if (m_pTree == null)
             {
-                m_pTree = MelbeTor.Engine.ObjectSpawnSprite(Globals.g_pAsset.GetTexture(UITexturesInSpriteSheets.ID), eObjectCategory.UI, (int)UILayers.JustAboveModal, (int)eObjectGroup.DontCare);
-                m_pTree.SetDisplayedRegion(UITexturesInSpriteSheets.ICON_TREE_YELLOW, true);
+                m_pTree = MelbeTor.Engine.ObjectSpawnSprite(Globals.g_pAsset.GetTexture(AssetDefines.Texture.UICommon), eObjectCategory.UI, (int)GameDefines.LAYER_UI_MID2, 0);
+                m_pTree.SetDisplayedRegion((int)AssetDefines.UICommon_TextureRegion.IconTree, true);
                 m_pTree.SetApplyHalfTexelFix(true);
                 m_pTree.SetAlpha(0.0f);
-                GameUtils.ApplyGameObjectSpriteToScaleFactor(m_pTree, UITexturesInSpriteSheets.ICON_TREE_YELLOW);
+                GameUtils.ApplyGameObjectSpriteToScaleFactor(m_pTree, (int)AssetDefines.UICommon_TextureRegion.IconTree);
             }
 
             if (m_pTreeCount == null)
             {
-                m_pTreeCount = MelbeTor.Engine.ObjectSpawnText(Globals.g_pAsset.GetTexture(UIFonts.OPENSANS28), eObjectCategory.UI, (int)UILayers.JustAboveModal);
+                m_pTreeCount = MelbeTor.Engine.ObjectSpawnText(Globals.g_pAsset.GetTexture(AssetDefines.Texture.UIFont), eObjectCategory.UI, (int)GameDefines.LAYER_UI_MID2);
                 m_pTreeCount.SetJustification(eTextJustifyType.Left);
                 GameUtils.ApplyGameObjectTextToScaleFactor(m_pTreeCount);
             }
 
             if (m_pTimeIcon == null)
             {
-                m_pTimeIcon = MelbeTor.Engine.ObjectSpawnSprite(Globals.g_pAsset.GetTexture(UITexturesInSpriteSheets.ID), eObjectCategory.UI, (int)UILayers.JustAboveModal, (int)eObjectGroup.DontCare);
-                m_pTimeIcon.SetDisplayedRegion(UITexturesInSpriteSheets.ICON_TIMER, true);
+                m_pTimeIcon = MelbeTor.Engine.ObjectSpawnSprite(Globals.g_pAsset.GetTexture(AssetDefines.Texture.UICommon), eObjectCategory.UI, (int)GameDefines.LAYER_UI_MID2, 0);
+                m_pTimeIcon.SetDisplayedRegion((int)AssetDefines.UICommon_TextureRegion.IconClock, true);
                 m_pTimeIcon.SetApplyHalfTexelFix(true);
                 m_pTimeIcon.SetAlpha(0.0f);
-                GameUtils.ApplyGameObjectSpriteToScaleFactor(m_pTimeIcon, UITexturesInSpriteSheets.ICON_TIMER);
+                GameUtils.ApplyGameObjectSpriteToScaleFactor(m_pTimeIcon, (int)AssetDefines.UICommon_TextureRegion.IconClock);
             }
 
             if (m_pTimeToBeat == null)
             {
                 c.Set(0.95f, 0.95f, 0.60f, 1.0f);
-                m_pTimeToBeat = MelbeTor.Engine.ObjectSpawnText(Globals.g_pAsset.GetTexture(UIFonts.OPENSANS28), eObjectCategory.UI, (int)UILayers.JustAboveModal);
+                m_pTimeToBeat = MelbeTor.Engine.ObjectSpawnText(Globals.g_pAsset.GetTexture(AssetDefines.Texture.UIFont), eObjectCategory.UI, (int)GameDefines.LAYER_UI_MID2);
                 m_pTimeToBeat.SetJustification(eTextJustifyType.Right);
                 m_pTimeToBeat.SetColor(c);
                 GameUtils.ApplyGameObjectTextToScaleFactor(m_pTimeToBeat, 0.8f);
@@ -171,7 +171,7 @@ namespace TractorTrails
 
             if (m_pTime == null)
             {
-                m_pTime = MelbeTor.Engine.ObjectSpawnText(Globals.g_pAsset.GetTexture(UIFonts.OPENSANS28), eObjectCategory.UI, (int)UILayers.JustAboveModal);
+                m_pTime = MelbeTor.Engine.ObjectSpawnText(Globals.g_pAsset.GetTexture(AssetDefines.Texture.UIFont), eObjectCategory.UI, (int)GameDefines.LAYER_UI_MID2);
                 m_pTime.SetJustification(eTextJustifyType.Right);
                 GameUtils.ApplyGameObjectTextToScaleFactor(m_pTime, 0.8f);
             }
@@ -310,8 +310,8 @@ namespace TractorTrails
                         MelbeTor.Engine.MusicSetVolume(gameData.musicVolume);
                         if (m_pMusicButton != null)
                         {
-                            m_pMusicButton.SetNormalTexture(Globals.g_pAsset.GetTexture(UITexturesInSpriteSheets.ID), UITexturesInSpriteSheets.BTN_MUSIC_CHECKED);
-                            GameUtils.ApplyGameObjectSpriteToScaleFactor(m_pMusicButton, UITexturesInSpriteSheets.BTN_MUSIC_CHECKED);
+                            m_pMusicButton.SetNormalTexture(Globals.g_pAsset.GetTexture(AssetDefines.Texture.UICommon), (int)AssetDefines.UICommon_TextureRegion.Music);
+                            GameUtils.ApplyGameObjectSpriteToScaleFactor(m_pMusicButton, (int)AssetDefines.UICommon_TextureRegion.Music);
                         }
 
                         LogisticManager logisticManager = Globals.g_pGameManager.GetLogisticManager();
@@ -326,8 +326,8 @@ namespace TractorTrails
                         MelbeTor.Engine.MusicSetVolume(gameData.musicVolume);
                         if (m_pMusicButton != null)
                         {
-                            m_pMusicButton.SetNormalTexture(Globals.g_pAsset.GetTexture(UITexturesInSpriteSheets.ID), UITexturesInSpriteSheets.BTN_MUSIC_UNCHECKED);
-                            GameUtils.ApplyGameObjectSpriteToScaleFactor(m_pMusicButton, UITexturesInSpriteSheets.BTN_MUSIC_UNCHECKED);
+                            m_pMusicButton.SetNormalTexture(Globals.g_pAsset.GetTexture(AssetDefines.Texture.UICommon), (int)AssetDefines.UICommon_TextureRegion.MusicMute);
+                            GameUtils.ApplyGameObjectSpriteToScaleFactor(m_pMusicButton, (int)AssetDefines.UICommon_TextureRegion.MusicMute);
                         }
                         LogisticManager logisticManager = Globals.g_pGameManager.GetLogisticManager();
                         if (logisticManager != null)
@@ -352,8 +352,8 @@ namespace TractorTrails
                         MelbeTor.Engine.SoundSetMasterVolume(gameData.soundVolume);
                         if (m_pSoundButton != null)
                         {
-                            m_pSoundButton.SetNormalTexture(Globals.g_pAsset.GetTexture(UITexturesInSpriteSheets.ID), UITexturesInSpriteSheets.BTN_SOUND_CHECKED);
-                            GameUtils.ApplyGameObjectSpriteToScaleFactor(m_pSoundButton, UITexturesInSpriteSheets.BTN_SOUND_CHECKED);
+                            m_pSoundButton.SetNormalTexture(Globals.g_pAsset.GetTexture(AssetDefines.Texture.UICommon), (int)AssetDefines.UICommon_TextureRegion.Sound);
+                            GameUtils.ApplyGameObjectSpriteToScaleFactor(m_pSoundButton, (int)AssetDefines.UICommon_TextureRegion.Sound);
                         }
 
                         LogisticManager logisticManager = Globals.g_pGameManager.GetLogisticManager();
@@ -368,8 +368,8 @@ namespace TractorTrails
                         MelbeTor.Engine.SoundSetMasterVolume(gameData.soundVolume);
                         if (m_pSoundButton != null)
                         {
-                            m_pSoundButton.SetNormalTexture(Globals.g_pAsset.GetTexture(UITexturesInSpriteSheets.ID), UITexturesInSpriteSheets.BTN_SOUND_UNCHECKED);
-                            GameUtils.ApplyGameObjectSpriteToScaleFactor(m_pSoundButton, UITexturesInSpriteSheets.BTN_SOUND_UNCHECKED);
+                            m_pSoundButton.SetNormalTexture(Globals.g_pAsset.GetTexture(AssetDefines.Texture.UICommon), (int)AssetDefines.UICommon_TextureRegion.SoundMute);
+                            GameUtils.ApplyGameObjectSpriteToScaleFactor(m_pSoundButton, (int)AssetDefines.UICommon_TextureRegion.SoundMute);
                         }
 
                         LogisticManager logisticManager = Globals.g_pGameManager.GetLogisticManager();

@@ -144,7 +144,7 @@ namespace TractorTrails
 			if (m_pSlideButton != null)
 			{
 				m_pSlideButton.SetAlpha(0.0f);
-				if (m_config.modeType == ItemUIModeType.Game && m_shownItemCount > 0)
+				if (m_config.modeType == ItemUIModeType.Use && m_shownItemCount > 0)
 				{
 					m_pSlideButton.SetAlpha(1.0f);
 				}
@@ -212,9 +212,9 @@ namespace TractorTrails
 			{
 				if (m_pItemButtons[i] == null)
 				{
-					m_pItemButtons[i] = (GameObjectSpriteBtn)MelbeTor.Engine.ObjectSpawnSpriteBtn(null, eObjectCategory.UI, (int)RenderLayers.UI_0, 0, null, 0);
-					m_pItemButtons[i].SetNormalTexture(Globals.g_pAsset.GetTexture((int)TextureBankType.Menu2), 24);
-					m_pItemButtons[i].SetSelectedTexture(Globals.g_pAsset.GetTexture((int)TextureBankType.Menu2), 24);
+					m_pItemButtons[i] = (GameObjectSpriteBtn)MelbeTor.Engine.ObjectSpawnSpriteBtn(null, eObjectCategory.UI, (int)GameDefines.LAYER_UI_MID3, 0, null, 0);
+					m_pItemButtons[i].SetNormalTexture(Globals.g_pAsset.GetTexture((int)AssetDefines.Texture.UICommon), 24);
+					m_pItemButtons[i].SetSelectedTexture(Globals.g_pAsset.GetTexture((int)AssetDefines.Texture.UICommon), 24);
 					m_pItemButtons[i].SetAlpha(0.0f);
 					m_pItemButtons[i].SetAutoSizeToRegion(false);
 
@@ -222,14 +222,14 @@ namespace TractorTrails
 				}
 				if (m_pItem[i] == null)
 				{
-					m_pItem[i] = MelbeTor.Engine.ObjectSpawnSprite(Globals.g_pAsset.GetTexture((int)TextureBankType.Menu2), eObjectCategory.UI, (int)RenderLayers.UI_1, 0);
+					m_pItem[i] = MelbeTor.Engine.ObjectSpawnSprite(Globals.g_pAsset.GetTexture((int)AssetDefines.Texture.UICommon), eObjectCategory.UI, (int)GameDefines.LAYER_UI_INFO, 0);
 					m_pItem[i].SetAlpha(0.0f);
 					m_pItem[i].SetClickable(false);
 				}
 			}
 			if (m_pItemSelect == null)
 			{
-				m_pItemSelect = MelbeTor.Engine.ObjectSpawnSprite(Globals.g_pAsset.GetTexture((int)TextureBankType.Menu2), eObjectCategory.UI, (int)RenderLayers.UI_1, 0);
+				m_pItemSelect = MelbeTor.Engine.ObjectSpawnSprite(Globals.g_pAsset.GetTexture((int)AssetDefines.Texture.UICommon), eObjectCategory.UI, (int)GameDefines.LAYER_UI_INFO, 0);
 				m_pItemSelect.SetDisplayedRegion(56);
 				m_pItemSelect.SetAlpha(0.0f);
 				m_pItemSelect.SetClickable(false);
@@ -238,9 +238,9 @@ namespace TractorTrails
 			}
 			if (m_pSlideButton == null)
 			{
-				m_pSlideButton = (GameObjectSpriteBtn)MelbeTor.Engine.ObjectSpawnSpriteBtn(null, eObjectCategory.UI, (int)RenderLayers.UI_1, 0, null, 0);
-				m_pSlideButton.SetNormalTexture(Globals.g_pAsset.GetTexture((int)TextureBankType.Menu2), 127);
-				m_pSlideButton.SetSelectedTexture(Globals.g_pAsset.GetTexture((int)TextureBankType.Menu2), 128);
+				m_pSlideButton = (GameObjectSpriteBtn)MelbeTor.Engine.ObjectSpawnSpriteBtn(null, eObjectCategory.UI, (int)GameDefines.LAYER_UI_INFO, 0, null, 0);
+				m_pSlideButton.SetNormalTexture(Globals.g_pAsset.GetTexture((int)AssetDefines.Texture.UICommon), 127);
+				m_pSlideButton.SetSelectedTexture(Globals.g_pAsset.GetTexture((int)AssetDefines.Texture.UICommon), 128);
 				m_pSlideButton.SetAlpha(0.0f);
 				m_pSlideButton.SetAutoSizeToRegion(false);
 
@@ -325,7 +325,7 @@ namespace TractorTrails
 			OEMatrix43 mat = new OEMatrix43(true);
 
 			float distance = 48.0f * factor; 
-			if (m_config.modeType == ItemUIModeType.Game)
+			if (m_config.modeType == ItemUIModeType.Use)
 			{
 				pos.x -= (float)m_shownItemCount * distance * (1.0f - m_slideTime);
 			}
@@ -410,7 +410,7 @@ namespace TractorTrails
 						
 						m_update = true;
 					}
-					else if (m_config.modeType == ItemUIModeType.Game)
+					else if (m_config.modeType == ItemUIModeType.Use)
 					{
 						if (m_itemType[i] != (int)ItemType.None)
 						{
@@ -541,7 +541,7 @@ namespace TractorTrails
 		{
 			for (int i = 0; i < m_config.itemCount; ++i)
 			{
-				if (m_itemType[i] == (int)ItemType.TryAgain)
+				if (m_itemType[i] == (int)ItemType.Undo)
 				{
 					if (m_pItemButtons[i] != null)
 					{
@@ -566,7 +566,7 @@ namespace TractorTrails
 
 			for (int i = 0; i < m_config.itemCount; ++i)
 			{
-				if (m_itemType[i] == (int)ItemType.Gas || m_itemType[i] == (int)ItemType.Warp)
+				if (m_itemType[i] == (int)ItemType.Hint || m_itemType[i] == (int)ItemType.SuperHint)
 				{
 					if (moveCount > 0)
 					{
@@ -580,7 +580,7 @@ namespace TractorTrails
 						}
 					}
 				}
-				else if (m_itemType[i] == (int)ItemType.TryAgain)
+				else if (m_itemType[i] == (int)ItemType.Undo)
 				{
 					if (moveCount > 0)
 					{
@@ -608,7 +608,7 @@ namespace TractorTrails
 
 			for (int i = 0; i < m_config.itemCount; ++i)
 			{
-				if (m_itemType[i] == (int)ItemType.Gas || m_itemType[i] == (int)ItemType.Warp)
+				if (m_itemType[i] == (int)ItemType.Hint || m_itemType[i] == (int)ItemType.SuperHint)
 				{ 
 					if (moveCount == 0)
 					{
@@ -622,7 +622,7 @@ namespace TractorTrails
 						}
 					}
 				}
-				else if (m_itemType[i] == (int)ItemType.TryAgain)
+				else if (m_itemType[i] == (int)ItemType.Undo)
 				{
 					if (moveCount == 0)
 					{
@@ -669,14 +669,14 @@ namespace TractorTrails
 
 			if (m_slideOut)
 			{
-				m_pSlideButton.SetNormalTexture(Globals.g_pAsset.GetTexture((int)TextureBankType.Menu2), 125);
-				m_pSlideButton.SetSelectedTexture(Globals.g_pAsset.GetTexture((int)TextureBankType.Menu2), 126);
+				m_pSlideButton.SetNormalTexture(Globals.g_pAsset.GetTexture((int)AssetDefines.Texture.UICommon), 125);
+				m_pSlideButton.SetSelectedTexture(Globals.g_pAsset.GetTexture((int)AssetDefines.Texture.UICommon), 126);
 				GameUtils.ApplyGameObjectSpriteToScaleFactor(m_pSlideButton, 125);
 			}
 			else
 			{
-				m_pSlideButton.SetNormalTexture(Globals.g_pAsset.GetTexture((int)TextureBankType.Menu2), 127);
-				m_pSlideButton.SetSelectedTexture(Globals.g_pAsset.GetTexture((int)TextureBankType.Menu2), 128);
+				m_pSlideButton.SetNormalTexture(Globals.g_pAsset.GetTexture((int)AssetDefines.Texture.UICommon), 127);
+				m_pSlideButton.SetSelectedTexture(Globals.g_pAsset.GetTexture((int)AssetDefines.Texture.UICommon), 128);
 				GameUtils.ApplyGameObjectSpriteToScaleFactor(m_pSlideButton, 125);
 			}
 		}

@@ -7,8 +7,8 @@ namespace TractorTrails
 	{
 		protected GarnoLio.GameObjectSprite m_pShelf;
 		
-		protected GarnoLio.OEVector3[] m_buttonPosition = new GarnoLio.OEVector3[ShopDefines.MAX_ITEM_BUTTONS];		
-		protected ShopButtonPanel[] m_pItemButton = new ShopButtonPanel[ShopDefines.MAX_ITEM_BUTTONS];
+		protected GarnoLio.OEVector3[] m_buttonPosition = new GarnoLio.OEVector3[GameDefines.COIN_PANEL_MAX_ITEM_BUTTONS];		
+		protected ShopButtonPanel[] m_pItemButton = new ShopButtonPanel[GameDefines.COIN_PANEL_MAX_ITEM_BUTTONS];
 		
 		protected ShopInfoPanel m_pInfoPanel;
 		protected ShopIAPButtonPanel m_pIAPButtonPanel;
@@ -28,7 +28,7 @@ namespace TractorTrails
 		public ShopCenterPanel()
 		{
 			m_pShelf = null;
-			for(int i=0; i<ShopDefines.MAX_ITEM_BUTTONS; ++i)
+			for(int i=0; i<GameDefines.COIN_PANEL_MAX_ITEM_BUTTONS; ++i)
 			{
 				m_buttonPosition[i].Set(0.0f, 0.0f, 0.0f);
 				m_pItemButton[i] = null;
@@ -57,7 +57,7 @@ namespace TractorTrails
 				m_pShelf = null;
 			}
 			
-			for(int i=0; i<ShopDefines.MAX_ITEM_BUTTONS; ++i)
+			for(int i=0; i<GameDefines.COIN_PANEL_MAX_ITEM_BUTTONS; ++i)
 			{
 				if(m_pItemButton[i] != null)
 				{
@@ -94,24 +94,24 @@ namespace TractorTrails
 			if(m_pShelf == null)
 			{
 				m_pShelf = GarnoLio.MelbeTor.Engine.ObjectSpawnSprite(Globals.g_pAsset.GetTexture(AssetDefines.Texture.UIFrontendB), GarnoLio.eObjectCategory.OBJ_RENDER_BASIC);
-				m_pShelf.SetDisplayedRegion(ShopDefines.RD_SHOP_SHELF,true);
+				m_pShelf.SetDisplayedRegion((int)AssetDefines.UIFrontendB_TextureRegion.Shelf,true);
 				m_pShelf.SetApplyHalfTexelFix(true);
-				GameUtils.ApplyGameObjectSpriteToScaleFactor(m_pShelf, ShopDefines.RD_SHOP_SHELF);
+				GameUtils.ApplyGameObjectSpriteToScaleFactor(m_pShelf, (int)AssetDefines.UIFrontendB_TextureRegion.Shelf);
 			}
 			
 			int maxButtons = 8;
 			int itemIndex = 0;
-			if(maxButtons > ShopDefines.MAX_ITEM_BUTTONS)
+			if(maxButtons > GameDefines.COIN_PANEL_MAX_ITEM_BUTTONS)
 			{
-				maxButtons = ShopDefines.MAX_ITEM_BUTTONS;
+				maxButtons = GameDefines.COIN_PANEL_MAX_ITEM_BUTTONS;
 			}
 			for(int i=0; i<maxButtons; ++i)
 			{
 				if(m_pItemButton[i] == null)
 				{
-					for(;itemIndex<GameDefines.ITEM_TYPE_NUM;)
+					for(;itemIndex<(int)ItemType.Max;)
 					{
-						if((GameDefines.g_itemInfoList.list[itemIndex].flag & GameDefines.ITEM_INFO_FLAG_SHOP) == GameDefines.ITEM_INFO_FLAG_SHOP)
+						if((GameDefines.g_itemInfoList.list[itemIndex].flag & GameDefines.ITEM_FLAG_PURCHASABLE) == GameDefines.ITEM_FLAG_PURCHASABLE)
 						{
 							m_pItemButton[i] = new ShopButtonPanel();
 							m_pItemButton[i].SetParent(this);
@@ -209,7 +209,7 @@ namespace TractorTrails
 			
 			base.Update(TElapse);
 			
-			for(int i=0; i<ShopDefines.MAX_ITEM_BUTTONS; ++i)
+			for(int i=0; i<GameDefines.COIN_PANEL_MAX_ITEM_BUTTONS; ++i)
 			{
 				if(m_pItemButton[i] != null)
 				{
@@ -235,7 +235,7 @@ namespace TractorTrails
 		//*************************************************************
 		public void DrawFrame()
 		{
-			for(int i=0; i<ShopDefines.MAX_ITEM_BUTTONS; ++i)
+			for(int i=0; i<GameDefines.COIN_PANEL_MAX_ITEM_BUTTONS; ++i)
 			{
 				if(m_pItemButton[i] != null)
 				{
@@ -313,7 +313,7 @@ namespace TractorTrails
 				Utils.Matrix43_MultMatrix43(m_pShelf, tmpMat, m_mat);
 			}
 			
-			for(int i=0; i<ShopDefines.MAX_ITEM_BUTTONS; ++i)
+			for(int i=0; i<GameDefines.COIN_PANEL_MAX_ITEM_BUTTONS; ++i)
 			{
 				GarnoLio.OEMaths.Matrix43_SetIdentity(ref tmpMat);
 				if(m_pItemButton[i] != null)
@@ -384,7 +384,7 @@ namespace TractorTrails
 			
 			if(m_showInfoPanel == false && m_showIAPPanel == false)
 			{
-				for(int i=0; i<ShopDefines.MAX_ITEM_BUTTONS; ++i)
+				for(int i=0; i<GameDefines.COIN_PANEL_MAX_ITEM_BUTTONS; ++i)
 				{
 					if(m_pItemButton[i] != null)
 					{
@@ -418,7 +418,7 @@ namespace TractorTrails
 		//*************************************************************
 		public void ShowInfoPanel(int index)
 		{
-			if(index < 0 || index >= ShopDefines.MAX_ITEM_BUTTONS)
+			if(index < 0 || index >= GameDefines.COIN_PANEL_MAX_ITEM_BUTTONS)
 			{
 				return;
 			}
@@ -524,14 +524,14 @@ namespace TractorTrails
 			float fScaleFactor = GameUtils.GetScreenScaleFactor();
 			
 			float x, y;
-			float w = ShopDefines.BUTTON_0_WIDTH*fScaleFactor;
-			float h = ShopDefines.BUTTON_0_HEIGHT*fScaleFactor;
-			float hGap = ShopDefines.BUTTON_H_GAP*fScaleFactor;
-			float vGap = ShopDefines.BUTTON_V_GAP*fScaleFactor;
+			float w = GameDefines.SHOP_PANEL_ITEM_BTN_WIDTH*fScaleFactor;
+			float h = GameDefines.SHOP_PANEL_ITEM_BTN_HEIGHT*fScaleFactor;
+			float hGap = GameDefines.SHOP_PANEL_ITEM_BTN_WIDTH_GAP*fScaleFactor;
+			float vGap = GameDefines.SHOP_PANEL_ITEM_BTN_HEIGHT_GAP*fScaleFactor;
 			float sw;
 			
 			int index = 0;
-			y = ShopDefines.BUTTON_INIT_POS_Y*fScaleFactor;
+			y = GameDefines.SHOP_PANEL_ITEM_BTN_INIT_POS_Y*fScaleFactor;
 			for(int r=0; r<2; ++r)
 			{
 				int cMax = 4;

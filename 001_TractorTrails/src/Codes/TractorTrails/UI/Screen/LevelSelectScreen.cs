@@ -120,7 +120,7 @@ namespace TractorTrails
 		//*************************************************************
 		public override void UIDraw(int layer)
 		{
-			if(layer == UIDrawDefines.CENTER_PANEL_LAYER)
+			if(layer == GameDefines.LAYER_UI_FRAMES1)
 			{
 				if(m_pCenterPanel != null)
 				{
@@ -187,7 +187,7 @@ namespace TractorTrails
 			LogisticManager pLogisticManager = Globals.g_pGameManager.GetLogisticManager();
 			if(pLogisticManager != null)
 			{	
-				pLogisticManager.LogEventParam(LogisticType.ProfileUI, LogisticConstant.LOG_PARAM_PRESS, LogisticConstant.LOG_EVENT_BACK_BUTTON_HARDWARE);
+				pLogisticManager.LogEventParam(LogisticType.ProfileUI, "PRESS", "BACK_HARDWARE");
 			}
 			
 			CommonSoundManager pCommonSoundManager = Globals.g_pGameManager.GetCommonSoundManager();

@@ -174,7 +174,7 @@ namespace TractorTrails
 			LogisticManager pLogisticManager = Globals.g_pGameManager.GetLogisticManager();
 			if(pLogisticManager != null)
 			{	
-				pLogisticManager.LogEventParam(LogisticType.ProfileUI, LogisticConstant.LOG_PARAM_PRESS, LogisticConstant.LOG_EVENT_BACK_BUTTON_HARDWARE);
+				pLogisticManager.LogEventParam(LogisticType.ProfileUI, "PRESS", "BACK_HARDWARE");
 			}
 			
 			CommonSoundManager pCommonSoundManager = Globals.g_pGameManager.GetCommonSoundManager();

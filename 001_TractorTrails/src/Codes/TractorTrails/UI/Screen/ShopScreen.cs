@@ -122,21 +122,21 @@ namespace TractorTrails
 		//*************************************************************
 		public override void UIDraw(int layer)
 		{
-			if(layer == UIDrawDefines.CENTER_PANEL_LAYER)
+			if(layer == GameDefines.LAYER_UI_FRAMES1)
 			{
 				if(m_pCenterPanel != null)
 				{
 					m_pCenterPanel.DrawFrame();
 				}
 			}
-			else if(layer == UIDrawDefines.SHOP_INFO_PANEL_LAYER)
+			else if(layer == GameDefines.LAYER_UI_FRAMES2)
 			{
 				if(m_pCenterPanel != null)
 				{
 					m_pCenterPanel.DrawInfoFrame();
 				}
 			}
-			else if(layer == UIDrawDefines.SHOP_INFO_BADGE_PANEL_LAYER)
+			else if(layer == GameDefines.LAYER_UI_FRAMES3)
 			{
 				if(m_pCenterPanel != null)
 				{
@@ -203,7 +203,7 @@ namespace TractorTrails
 			LogisticManager pLogisticManager = Globals.g_pGameManager.GetLogisticManager();
 			if(pLogisticManager != null)
 			{	
-				pLogisticManager.LogEventParam(LogisticType.ProfileUI, LogisticConstant.LOG_PARAM_PRESS, LogisticConstant.LOG_EVENT_BACK_BUTTON_HARDWARE);
+				pLogisticManager.LogEventParam(LogisticType.ProfileUI, "PRESS", "BACK_HARDWARE");
 			}
 			
 			CommonSoundManager pCommonSoundManager = Globals.g_pGameManager.GetCommonSoundManager();
@@ -252,14 +252,14 @@ namespace TractorTrails
 			}
 			
 			GameData pGameData = Globals.g_pGameManager.GetGameData();
-			if(pGameData.dialogPlayed[DialogDefines.DialogKey.VisitedProfileScreen] == true &&
-			   pGameData.dialogPlayed[DialogDefines.DialogKey.VisitedShopScreen] == false)
+			if(pGameData.dialogPlayed[(int)DialogID.GoToShop] == true &&
+			   pGameData.dialogPlayed[(int)DialogID.Shop] == false)
 			{
 				DialogManager pDialogManager = Globals.g_pGameManager.GetDialogManager();
 				if(pDialogManager != null)
 				{
 					pDialogManager.Show(DialogID.Shop, 1.0f, false);
-					pGameData.dialogPlayed[DialogDefines.DialogKey.VisitedShopScreen] = true;
+					pGameData.dialogPlayed[(int)DialogID.Shop] = true;
 				}
 				Globals.g_pGameManager.Save();
 			}

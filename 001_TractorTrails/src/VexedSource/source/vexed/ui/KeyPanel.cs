@@ -181,7 +181,7 @@ namespace TractorTrails
 
             if (pBtn == m_pKeyButton)
             {
-                if(Globals.g_pGameManager.GetDialogManager() != null) { Globals.g_pGameManager.GetDialogManager().Show(DialogID.UnlockAllLevels); }
+                if(Globals.g_pGameManager.GetDialogManager() != null) { Globals.g_pGameManager.GetDialogManager().Show(DialogID.UnlockAllLevels, 0.0f); }
 
                 if(Globals.g_pGameManager.GetLogisticManager() != null) { Globals.g_pGameManager.GetLogisticManager().LogEventParam(18, "PRESS", "KEY"); }
 

@@ -69,8 +69,8 @@ namespace TractorTrails
 		public override void Create ()
 		{
 			base.Create ();
-			SetTexture (Globals.TRACTOR_SPRITE_SHEET_TREES, 0);
-			PlayAnim (Globals.TREE_FINISH_POP);
+			SetTexture ((int)AssetDefines.Texture.TileProp, 0);
+			PlayAnim ((int)AssetDefines.TextureAnim.Tree_Pop);
 	
 			m_tick = OEMaths.Rand () * 90.0f;
 			m_canSway = false;
@@ -317,7 +317,7 @@ namespace TractorTrails
 			SpawnHitBurst ();
 			
 			// Tree hit
-			PlayAnim (Globals.TREE_HIT);
+			PlayAnim ((int)AssetDefines.TextureAnim.Tree_Shake);
 		}
 		
 		public void PlayAnim (int animIdx)
@@ -337,13 +337,13 @@ namespace TractorTrails
 			switch (rand)
 			{
 				case 0:
-					PlayAnim (Globals.TREE_IDLE_0);
+					PlayAnim ((int)AssetDefines.TextureAnim.Tree_Pop_End1);
 					break;
 				case 1:
-					PlayAnim (Globals.TREE_IDLE_1);
+					PlayAnim ((int)AssetDefines.TextureAnim.Tree_Pop_End2);
 					break;
 				case 2:
-					PlayAnim (Globals.TREE_IDLE_2);
+					PlayAnim ((int)AssetDefines.TextureAnim.Tree_Pop_End3);
 					break;
 			}
 		}
@@ -356,13 +356,13 @@ namespace TractorTrails
 			switch (rand)
 			{
 				case 0:
-					PlayAnim (Globals.TREE_IDLE_3);
+					PlayAnim ((int)AssetDefines.TextureAnim.Tree_Idle1);
 					break;
 				case 1:
-					PlayAnim (Globals.TREE_IDLE_4);
+					PlayAnim ((int)AssetDefines.TextureAnim.Tree_Idle2);
 					break;
 				case 2:
-					PlayAnim (Globals.TREE_IDLE_5);
+					PlayAnim ((int)AssetDefines.TextureAnim.Tree_Idle3);
 					break;
 			}
 		}
@@ -382,22 +382,22 @@ namespace TractorTrails
 		{
 			if (pData.param1 == 1)
 			{
-				if (pData.param2 == Globals.TREE_FINISH_POP)
+				if (pData.param2 == (int)AssetDefines.TextureAnim.Tree_Pop)
 				{
 					// New random idle animation
 					PlayAnimPopEnd();
 				}
-				else if (pData.param2 == Globals.TREE_IDLE_0)
+				else if (pData.param2 == (int)AssetDefines.TextureAnim.Tree_Pop_End1)
 				{
-					PlayAnim (Globals.TREE_IDLE_3);
+					PlayAnim ((int)AssetDefines.TextureAnim.Tree_Idle1);
 				}
-				else if (pData.param2 == Globals.TREE_IDLE_1)
+				else if (pData.param2 == (int)AssetDefines.TextureAnim.Tree_Pop_End2)
 				{
-					PlayAnim (Globals.TREE_IDLE_4);
+					PlayAnim ((int)AssetDefines.TextureAnim.Tree_Idle2);
 				}
-				else if (pData.param2 == Globals.TREE_IDLE_2)
+				else if (pData.param2 == (int)AssetDefines.TextureAnim.Tree_Pop_End3)
 				{
-					PlayAnim (Globals.TREE_IDLE_5);
+					PlayAnim ((int)AssetDefines.TextureAnim.Tree_Idle3);
 				}
 			}
 		}
@@ -429,8 +429,8 @@ namespace TractorTrails
 				data.Init ();
 				
 				data.stateCount = 3;
-				data.texture = Globals.TRACTOR_SPRITE_SHEET_DIRT;
-				data.region = Globals.TRACTOR_SPRITE_SHEET_DIRT_32x32_1;
+				data.texture = (int)AssetDefines.Texture.Generic;
+				data.region = 19;
 				data.position = pos;
 				data.size.Set (64.0f, 64.0f);
 				float angleStep = (float)Math.PI / 4.0f;
@@ -464,7 +464,7 @@ namespace TractorTrails
 				
 				// Large leafs from top
 				data.stateCount = 3;
-				data.texture = Globals.TRACTOR_SPRITE_SHEET_DIRT;
+				data.texture = (int)AssetDefines.Texture.Generic;
 				data.region = 9;
 				data.position = pos + (m_objUp * 32.0f);
 				data.gravity.Set (0.0f, 0.0f, -16.0f);
@@ -527,7 +527,7 @@ namespace TractorTrails
 				
 				// Large leafs from top
 				data.stateCount = 3;
-				data.texture = Globals.TRACTOR_SPRITE_SHEET_DIRT;
+				data.texture = (int)AssetDefines.Texture.Generic;
 				data.region = 9;
 				data.position = pos + (m_objUp * 32.0f);
 				data.gravity.Set (0.0f, 0.0f, -16.0f);

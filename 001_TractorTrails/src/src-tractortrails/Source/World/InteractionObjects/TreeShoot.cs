@@ -53,8 +53,8 @@ namespace TractorTrails
 		public override void Create ()
 		{
 			base.Create ();
-			SetTexture (Globals.TRACTOR_SPRITE_SHEET_TREES, 0);
-			PlayAnim (Globals.TREE_SHOOT_JUST_SPAWNED);
+			SetTexture ((int)AssetDefines.Texture.TileProp, 0);
+			PlayAnim ((int)AssetDefines.TextureAnim.TreeShoot_Pop);
 			
 		}
 		
@@ -267,10 +267,10 @@ namespace TractorTrails
 		
 		protected void OnAnim (CallbackData pData)
 		{
-			if (pData.param1 == 1 && pData.param2 == Globals.TREE_SHOOT_JUST_SPAWNED)
+			if (pData.param1 == 1 && pData.param2 == (int)AssetDefines.TextureAnim.TreeShoot_Pop)
 			{
 				// Shoot-pop-shift anim
-				PlayAnim (Globals.TREE_SHOOT_POP_SHIFT);
+				PlayAnim ((int)AssetDefines.TextureAnim.TreeShoot_Idle);
 			}
 		}
 		
@@ -291,8 +291,8 @@ namespace TractorTrails
 				data.Init ();
 				
 				data.stateCount = 2;
-				data.texture = Globals.TRACTOR_SPRITE_SHEET_DIRT;
-				data.region = Globals.TRACTOR_SPRITE_SHEET_DIRT_32x32_1;
+				data.texture = (int)AssetDefines.Texture.Generic;
+				data.region = 19;
 				data.position = pos;
 				data.position.x -= 8.0f;
 				data.position.y -= 4.0f;

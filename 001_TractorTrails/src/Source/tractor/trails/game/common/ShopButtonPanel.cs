@@ -118,7 +118,7 @@ namespace TractorTrails
 
 		public override void Create()
 		{
-			if( m_itemIndex < 0 || m_itemIndex >= (int)ItemType.NumItemTypes )
+			if( m_itemIndex < 0 || m_itemIndex >= (int)ItemType.Max )
 			{
 				return;
 			}

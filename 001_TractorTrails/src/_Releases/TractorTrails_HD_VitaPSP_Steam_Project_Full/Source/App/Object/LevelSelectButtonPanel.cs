@@ -295,8 +295,8 @@ namespace TractorTrails
                 Utils.Matrix43_MultMatrix43(m_pText, localMat, m_mat);
             }
 
-            pos.x = (GameDefines.LEVEL_BUTTON_WIDTH * (-0.5f) + GameDefines.LEVEL_BUTTON_STAR_X_OFFSET) * scaleFactor;
-            pos.y = (GameDefines.LEVEL_BUTTON_HEIGHT * (-0.5f) + GameDefines.LEVEL_BUTTON_STAR_Y_OFFSET) * scaleFactor;
+            pos.x = (GameDefines.LEVEL_SELECT_PANEL_LEVEL_BTN_WIDTH * (-0.5f) + GameDefines.LEVEL_BUTTON_STAR_X_OFFSET) * scaleFactor;
+            pos.y = (GameDefines.LEVEL_SELECT_PANEL_LEVEL_BTN_HEIGHT * (-0.5f) + GameDefines.LEVEL_BUTTON_STAR_Y_OFFSET) * scaleFactor;
 
             for (int i = 0; i < 3; i++)
             {
@@ -305,7 +305,7 @@ namespace TractorTrails
                     OEMaths.Matrix43_SetPosition(ref localMat, pos);
                     Utils.Matrix43_MultMatrix43(m_pStar[i], localMat, m_mat);
                 }
-                pos.x += (GameDefines.LEVEL_BUTTON_STAR_WIDTH + GameDefines.LEVEL_BUTTON_STAR_X_SPACING) * scaleFactor;
+                pos.x += (GameDefines.LEVEL_SELECT_PANEL_LEVEL_STAR_WIDTH + GameDefines.LEVEL_BUTTON_STAR_X_SPACING) * scaleFactor;
 
             }
 		}

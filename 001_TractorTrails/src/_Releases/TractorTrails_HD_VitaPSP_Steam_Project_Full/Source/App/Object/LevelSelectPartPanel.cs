@@ -121,7 +121,7 @@ namespace TractorTrails
 				        {
 					        m_pLevelButton[d] = new LevelSelectButtonPanel();
         		
-					        m_pLevelButton[d].SetParent((GameObject)this);
+					        m_pLevelButton[d].SetParent(this);
 					
 					        m_pLevelButton[d].Create(packIndex,m_levelFrom+d,packPartUnlocked);
 				        }
@@ -192,14 +192,15 @@ namespace TractorTrails
 					pos = m_buttonPosition[i];
 
                     OEMaths.Matrix43_SetPosition(ref localMat, pos);
-					Utils.Matrix43_MultMatrix43(m_pLevelButton[i],localMat,m_mat);
+					OEMatrix43 buttonMat = m_pLevelButton[i].GetMatrix();
+					Utils.Matrix43_MultMatrix43(ref buttonMat,localMat,m_mat);
                     m_pLevelButton[i].SetUpdate();
 				}
 			}
 			OEVector2 frameSize = new OEVector2();
 			frameSize.x = GameDefines.LEVEL_SELECT_PART_FRAME_WIDTH * scaleFactor;
 			frameSize.y = GameDefines.LEVEL_SELECT_PART_FRAME_HEIGHT * scaleFactor;
-			GameUtils.GenerateFrameVertsTexCoords(m_frameSize,frameSize,AssetDefines.Texture.UICommon,GameDefines.SPRITE_COMMON_PART_PANEL_MAIN,ref m_frameVerts,ref m_frameTexCoords);
+			GameUtils.GenerateFrameVertsTexCoords(m_frameSize,frameSize,AssetDefines.Texture.UICommon,(int)AssetDefines.UICommon_TextureRegion.Frame,ref m_frameVerts,ref m_frameTexCoords);
 
 			for(int i=0;i<9*6*4;i+=4)
 			{

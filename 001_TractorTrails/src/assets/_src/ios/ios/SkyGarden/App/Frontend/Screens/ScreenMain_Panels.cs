@@ -55,7 +55,7 @@ namespace TractorTrails
 
 				m_pTitle.SetApplyHalfTexelFix( true );
 
-				GameUtils.ApplyGameObjectSpriteToScaleFactor(m_pTitle, GameUtils.GO_SPRITE_SCALE_RESIZE_SCALE_HALF_REGION, 1.0f);
+				GameUtils.ApplyGameObjectSpriteToScaleFactor(m_pTitle, Constants.TITLE_ADDICTIVE_WATER, 1.0f);
 			}
 
 			if(m_pParent!=null)
@@ -190,7 +190,7 @@ namespace TractorTrails
 				{
 					for(int i=0; i<Constants.PARTICLE_MENU_PARTICLE_MAX; i++)
 					{
-						if(m_particleIdx[i]>ParticleData.PARTICLE_INVALID_IDX)
+						if(m_particleIdx[i]>-1)
 						{
 							ParticleFlat p = (ParticleFlat) particleManager.GetParticle( m_particleIdx[i] );
 							if(p!=null) p.Kill();
@@ -269,11 +269,11 @@ namespace TractorTrails
 
 			for(int i=0; i<Constants.PARTICLE_MENU_PARTICLE_MAX; i++)
 			{
-				if(m_particleIdx[i]>ParticleData.PARTICLE_INVALID_IDX)
+				if(m_particleIdx[i]>-1)
 				{
 					ParticleFlat p = (ParticleFlat) particleManager.GetParticle(m_particleIdx[i]);
 					if(p!=null) 	p.SetExternalMatrix(m_mat);
-					else 			m_particleIdx[i]=ParticleData.PARTICLE_INVALID_IDX;
+					else 			m_particleIdx[i]=-1;
 				}
 			}
 
