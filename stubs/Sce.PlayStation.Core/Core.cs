@@ -1,4 +1,5 @@
 // Stand-in for the PSM runtime: Sce.PlayStation.Core math types (column-major, column vectors, as the device).
+// The vectors are only built to be handed to the (non-rendering) device, so they keep nothing.
 using System.Runtime.CompilerServices;
 
 namespace Sce.PlayStation.Core
@@ -54,31 +55,22 @@ namespace Sce.PlayStation.Core
 
 	public struct Vector2
 	{
-		internal float m_x, m_y;
-
 		public Vector2(float x, float y)
 		{
-			m_x = x; m_y = y;
 		}
 	}
 
 	public struct Vector3
 	{
-		internal float m_x, m_y, m_z;
-
 		public Vector3(float x, float y, float z)
 		{
-			m_x = x; m_y = y; m_z = z;
 		}
 	}
 
 	public struct Vector4
 	{
-		internal float m_x, m_y, m_z, m_w;
-
 		public Vector4(float x, float y, float z, float w)
 		{
-			m_x = x; m_y = y; m_z = z; m_w = w;
 		}
 	}
 }

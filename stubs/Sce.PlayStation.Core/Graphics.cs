@@ -14,37 +14,37 @@ namespace Sce.PlayStation.Core.Graphics
 
 	public enum PixelFormat
 	{
-		None, Rgba, Depth16
+		Rgba, Depth16
 	}
 
 	public enum PixelBufferOption
 	{
-		None, Renderable
+		Renderable
 	}
 
 	public enum EnableMode
 	{
-		None, Blend, CullFace, DepthTest
+		Blend, CullFace, DepthTest
 	}
 
 	public enum CullFaceMode
 	{
-		None, Front, Back, FrontAndBack
+		Back
 	}
 
 	public enum CullFaceDirection
 	{
-		Cw, Ccw
+		Ccw
 	}
 
 	public enum BlendFuncMode
 	{
-		Add, Subtract, ReverseSubtract
+		Add
 	}
 
 	public enum BlendFuncFactor
 	{
-		Zero, One, SrcAlpha, OneMinusSrcAlpha
+		One, SrcAlpha, OneMinusSrcAlpha
 	}
 
 	public enum DrawMode
@@ -55,15 +55,15 @@ namespace Sce.PlayStation.Core.Graphics
 	[Flags]
 	public enum ClearMask
 	{
-		None = 0, Color = 1, Depth = 2, Stencil = 4, All = 7
+		Color = 1, Depth = 2
 	}
 
 	public enum TextureWrapMode
 	{
-		ClampToEdge, Repeat
+		Repeat
 	}
 
-	public class GraphicsContext : IDisposable
+	public class GraphicsContext
 	{
 		private readonly FrameBuffer m_screen = new FrameBuffer(960, 544);
 		private readonly Stopwatch m_clock = Stopwatch.StartNew();
@@ -105,17 +105,12 @@ namespace Sce.PlayStation.Core.Graphics
 			}
 			m_lastSwap = now;
 		}
-
-		public void Dispose() { }
 	}
 
-	public class ShaderProgram : IDisposable
+	public class ShaderProgram
 	{
-		private readonly byte[] m_code;
-
 		public ShaderProgram(byte[] code)
 		{
-			m_code = code;
 		}
 
 		public void SetAttributeBinding(int index, string name) { }
@@ -123,7 +118,6 @@ namespace Sce.PlayStation.Core.Graphics
 		public void SetUniformValue(int index, ref Matrix4 value) { }
 		public void SetUniformValue(int index, ref Vector4 value) { }
 		public void SetUniformValue(int index, int value) { }
-		public void Dispose() { }
 	}
 
 	public class VertexBuffer : IDisposable
@@ -210,7 +204,7 @@ namespace Sce.PlayStation.Core.Graphics
 		public void Dispose() { }
 	}
 
-	public class FrameBuffer : IDisposable
+	public class FrameBuffer
 	{
 		public int Width { get; private set; }
 		public int Height { get; private set; }
@@ -230,11 +224,9 @@ namespace Sce.PlayStation.Core.Graphics
 			Width = texture.Width;
 			Height = texture.Height;
 		}
-
-		public void Dispose() { }
 	}
 
-	public class DepthBuffer : IDisposable
+	public class DepthBuffer
 	{
 		public int Width { get; private set; }
 		public int Height { get; private set; }
@@ -244,7 +236,5 @@ namespace Sce.PlayStation.Core.Graphics
 			Width = width;
 			Height = height;
 		}
-
-		public void Dispose() { }
 	}
 }
