@@ -109,7 +109,7 @@ namespace TractorTrails
 			{
 				m_pPlayText = MelbeTor.Engine.ObjectSpawnText(Globals.g_pAsset.GetTexture(1), eObjectCategory.UI, 6);
 				m_pPlayText.SetText(GameUtils.MLT("Play"));
-				m_pPlayText.SetJustification(eTextJustifyType.CENTER);
+				m_pPlayText.SetJustification(eTextJustifyType.Centre);
 				GameUtils.ApplyGameObjectTextToScaleFactor(m_pPlayText, 1.0f);
 			}
 			
@@ -126,7 +126,7 @@ namespace TractorTrails
 			{
 				m_pProfileText = MelbeTor.Engine.ObjectSpawnText(Globals.g_pAsset.GetTexture(1), eObjectCategory.UI, 6);
 				m_pProfileText.SetText(GameUtils.MLT("Profile & Options"));
-				m_pProfileText.SetJustification(eTextJustifyType.CENTER);
+				m_pProfileText.SetJustification(eTextJustifyType.Centre);
 				GameUtils.ApplyGameObjectTextToScaleFactor(m_pProfileText, 1.0f);
 			}
 			
@@ -143,7 +143,7 @@ namespace TractorTrails
 			{
 				m_pAboutText = MelbeTor.Engine.ObjectSpawnText(Globals.g_pAsset.GetTexture(1), eObjectCategory.UI, 6);
 				m_pAboutText.SetText(GameUtils.MLT("About"));
-				m_pAboutText.SetJustification(eTextJustifyType.CENTER);
+				m_pAboutText.SetJustification(eTextJustifyType.Centre);
 				GameUtils.ApplyGameObjectTextToScaleFactor(m_pAboutText, 1.0f);
 			}
 		}
@@ -300,7 +300,7 @@ namespace TractorTrails
 				pos.x += (maxWidth * 0.5f);
 				pos.y += (maxHeight * 0.5f);
 				
-				mat.SetPosition(pos);
+				OEMaths.Matrix43_SetPosition(ref mat, pos);
 				Utils.Matrix43_MultMatrix43(ref m_mat, mat, m_pParent.GetMatrix());
 			}
 			
@@ -309,15 +309,15 @@ namespace TractorTrails
 				pos.x = -140.0f * s;
 				pos.y = -30.0f * s;
 				float radians = (OEMaths.Sin(m_playTick) * (m_playRotCoef * 0.05f)) + 0.035f;
-				mat.RotateZ(radians);
+				OEMaths.Matrix43_RotateZ(ref mat, radians);
 				
-				mat.SetPosition(pos);
+				OEMaths.Matrix43_SetPosition(ref mat, pos);
 				Utils.Matrix43_MultMatrix43(m_pPlayButton, mat, m_mat);
 			}
 			
 			if (m_pPlayText != null)
 			{
-				mat.SetPosition(pos);
+				OEMaths.Matrix43_SetPosition(ref mat, pos);
 				Utils.Matrix43_MultMatrix43(m_pPlayText, mat, m_mat);
 			}
 			
@@ -325,15 +325,15 @@ namespace TractorTrails
 			{
 				pos.y -= (50.0f * s);
 				float radians = (OEMaths.Sin(m_profileTick) * (m_profileRotCoef * 0.025f)) - 0.04f;
-				mat.RotateZ(radians);
+				OEMaths.Matrix43_RotateZ(ref mat, radians);
 				
-				mat.SetPosition(pos);
+				OEMaths.Matrix43_SetPosition(ref mat, pos);
 				Utils.Matrix43_MultMatrix43(m_pProfileButton, mat, m_mat);
 			}
 			
 			if (m_pProfileText != null)
 			{
-				mat.SetPosition(pos);
+				OEMaths.Matrix43_SetPosition(ref mat, pos);
 				Utils.Matrix43_MultMatrix43(m_pProfileText, mat, m_mat);
 			}
 			
@@ -341,15 +341,15 @@ namespace TractorTrails
 			{
 				pos.y -= (44.0f * s);
 				float radians = (OEMaths.Sin(m_aboutTick) * (m_aboutRotCoef * 0.05f)) + 0.075f;
-				mat.RotateZ(radians);
+				OEMaths.Matrix43_RotateZ(ref mat, radians);
 				
-				mat.SetPosition(pos);
+				OEMaths.Matrix43_SetPosition(ref mat, pos);
 				Utils.Matrix43_MultMatrix43(m_pAboutButton, mat, m_mat);
 			}
 			
 			if (m_pAboutText != null)
 			{
-				mat.SetPosition(pos);
+				OEMaths.Matrix43_SetPosition(ref mat, pos);
 				Utils.Matrix43_MultMatrix43(m_pAboutText, mat, m_mat);
 			}
 		}

@@ -65,7 +65,7 @@ namespace TractorTrails
 		{
 			if (m_pRetryButton == null)
 			{
-				m_pRetryButton = MelbeTor.Engine.ObjectSpawnSpriteBtn(null, eObjectCategory.OBJECT_GUI, (int)eRenderLayer.RENDER_UI_ELEMENT, 0, null, 0);
+				m_pRetryButton = MelbeTor.Engine.ObjectSpawnSpriteBtn(null, eObjectCategory.UI, (int)eRenderLayer.RENDER_UI_ELEMENT, 0, null, 0);
 				m_pRetryButton.SetNormalTexture(Globals.g_pAsset.GetTexture((int)TextureSlotType.TEXTURE_SLOT_GUI), (int)TextureSpriteType.GUI_BUTTON_RETRY);
 				m_pRetryButton.SetSelectedTexture(Globals.g_pAsset.GetTexture((int)TextureSlotType.TEXTURE_SLOT_GUI), (int)TextureSpriteType.GUI_BUTTON_RETRY_DOWN);
 				m_pRetryButton.SetAutoSizeToRegion(false);
@@ -73,7 +73,7 @@ namespace TractorTrails
 			}
 			if (m_pShopButton == null)
 			{
-				m_pShopButton = MelbeTor.Engine.ObjectSpawnSpriteBtn(null, eObjectCategory.OBJECT_GUI, (int)eRenderLayer.RENDER_UI_ELEMENT, 0, null, 0);
+				m_pShopButton = MelbeTor.Engine.ObjectSpawnSpriteBtn(null, eObjectCategory.UI, (int)eRenderLayer.RENDER_UI_ELEMENT, 0, null, 0);
 				m_pShopButton.SetNormalTexture(Globals.g_pAsset.GetTexture((int)TextureSlotType.TEXTURE_SLOT_GUI), (int)TextureSpriteType.GUI_BUTTON_SHOP);
 				m_pShopButton.SetSelectedTexture(Globals.g_pAsset.GetTexture((int)TextureSlotType.TEXTURE_SLOT_GUI), (int)TextureSpriteType.GUI_BUTTON_SHOP_DOWN);
 				m_pShopButton.SetAutoSizeToRegion(false);
@@ -81,7 +81,7 @@ namespace TractorTrails
 			}
 			if (m_pLevelSelectButton == null)
 			{
-				m_pLevelSelectButton = MelbeTor.Engine.ObjectSpawnSpriteBtn(null, eObjectCategory.OBJECT_GUI, (int)eRenderLayer.RENDER_UI_ELEMENT, 0, null, 0);
+				m_pLevelSelectButton = MelbeTor.Engine.ObjectSpawnSpriteBtn(null, eObjectCategory.UI, (int)eRenderLayer.RENDER_UI_ELEMENT, 0, null, 0);
 				m_pLevelSelectButton.SetNormalTexture(Globals.g_pAsset.GetTexture((int)TextureSlotType.TEXTURE_SLOT_GUI), (int)TextureSpriteType.GUI_BUTTON_LEVELS);
 				m_pLevelSelectButton.SetSelectedTexture(Globals.g_pAsset.GetTexture((int)TextureSlotType.TEXTURE_SLOT_GUI), (int)TextureSpriteType.GUI_BUTTON_LEVELS_DOWN);
 				m_pLevelSelectButton.SetAutoSizeToRegion(false);
@@ -89,7 +89,7 @@ namespace TractorTrails
 			}
 			if (m_pNextButton == null)
 			{
-				m_pNextButton = MelbeTor.Engine.ObjectSpawnSpriteBtn(null, eObjectCategory.OBJECT_GUI, (int)eRenderLayer.RENDER_UI_ELEMENT, 0, null, 0);
+				m_pNextButton = MelbeTor.Engine.ObjectSpawnSpriteBtn(null, eObjectCategory.UI, (int)eRenderLayer.RENDER_UI_ELEMENT, 0, null, 0);
 				m_pNextButton.SetNormalTexture(Globals.g_pAsset.GetTexture((int)TextureSlotType.TEXTURE_SLOT_GUI), (int)TextureSpriteType.GUI_BUTTON_NEXT);
 				m_pNextButton.SetSelectedTexture(Globals.g_pAsset.GetTexture((int)TextureSlotType.TEXTURE_SLOT_GUI), (int)TextureSpriteType.GUI_BUTTON_NEXT_DOWN);
 				m_pNextButton.SetAutoSizeToRegion(false);
@@ -101,7 +101,7 @@ namespace TractorTrails
 			}
 			if (m_pLock == null)
 			{
-				m_pLock = MelbeTor.Engine.ObjectSpawnSprite(Globals.g_pAsset.GetTexture((int)TextureSlotType.TEXTURE_SLOT_GUI), eObjectCategory.OBJECT_GUI, (int)eRenderLayer.RENDER_UI_ELEMENT, 0);
+				m_pLock = MelbeTor.Engine.ObjectSpawnSprite(Globals.g_pAsset.GetTexture((int)TextureSlotType.TEXTURE_SLOT_GUI), eObjectCategory.UI, (int)eRenderLayer.RENDER_UI_ELEMENT, 0);
 				m_pLock.SetDisplayedRegion((int)TextureSpriteType.GUI_BADGE_LOCKED, false);
 				GameUtils.ApplyGameObjectSpriteToScaleFactor(m_pLock, (int)TextureSpriteType.GUI_BADGE_LOCKED, 1.0f);
 			}

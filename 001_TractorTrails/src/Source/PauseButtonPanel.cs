@@ -154,18 +154,18 @@ namespace TractorTrails
                         if(m_pLevelTextTitle==null)
                         {
                             m_pLevelTextTitle = MelbeTor.Engine.ObjectSpawnText(Globals.g_pAsset.GetTexture(1),
-                                eObjectCategory.Interface, 6);
+                                eObjectCategory.UI, 6);
                             m_pLevelTextTitle.SetText(GameUtils.MLT("Level"));
-                            m_pLevelTextTitle.SetJustification(eTextJustifyType.Center);
+                            m_pLevelTextTitle.SetJustification(eTextJustifyType.Centre);
                             GameUtils.ApplyGameObjectTextToScaleFactor(m_pLevelTextTitle, 1.0f);
                         }
                         // text
                         if(m_pLevelText==null)
                         {
                             m_pLevelText = MelbeTor.Engine.ObjectSpawnText(Globals.g_pAsset.GetTexture(2),
-                                eObjectCategory.Interface, 6);
+                                eObjectCategory.UI, 6);
                             m_pLevelText.SetText(pLevelName);
-                            m_pLevelText.SetJustification(eTextJustifyType.Center);
+                            m_pLevelText.SetJustification(eTextJustifyType.Centre);
                             m_pLevelText.SetApplyHalfTexelFix(true);
                             GameUtils.ApplyGameObjectTextToScaleFactor(m_pLevelText, 1.0f);
                         }
@@ -175,7 +175,7 @@ namespace TractorTrails
                             tmpWidth = (24.0f * scaleFactor);
                             tmpHeight = (24.0f * scaleFactor);
                             m_pStar[i] = MelbeTor.Engine.ObjectSpawnSprite(Globals.g_pAsset.GetTexture(2), 
-                                eObjectCategory.Interface, 7, 0);
+                                eObjectCategory.UI, 7, 0);
                             m_pStar[i].SetSize(tmpWidth, tmpHeight);
                             m_pStar[i].SetApplyHalfTexelFix(true);
                         }
@@ -186,7 +186,7 @@ namespace TractorTrails
             // resume button
             if(m_pResumeButton==null)
             {
-                m_pResumeButton = MelbeTor.Engine.ObjectSpawnSpriteBtn(null, eObjectCategory.Interface, 
+                m_pResumeButton = MelbeTor.Engine.ObjectSpawnSpriteBtn(null, eObjectCategory.UI, 
                     6, 0, null, 0);
                 m_pResumeButton.SetNormalTexture(Globals.g_pAsset.GetTexture(2), 66);
                 m_pResumeButton.SetSelectedTexture(Globals.g_pAsset.GetTexture(2), 67);
@@ -197,16 +197,16 @@ namespace TractorTrails
             if(m_pResumeText==null)
             {
                 m_pResumeText = MelbeTor.Engine.ObjectSpawnText(Globals.g_pAsset.GetTexture(1),
-                    eObjectCategory.Interface, 6);
+                    eObjectCategory.UI, 6);
                 m_pResumeText.SetText(GameUtils.MLT("Resume"));
-                m_pResumeText.SetJustification(eTextJustifyType.Center);
+                m_pResumeText.SetJustification(eTextJustifyType.Centre);
                 GameUtils.ApplyGameObjectTextToScaleFactor(m_pResumeText, 1.0f);
             }
 
             // next level button
             if(m_pNextButton==null)
             {
-                m_pNextButton = MelbeTor.Engine.ObjectSpawnSpriteBtn(null, eObjectCategory.Interface, 
+                m_pNextButton = MelbeTor.Engine.ObjectSpawnSpriteBtn(null, eObjectCategory.UI, 
                     6, 0, null, 0);
                 m_pNextButton.SetNormalTexture(Globals.g_pAsset.GetTexture(2), 66);
                 m_pNextButton.SetSelectedTexture(Globals.g_pAsset.GetTexture(2), 67);
@@ -221,16 +221,16 @@ namespace TractorTrails
             if(m_pNextText==null)
             {
                 m_pNextText = MelbeTor.Engine.ObjectSpawnText(Globals.g_pAsset.GetTexture(1),
-                    eObjectCategory.Interface, 6);
+                    eObjectCategory.UI, 6);
                 m_pNextText.SetText(GameUtils.MLT("Skip Level"));
-                m_pNextText.SetJustification(eTextJustifyType.Center);
+                m_pNextText.SetJustification(eTextJustifyType.Centre);
                 GameUtils.ApplyGameObjectTextToScaleFactor(m_pNextText, 1.0f);
             }
             // lock
             if(m_pLock==null)
             {
                 m_pLock = MelbeTor.Engine.ObjectSpawnSprite(Globals.g_pAsset.GetTexture(2), 
-                    eObjectCategory.Interface, 6, 0);
+                    eObjectCategory.UI, 6, 0);
                 m_pLock.SetDisplayedRegion(119, false);
                 if(Globals.g_pGameManager.IfNextLevelExist()==true && Globals.g_pGameManager.CanGoToNextLevel()==true)
                     m_pLock.SetAlpha(0.0f);
@@ -239,7 +239,7 @@ namespace TractorTrails
             // level select button
             if(m_pLevelSelectButton==null)
             {
-                m_pLevelSelectButton = MelbeTor.Engine.ObjectSpawnSpriteBtn(null, eObjectCategory.Interface, 
+                m_pLevelSelectButton = MelbeTor.Engine.ObjectSpawnSpriteBtn(null, eObjectCategory.UI, 
                     6, 0, null, 0);
                 m_pLevelSelectButton.SetNormalTexture(Globals.g_pAsset.GetTexture(2), 66);
                 m_pLevelSelectButton.SetSelectedTexture(Globals.g_pAsset.GetTexture(2), 67);
@@ -250,16 +250,16 @@ namespace TractorTrails
             if(m_pLevelSelectText==null)
             {
                 m_pLevelSelectText = MelbeTor.Engine.ObjectSpawnText(Globals.g_pAsset.GetTexture(1),
-                    eObjectCategory.Interface, 6);
+                    eObjectCategory.UI, 6);
                 m_pLevelSelectText.SetText(GameUtils.MLT("Level Select"));
-                m_pLevelSelectText.SetJustification(eTextJustifyType.Center);
+                m_pLevelSelectText.SetJustification(eTextJustifyType.Centre);
                 GameUtils.ApplyGameObjectTextToScaleFactor(m_pLevelSelectText, 1.0f);
             }
 
             // shop button
             if(m_pShopButton==null)
             {
-                m_pShopButton = MelbeTor.Engine.ObjectSpawnSpriteBtn(null, eObjectCategory.Interface, 
+                m_pShopButton = MelbeTor.Engine.ObjectSpawnSpriteBtn(null, eObjectCategory.UI, 
                     6, 0, null, 0);
                 m_pShopButton.SetNormalTexture(Globals.g_pAsset.GetTexture(2), 66);
                 m_pShopButton.SetSelectedTexture(Globals.g_pAsset.GetTexture(2), 67);
@@ -270,9 +270,9 @@ namespace TractorTrails
             if(m_pShopText==null)
             {
                 m_pShopText = MelbeTor.Engine.ObjectSpawnText(Globals.g_pAsset.GetTexture(1),
-                    eObjectCategory.Interface, 6);
+                    eObjectCategory.UI, 6);
                 m_pShopText.SetText(GameUtils.MLT("Shop"));
-                m_pShopText.SetJustification(eTextJustifyType.Center);
+                m_pShopText.SetJustification(eTextJustifyType.Centre);
                 GameUtils.ApplyGameObjectTextToScaleFactor(m_pShopText, 1.0f);
             }
         }

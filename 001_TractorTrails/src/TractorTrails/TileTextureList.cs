@@ -68,7 +68,7 @@ namespace TractorTrails
 			
 			if ( index > -1 )
 			{
-				OxygenConfig config = MelbeTor.Config;
+				OEConfig config = MelbeTor.Config;
 				
 				string name = new string( new char[ 64 ] );
 				name = string.Format( "{0}@2x", pName );

@@ -78,7 +78,7 @@ namespace TractorTrails
 			{
 				m_pStarNumText = MelbeTor.Engine.ObjectSpawnText(Globals.g_pAsset.GetTexture(2), eObjectCategory.UI, 9);
 				m_pStarNumText.SetText("0");
-				m_pStarNumText.SetJustification(eTextJustifyType.LEFT);
+				m_pStarNumText.SetJustification(eTextJustifyType.Left);
 				m_pStarNumText.SetApplyHalfTexelFix(true);
 				GameUtils.ApplyGameObjectTextToScaleFactor(m_pStarNumText, 0.66f);
 			}

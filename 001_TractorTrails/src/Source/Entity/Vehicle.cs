@@ -981,7 +981,7 @@ namespace TractorTrails
                 pData.position = position;
                 pData.size.Set(64, 64);
 
-                float stepAngle = (Maths.PI / 180) * 360 / 8;
+                float stepAngle = (OEMaths.PI / 180) * 360 / 8;
                 float angle = 0;
                 for (int i = 0; i < 8; i += 1)
                 {
@@ -989,14 +989,14 @@ namespace TractorTrails
                     pData.state[0].alpha = 0;
                     pData.state[0].velocity.x = OEMaths.Cos(angle) * 120;
                     pData.state[0].velocity.y = OEMaths.Sin(angle) * 120;
-                    pData.state[0].rotation = 0 + OEMaths.Rand() * (Maths.PI * 2);
+                    pData.state[0].rotation = 0 + OEMaths.Rand() * (OEMaths.PI * 2);
                     pData.state[0].timeToNextState = 0.15f + OEMaths.Rand() * 0.15f;
 
                     pData.state[1].sizeCoef.Set(0.5f, 0.5f);
                     pData.state[1].alpha = 1;
                     pData.state[1].velocity.x = OEMaths.Cos(angle) * 12;
                     pData.state[1].velocity.y = OEMaths.Sin(angle) * 12;
-                    pData.state[1].rotation = pData.state[0].rotation + (OEMaths.Rand() * 2 - 1) * (Maths.PI / 4);
+                    pData.state[1].rotation = pData.state[0].rotation + (OEMaths.Rand() * 2 - 1) * (OEMaths.PI / 4);
                     pData.state[1].timeToNextState = 0.5f + OEMaths.Rand() * 0.5f;
 
                     pData.state[2].sizeCoef.Set(0, 0);
@@ -1155,7 +1155,7 @@ namespace TractorTrails
                     pData.state[0].velocity.x = -2 + OEMaths.Rand() * 4;
                     pData.state[0].velocity.y = -2 + OEMaths.Rand() * 4;
                     pData.state[0].velocity.z = -2 + OEMaths.Rand() * 4;
-                    pData.state[0].rotation = 0 + OEMaths.Rand() * (Maths.PI * 2);
+                    pData.state[0].rotation = 0 + OEMaths.Rand() * (OEMaths.PI * 2);
                     pData.state[0].timeToNextState = 0.5f + OEMaths.Rand() * 1f;
 
                     pData.state[1].sizeCoef.Set(0.5f, 0.5f);
@@ -1163,7 +1163,7 @@ namespace TractorTrails
                     pData.state[1].velocity.x = -2 + OEMaths.Rand() * 4;
                     pData.state[1].velocity.y = -2 + OEMaths.Rand() * 4;
                     pData.state[1].velocity.z = -2 + OEMaths.Rand() * 4;
-                    pData.state[1].rotation = 0 + OEMaths.Rand() * (Maths.PI * 2);
+                    pData.state[1].rotation = 0 + OEMaths.Rand() * (OEMaths.PI * 2);
                     pData.state[1].timeToNextState = 0.25f + OEMaths.Rand() * 0.25f;
 
                     pData.state[2].sizeCoef.Set(0.25f, 0.25f);
@@ -1200,7 +1200,7 @@ namespace TractorTrails
                     pData.state[0].velocity.x = -16 + (OEMaths.Rand() * 32);
                     pData.state[0].velocity.y = 32 + (OEMaths.Rand() * 64);
                     pData.state[0].velocity.z = 0;
-                    pData.state[0].rotation = OEMaths.Rand() * (Maths.PI * 2) * 0.5f;
+                    pData.state[0].rotation = OEMaths.Rand() * (OEMaths.PI * 2) * 0.5f;
                     pData.state[0].timeToNextState = 0.3f + OEMaths.Rand() * 0.4f;
 
                     pData.state[1].sizeCoef.Set(0.5f, 0.5f);
@@ -1239,7 +1239,7 @@ namespace TractorTrails
                 pData.gravity.Set(0, -128, -128);
                 pData.size.Set(64, 64);
 
-                float angleStep = (Maths.PI / 180) * (360.0f / 16);
+                float angleStep = (OEMaths.PI / 180) * (360.0f / 16);
                 float angle = 0;
                 float angle2 = 0;
                 for (int i = 0; i < 16; i += 1)
@@ -1257,7 +1257,7 @@ namespace TractorTrails
                     pData.state[0].velocity.x = OEMaths.Cos(angle) * currentSpeed;
                     pData.state[0].velocity.y = OEMaths.Sin(angle) * currentSpeed;
                     pData.state[0].velocity.z = 64;
-                    pData.state[0].rotation = angle2 - (Maths.PI / 2);
+                    pData.state[0].rotation = angle2 - (OEMaths.PI / 2);
                     pData.state[0].timeToNextState = 0.125f + OEMaths.Rand() * 0.5f;
 
                     size += 0.25f;
@@ -1358,14 +1358,14 @@ namespace TractorTrails
                         pData.state[0].velocity.y = 0;
                     }
                     pData.state[0].velocity.z = 256;
-                    pData.state[0].rotation = OEMaths.Rand() * (Maths.PI * 2);
+                    pData.state[0].rotation = OEMaths.Rand() * (OEMaths.PI * 2);
                     pData.state[0].timeToNextState = 0.25f + OEMaths.Rand() * 0.25f;
 
                     float size = 0.25f + OEMaths.Rand() * 0.25f;
                     pData.state[1].sizeCoef.Set(size, size);
                     pData.state[1].alpha = 0.5f;
                     pData.state[1].velocity.Set(0, 0, 0);
-                    pData.state[1].rotation = OEMaths.Rand() * (Maths.PI * 2);
+                    pData.state[1].rotation = OEMaths.Rand() * (OEMaths.PI * 2);
                     pData.state[1].timeToNextState = 0.125f + OEMaths.Rand() * 0.125f;
 
                     pData.state[2].sizeCoef.Set(size * 1.25f, size * 1.25f);
@@ -1468,19 +1468,19 @@ namespace TractorTrails
             normal.Set(0, 0, 1);
 
             float angle = Utils.GetAngleBetweenToVectors(end, pDirection, normal);
-            if (angle > (-(Maths.PI / 4)) && angle <= (Maths.PI / 4))
+            if (angle > (-(OEMaths.PI / 4)) && angle <= (OEMaths.PI / 4))
             {
                 directionType = DirectionType.North;
             }
-            else if (angle > (Maths.PI / 4) && angle <= (3 * Maths.PI / 4))
+            else if (angle > (OEMaths.PI / 4) && angle <= (3 * OEMaths.PI / 4))
             {
                 directionType = DirectionType.West;
             }
-            else if (angle <= (-(Maths.PI / 4)) && angle > (- 3 * Maths.PI / 4))
+            else if (angle <= (-(OEMaths.PI / 4)) && angle > (- 3 * OEMaths.PI / 4))
             {
                 directionType = DirectionType.East;
             }
-            else if (angle > (3 * Maths.PI / 4) || angle <= (-(3 * Maths.PI / 4)))
+            else if (angle > (3 * OEMaths.PI / 4) || angle <= (-(3 * OEMaths.PI / 4)))
             {
                 directionType = DirectionType.South;
             }

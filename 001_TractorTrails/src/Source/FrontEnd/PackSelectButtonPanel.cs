@@ -80,7 +80,7 @@ namespace TractorTrails
 			if(m_pButton == null)
 			{
 				// Button
-				m_pButton = MelbeTor.Engine.ObjectSpawnSpriteBtn(null, eObjectCategory.Frontend, 3, 0, null, 0);
+				m_pButton = MelbeTor.Engine.ObjectSpawnSpriteBtn(null, eObjectCategory.UI, 3, 0, null, 0);
 				m_pButton.SetNormalTexture(Globals.g_pAsset.GetTexture(AssetDefines.Texture.UIFrontendA), GameDefines.g_gamePackList.list[m_packIndex].buttonRegion);
 				m_pButton.SetSelectedTexture(Globals.g_pAsset.GetTexture(AssetDefines.Texture.UIFrontendA), GameDefines.g_gamePackList.list[m_packIndex].buttonRegion);
 
@@ -95,8 +95,8 @@ namespace TractorTrails
 				{
 					if(m_pText[0] == null)
 					{
-						m_pText[0] = MelbeTor.Engine.ObjectSpawnText(Globals.g_pAsset.GetTexture(AssetDefines.Texture.UIFont), eObjectCategory.Frontend, 3);
-						m_pText[0].SetJustification(eTextJustifyType.Center);
+						m_pText[0] = MelbeTor.Engine.ObjectSpawnText(Globals.g_pAsset.GetTexture(AssetDefines.Texture.UIFont), eObjectCategory.UI, 3);
+						m_pText[0].SetJustification(eTextJustifyType.Centre);
 						m_pText[0].SetText(GameUtils.MLT(GameDefines.g_gamePackList.list[m_packIndex].name[0]));
 						
 						GameUtils.ApplyGameObjectTextToScaleFactor(m_pText[0], 1.0f);
@@ -104,8 +104,8 @@ namespace TractorTrails
 					
 					if(m_pText[1] == null)
 					{
-						m_pText[1] = MelbeTor.Engine.ObjectSpawnText(Globals.g_pAsset.GetTexture(AssetDefines.Texture.UIFont), eObjectCategory.Frontend, 3);
-						m_pText[1].SetJustification(eTextJustifyType.Center);
+						m_pText[1] = MelbeTor.Engine.ObjectSpawnText(Globals.g_pAsset.GetTexture(AssetDefines.Texture.UIFont), eObjectCategory.UI, 3);
+						m_pText[1].SetJustification(eTextJustifyType.Centre);
 						m_pText[1].SetText(GameUtils.MLT(GameDefines.g_gamePackList.list[m_packIndex].name[1]));
 						
 						GameUtils.ApplyGameObjectTextToScaleFactor(m_pText[1], 1.0f);
@@ -114,16 +114,16 @@ namespace TractorTrails
 					if(m_pStarNumText == null)
 					{
 						caption = string.Format("{0:D}/{1:D}", playerStarsUnlockedInPack, playerStarsCanUnlockInPack);
-						m_pStarNumText = MelbeTor.Engine.ObjectSpawnText(Globals.g_pAsset.GetTexture(AssetDefines.Texture.UICommon), eObjectCategory.Frontend, 3);
+						m_pStarNumText = MelbeTor.Engine.ObjectSpawnText(Globals.g_pAsset.GetTexture(AssetDefines.Texture.UICommon), eObjectCategory.UI, 3);
 						m_pStarNumText.SetText(caption);
-						m_pStarNumText.SetJustification(eTextJustifyType.Center);
+						m_pStarNumText.SetJustification(eTextJustifyType.Centre);
 
 						GameUtils.ApplyGameObjectTextToScaleFactor(m_pStarNumText, 0.5f);
 					}
 					
 					if(m_pStar == null)
 					{
-						m_pStar = MelbeTor.Engine.ObjectSpawnSprite(Globals.g_pAsset.GetTexture(AssetDefines.Texture.UICommon), eObjectCategory.Frontend, 9, 0);
+						m_pStar = MelbeTor.Engine.ObjectSpawnSprite(Globals.g_pAsset.GetTexture(AssetDefines.Texture.UICommon), eObjectCategory.UI, 9, 0);
 						m_pStar.SetDisplayedRegion(15, false);
 
 						GameUtils.ApplyGameObjectSpriteToScaleFactor(m_pStar, 15, 1.0f);
@@ -138,8 +138,8 @@ namespace TractorTrails
 
 					if(m_pText[0] == null)
 					{
-						m_pText[0] = MelbeTor.Engine.ObjectSpawnText(Globals.g_pAsset.GetTexture(AssetDefines.Texture.UIFont), eObjectCategory.Frontend, 3);
-						m_pText[0].SetJustification(eTextJustifyType.Center);
+						m_pText[0] = MelbeTor.Engine.ObjectSpawnText(Globals.g_pAsset.GetTexture(AssetDefines.Texture.UIFont), eObjectCategory.UI, 3);
+						m_pText[0].SetJustification(eTextJustifyType.Centre);
 						m_pText[0].SetText(GameUtils.MLT("More"));
 
 						GameUtils.ApplyGameObjectTextToScaleFactor(m_pText[0], 0.925f);
@@ -147,8 +147,8 @@ namespace TractorTrails
 
 					if(m_pText[1] == null)
 					{
-						m_pText[1] = MelbeTor.Engine.ObjectSpawnText(Globals.g_pAsset.GetTexture(AssetDefines.Texture.UIFont), eObjectCategory.Frontend, 3);
-						m_pText[1].SetJustification(eTextJustifyType.Center);
+						m_pText[1] = MelbeTor.Engine.ObjectSpawnText(Globals.g_pAsset.GetTexture(AssetDefines.Texture.UIFont), eObjectCategory.UI, 3);
+						m_pText[1].SetJustification(eTextJustifyType.Centre);
 						m_pText[1].SetText(GameUtils.MLT("To Unlock"));
 
 						GameUtils.ApplyGameObjectTextToScaleFactor(m_pText[1], 0.925f);
@@ -170,10 +170,10 @@ namespace TractorTrails
 						{
 							caption = string.Format("{0:D}", starsRequired );
 							
-							m_pStarNumText = MelbeTor.Engine.ObjectSpawnText(Globals.g_pAsset.GetTexture(AssetDefines.Texture.UICommon), eObjectCategory.Frontend, 3);
+							m_pStarNumText = MelbeTor.Engine.ObjectSpawnText(Globals.g_pAsset.GetTexture(AssetDefines.Texture.UICommon), eObjectCategory.UI, 3);
 
 							m_pStarNumText.SetText(caption);
-							m_pStarNumText.SetJustification(eTextJustifyType.Center);
+							m_pStarNumText.SetJustification(eTextJustifyType.Centre);
 
 							GameUtils.ApplyGameObjectTextToScaleFactor(m_pStarNumText, 0.5f);
 						}
@@ -181,7 +181,7 @@ namespace TractorTrails
 					
 					if(m_pStar == null)
 					{
-						m_pStar = MelbeTor.Engine.ObjectSpawnSprite(Globals.g_pAsset.GetTexture(AssetDefines.Texture.UICommon), eObjectCategory.Frontend, 9, 0);
+						m_pStar = MelbeTor.Engine.ObjectSpawnSprite(Globals.g_pAsset.GetTexture(AssetDefines.Texture.UICommon), eObjectCategory.UI, 9, 0);
 						m_pStar.SetDisplayedRegion(15, false);
 
 						GameUtils.ApplyGameObjectSpriteToScaleFactor(m_pStar, 15, 1.0f);

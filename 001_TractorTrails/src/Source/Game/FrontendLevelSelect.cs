@@ -24,7 +24,7 @@ namespace TractorTrails
     {
       if(m_pBackButton == null)
       {
-        m_pBackButton = GarnoLio.MelbeTor.Engine.ObjectSpawnSpriteBtn(null,GarnoLio.eObjectCategory.Ui,6,0,null,0);
+        m_pBackButton = GarnoLio.MelbeTor.Engine.ObjectSpawnSpriteBtn(null,GarnoLio.eObjectCategory.UI,6,0,null,0);
         m_pBackButton.SetNormalTexture(Globals.g_pAsset.GetTexture(AssetDefines.Texture.UICommon), 78);
         m_pBackButton.SetSelectedTexture(Globals.g_pAsset.GetTexture(AssetDefines.Texture.UICommon), 48);
         m_pBackButton.SetAutoSizeToRegion(false);

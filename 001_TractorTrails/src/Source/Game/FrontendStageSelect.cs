@@ -40,7 +40,7 @@ namespace TractorTrails
     {
       if(m_pButton == null)
       {
-        m_pButton = GarnoLio.MelbeTor.Engine.ObjectSpawnSpriteBtn(null,GarnoLio.eObjectCategory.Ui,6,0,null,0);
+        m_pButton = GarnoLio.MelbeTor.Engine.ObjectSpawnSpriteBtn(null,GarnoLio.eObjectCategory.UI,6,0,null,0);
         m_pButton.SetNormalTexture(Globals.g_pAsset.GetTexture(AssetDefines.Texture.UIFrontendA), 60);
         m_pButton.SetSelectedTexture(Globals.g_pAsset.GetTexture(AssetDefines.Texture.UIFrontendA), 61);
         m_pButton.SetAutoSizeToRegion(false);
@@ -49,7 +49,7 @@ namespace TractorTrails
 
       if(m_pText == null)
       {
-        m_pText = GarnoLio.MelbeTor.Engine.ObjectSpawnText(Globals.g_pAsset.GetTexture(AssetDefines.Texture.UIFont), GarnoLio.eObjectCategory.Ui, 6);
+        m_pText = GarnoLio.MelbeTor.Engine.ObjectSpawnText(Globals.g_pAsset.GetTexture(AssetDefines.Texture.UIFont), GarnoLio.eObjectCategory.UI, 6);
         m_pText.SetText(GameUtils.MLT("Shop"));
         m_pText.SetJustification(GarnoLio.eTextJustifyType.Centre);
         GameUtils.ApplyGameObjectTextToScaleFactor(m_pText, 1.0f);

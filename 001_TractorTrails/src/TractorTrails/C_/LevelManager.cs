@@ -889,7 +889,7 @@ namespace TractorTrails
 		public override void GamePadBtnPressed( int index )
 		{
 			// special we need to check for pause
-			if ( index == (int)GamePadButton.Start )
+			if ( index == (int)ePSS_GAMEPAD_BUTTON.Start )
 			{
 				if ( ! IsEndOfLevel() )
 				{
@@ -923,7 +923,7 @@ namespace TractorTrails
 				return;
 			}
 			
-			if ( index == (int)GamePadButton.Back )
+			if ( index == (int)ePSS_GAMEPAD_BUTTON.Back )
 			{
 				if ( ! IsEndOfLevel() )
 				{

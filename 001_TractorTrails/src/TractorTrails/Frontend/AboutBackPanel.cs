@@ -23,7 +23,7 @@ namespace TractorTrails
 		{			
 			if (m_pBackButton == null) 
 			{
-				m_pBackButton = MelbeTor.Engine.ObjectSpawnSpriteBtn((DataTexture)null, eObjectCategory.GAME_SPRITE, (int)GameUtils.eProfileLayers.MENU_CONTENT,
+				m_pBackButton = MelbeTor.Engine.ObjectSpawnSpriteBtn((DataTexture)null, eObjectCategory.UI, (int)GameUtils.eProfileLayers.MENU_CONTENT,
 								0, (DataTexture)null, 0);
 				m_pBackButton.SetNormalTexture(Globals.g_pAsset.GetTexture((int)GameUtils.eProfileTextures.SPRITESHEET), (int)GameUtils.eProfileRegions.BACK);
 				m_pBackButton.SetSelectedTexture(Globals.g_pAsset.GetTexture((int)GameUtils.eProfileTextures.SPRITESHEET), (int)GameUtils.eProfileRegions.BACK_HI);

@@ -48,9 +48,9 @@ namespace TractorTrails
 			if (m_pName == null) 
 			{
 				m_pName = MelbeTor.Engine.ObjectSpawnText(Globals.g_pAsset.GetTexture((int)GameUtils.eProfileTextures.TEXT), 
-				                eObjectCategory.GAME_SPRITE, (int)GameUtils.eProfileLayers.MENU_CONTENT);
+				                eObjectCategory.UI, (int)GameUtils.eProfileLayers.MENU_CONTENT);
 				m_pName.SetText(GameUtils.MLT("Profile & Options"));
-				m_pName.SetJustification(eTextJustifyType.CENTER);
+				m_pName.SetJustification(eTextJustifyType.Centre);
 				GameUtils.ApplyGameObjectTextToScaleFactor(m_pName, 1.0f);
 			}
 

@@ -840,7 +840,7 @@ namespace TractorTrails
                 return;
             }
             
-            if (index == (int)GamePadButtonCode.Square || index == (int)GamePadButtonCode.R)
+            if (index == (int)ePSS_GAMEPAD_BUTTON.Square || index == (int)ePSS_GAMEPAD_BUTTON.R)
             {
                 if (m_pMessageScreen != null)
                 {
@@ -1201,16 +1201,16 @@ namespace TractorTrails
 
             if (m_pLoadText == null)
             {
-                m_pLoadText = MelbeTor.Engine.ObjectSpawnText(Globals.g_pAsset.GetTexture((int)RenderTextureType.Loading), eObjectCategory.Ui, (int)RenderLayer.Hud);
+                m_pLoadText = MelbeTor.Engine.ObjectSpawnText(Globals.g_pAsset.GetTexture((int)RenderTextureType.Loading), eObjectCategory.UI, (int)RenderLayer.Hud);
                 m_pLoadText.SetPosition(config.screenWidth * 0.1f, config.screenHeight * 0.06f, 0.0f);
-                m_pLoadText.SetJustification(eTextJustifyType.TopLeft);
+                m_pLoadText.SetJustification(eTextJustifyType.Left);
                 m_pLoadText.SetText("0%");
                 m_pLoadText.SetCharSize(2.0f, 2.0f);
             }
             
             if (m_pLoadSprite == null)
             {
-                m_pLoadSprite = MelbeTor.Engine.ObjectSpawnSprite(Globals.g_pAsset.GetTexture((int)RenderTextureType.Loading), eObjectCategory.Ui, (int)RenderLayer.Hud, 0);
+                m_pLoadSprite = MelbeTor.Engine.ObjectSpawnSprite(Globals.g_pAsset.GetTexture((int)RenderTextureType.Loading), eObjectCategory.UI, (int)RenderLayer.Hud, 0);
                 m_pLoadSprite.SetDisplayedRegion(10, false);
                 m_pLoadSprite.SetPosition(config.screenWidth * 0.05f, config.screenHeight * 0.06f, 0.0f);
                 m_pLoadSprite.SetSize(64.0f, 56.0f);
@@ -1240,9 +1240,9 @@ namespace TractorTrails
                 
                 if (m_pFPSText == null)
                 {
-                    m_pFPSText = MelbeTor.Engine.ObjectSpawnText(Globals.g_pAsset.GetTexture((int)RenderTextureType.Common1), eObjectCategory.Ui, (int)RenderLayer.Hud);
+                    m_pFPSText = MelbeTor.Engine.ObjectSpawnText(Globals.g_pAsset.GetTexture((int)RenderTextureType.Common1), eObjectCategory.UI, (int)RenderLayer.Hud);
                     m_pFPSText.SetPosition(config.screenWidth * 0.0125f, config.screenHeight * 0.975f, 0.0f);
-                    m_pFPSText.SetJustification(eTextJustifyType.TopLeft);
+                    m_pFPSText.SetJustification(eTextJustifyType.Left);
                 }
             }
         }

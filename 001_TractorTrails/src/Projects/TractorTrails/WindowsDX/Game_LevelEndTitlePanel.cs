@@ -61,9 +61,9 @@ namespace TractorTrails
                     text = string.Format("{0} {1}", GameUtils.MLT("Level"), number);
                     if (m_pLevelText == null)
                     {
-                        m_pLevelText = MelbeTor.Engine.ObjectSpawnText(Globals.g_pAsset.GetTexture(1), eObjectCategory.eObjCat_ForegroundUI, (int)LayerUITypes.LevelTitle);
+                        m_pLevelText = MelbeTor.Engine.ObjectSpawnText(Globals.g_pAsset.GetTexture(1), eObjectCategory.UI, (int)LayerUITypes.LevelTitle);
                         m_pLevelText.SetText(text);
-                        m_pLevelText.SetJustification(eTextJustifyType.eJustify_Centre);
+                        m_pLevelText.SetJustification(eTextJustifyType.Centre);
 
                         GameUtils.ApplyGameObjectTextToScaleFactor(m_pLevelText, 1);
                     }

@@ -38,7 +38,7 @@ namespace TractorTrails
             if (m_pBackButton == null)
             {
                 // Back button
-                m_pBackButton = MelbeTor.Engine.ObjectSpawnSpriteBtn(null, eObjectCategory.HUD, RenderLayers.HUD);
+                m_pBackButton = MelbeTor.Engine.ObjectSpawnSpriteBtn(null, eObjectCategory.UI, RenderLayers.HUD);
 
                 m_pBackButton.SetNormalTexture(Globals.g_pAsset.GetTexture((ushort)TextureID.HUD), TectorTrailsHUDTexture.BackButton);
                 m_pBackButton.SetSelectedTexture(Globals.g_pAsset.GetTexture((ushort)TextureID.HUD), TectorTrailsHUDTexture.BackButtonSelected);
@@ -175,8 +175,8 @@ namespace TractorTrails
                 // Desc
                 if (m_pStatsDesc[i] == null)
                 {
-                    m_pStatsDesc[i] = MelbeTor.Engine.ObjectSpawnText(Globals.g_pAsset.GetTexture((ushort)TextureID.HUDScore), eObjectCategory.HUD, RenderLayers.HUD);
-                    m_pStatsDesc[i].SetJustification(eTextJustifyType.eTextJustify_Left);
+                    m_pStatsDesc[i] = MelbeTor.Engine.ObjectSpawnText(Globals.g_pAsset.GetTexture((ushort)TextureID.HUDScore), eObjectCategory.UI, RenderLayers.HUD);
+                    m_pStatsDesc[i].SetJustification(eTextJustifyType.Left);
                     m_pStatsDesc[i].SetApplyHalfTexelFix(true);
                     GameUtils.ApplyGameObjectTextToScaleFactor(m_pStatsDesc[i]);
                 }
@@ -184,8 +184,8 @@ namespace TractorTrails
                 // Value
                 if (m_pStats[i] == null)
                 {
-                    m_pStats[i] = MelbeTor.Engine.ObjectSpawnText(Globals.g_pAsset.GetTexture((ushort)TextureID.HUD), eObjectCategory.HUD, RenderLayers.HUD);
-                    m_pStats[i].SetJustification(eTextJustifyType.eTextJustify_Right);
+                    m_pStats[i] = MelbeTor.Engine.ObjectSpawnText(Globals.g_pAsset.GetTexture((ushort)TextureID.HUD), eObjectCategory.UI, RenderLayers.HUD);
+                    m_pStats[i].SetJustification(eTextJustifyType.Right);
                     m_pStats[i].SetApplyHalfTexelFix(true);
                     GameUtils.ApplyGameObjectTextToScaleFactor(m_pStats[i], 0.5f);
                 }
@@ -468,7 +468,7 @@ namespace TractorTrails
             if (m_pResetButton == null)
             {
                 // Reset button
-                m_pResetButton = MelbeTor.Engine.ObjectSpawnSpriteBtn(null, eObjectCategory.HUD, RenderLayers.HUD);
+                m_pResetButton = MelbeTor.Engine.ObjectSpawnSpriteBtn(null, eObjectCategory.UI, RenderLayers.HUD);
 
                 m_pResetButton.SetNormalTexture(Globals.g_pAsset.GetTexture((ushort)TextureID.HUD), TectorTrailsHUDTexture.ResetButton1);
                 m_pResetButton.SetSelectedTexture(Globals.g_pAsset.GetTexture((ushort)TextureID.HUD), TectorTrailsHUDTexture.ResetButton2);
@@ -480,10 +480,10 @@ namespace TractorTrails
             if (m_pResetText == null)
             {
                 // Reset text
-                m_pResetText = MelbeTor.Engine.ObjectSpawnText(Globals.g_pAsset.GetTexture((ushort)TextureID.HUDScore), eObjectCategory.HUD, RenderLayers.HUD);
+                m_pResetText = MelbeTor.Engine.ObjectSpawnText(Globals.g_pAsset.GetTexture((ushort)TextureID.HUDScore), eObjectCategory.UI, RenderLayers.HUD);
 
                 m_pResetText.SetText(GameUtils.MLT("Reset Progress"));
-                m_pResetText.SetJustification(eTextJustifyType.eTextJustify_Center);
+                m_pResetText.SetJustification(eTextJustifyType.Centre);
 
                 GameUtils.ApplyGameObjectTextToScaleFactor(m_pResetText, 0.8f);
             }
@@ -493,7 +493,7 @@ namespace TractorTrails
             if (m_pAchievementButton == null)
             {
                 // Achievement button
-                m_pAchievementButton = MelbeTor.Engine.ObjectSpawnSpriteBtn(null, eObjectCategory.HUD, RenderLayers.HUD);
+                m_pAchievementButton = MelbeTor.Engine.ObjectSpawnSpriteBtn(null, eObjectCategory.UI, RenderLayers.HUD);
 
                 m_pAchievementButton.SetNormalTexture(Globals.g_pAsset.GetTexture((ushort)TextureID.HUD), TectorTrailsHUDTexture.ResetButton1);
                 m_pAchievementButton.SetSelectedTexture(Globals.g_pAsset.GetTexture((ushort)TextureID.HUD), TectorTrailsHUDTexture.ResetButton2);
@@ -505,10 +505,10 @@ namespace TractorTrails
             if (m_pAchievementText == null)
             {
                 // Achievement text
-                m_pAchievementText = MelbeTor.Engine.ObjectSpawnText(Globals.g_pAsset.GetTexture((ushort)TextureID.HUDScore), eObjectCategory.HUD, RenderLayers.HUD);
+                m_pAchievementText = MelbeTor.Engine.ObjectSpawnText(Globals.g_pAsset.GetTexture((ushort)TextureID.HUDScore), eObjectCategory.UI, RenderLayers.HUD);
 
                 m_pAchievementText.SetText(GameUtils.MLT("Trophies"));
-                m_pAchievementText.SetJustification(eTextJustifyType.eTextJustify_Center);
+                m_pAchievementText.SetJustification(eTextJustifyType.Centre);
 
                 GameUtils.ApplyGameObjectTextToScaleFactor(m_pAchievementText);
             }
@@ -694,7 +694,7 @@ namespace TractorTrails
 
             if (m_pMusicButton == null)
             {
-                m_pMusicButton = MelbeTor.Engine.ObjectSpawnSpriteBtn(null, eObjectCategory.HUD, RenderLayers.HUD);
+                m_pMusicButton = MelbeTor.Engine.ObjectSpawnSpriteBtn(null, eObjectCategory.UI, RenderLayers.HUD);
 
                 if (g_pGameData.musicMute == true)
                 {
@@ -715,7 +715,7 @@ namespace TractorTrails
 
             if (m_pSoundButton == null)
             {
-                m_pSoundButton = MelbeTor.Engine.ObjectSpawnSpriteBtn(null, eObjectCategory.HUD, RenderLayers.HUD);
+                m_pSoundButton = MelbeTor.Engine.ObjectSpawnSpriteBtn(null, eObjectCategory.UI, RenderLayers.HUD);
 
                 if (g_pGameData.soundMute == true)
                 {
@@ -740,7 +740,7 @@ namespace TractorTrails
             {
                 if (m_pGCButton == null)
                 {
-                    m_pGCButton = MelbeTor.Engine.ObjectSpawnSpriteBtn(null, eObjectCategory.HUD, RenderLayers.HUD);
+                    m_pGCButton = MelbeTor.Engine.ObjectSpawnSpriteBtn(null, eObjectCategory.UI, RenderLayers.HUD);
 
                     m_pGCButton.SetNormalTexture(Globals.g_pAsset.GetTexture((ushort)TextureID.HUD), TectorTrailsHUDTexture.GCButton);
                     m_pGCButton.SetSelectedTexture(Globals.g_pAsset.GetTexture((ushort)TextureID.HUD), TectorTrailsHUDTexture.GCButtonSelected);

@@ -96,90 +96,90 @@ namespace TractorTrails
 		
 			if(m_pText[(int)(TextID.Version)] == null)
 			{
-				m_pText[(int)(TextID.Version)] = MelbeTor.Engine.ObjectSpawnText(pTexture, eObjectCategory.eObject_Layer2, (int)Sorting.MsgTextSpr0);
-				m_pText[(int)(TextID.Version)].SetJustification(eTextJustifyType.eTextJustify_Right);
+				m_pText[(int)(TextID.Version)] = MelbeTor.Engine.ObjectSpawnText(pTexture, eObjectCategory.UI, (int)Sorting.MsgTextSpr0);
+				m_pText[(int)(TextID.Version)].SetJustification(eTextJustifyType.Right);
 				GameUtils.ApplyGameObjectTextToScaleFactor(m_pText[(int)(TextID.Version)], 0.75f);
 			}
 
 			if(m_pText[(int)(TextID.ConceptCode)] == null)
 			{
-				m_pText[(int)(TextID.ConceptCode)] = MelbeTor.Engine.ObjectSpawnText(pTexture, eObjectCategory.eObject_Layer2, (int)Sorting.MsgTextSpr0);
-				m_pText[(int)(TextID.ConceptCode)].SetJustification(eTextJustifyType.eTextJustify_Left);
+				m_pText[(int)(TextID.ConceptCode)] = MelbeTor.Engine.ObjectSpawnText(pTexture, eObjectCategory.UI, (int)Sorting.MsgTextSpr0);
+				m_pText[(int)(TextID.ConceptCode)].SetJustification(eTextJustifyType.Left);
 				m_pText[(int)(TextID.ConceptCode)].SetColor(tempColor);
 				GameUtils.ApplyGameObjectTextToScaleFactor(m_pText[(int)(TextID.ConceptCode)], 0.75f);
 			}
 		
 			if(m_pText[(int)(TextID.Raz)] == null)
 			{
-				m_pText[(int)(TextID.Raz)] = MelbeTor.Engine.ObjectSpawnText(pTexture, eObjectCategory.eObject_Layer2, (int)Sorting.MsgTextSpr0);
-				m_pText[(int)(TextID.Raz)].SetJustification(eTextJustifyType.eTextJustify_Left);
+				m_pText[(int)(TextID.Raz)] = MelbeTor.Engine.ObjectSpawnText(pTexture, eObjectCategory.UI, (int)Sorting.MsgTextSpr0);
+				m_pText[(int)(TextID.Raz)].SetJustification(eTextJustifyType.Left);
 				GameUtils.ApplyGameObjectTextToScaleFactor(m_pText[(int)(TextID.Raz)], 1.0f);
 			}
 
 			if(m_pText[(int)(TextID.GraphicsDesign)] == null)
 			{
-				m_pText[(int)(TextID.GraphicsDesign)] = MelbeTor.Engine.ObjectSpawnText(pTexture, eObjectCategory.eObject_Layer2, (int)Sorting.MsgTextSpr0);
-				m_pText[(int)(TextID.GraphicsDesign)].SetJustification(eTextJustifyType.eTextJustify_Left);
+				m_pText[(int)(TextID.GraphicsDesign)] = MelbeTor.Engine.ObjectSpawnText(pTexture, eObjectCategory.UI, (int)Sorting.MsgTextSpr0);
+				m_pText[(int)(TextID.GraphicsDesign)].SetJustification(eTextJustifyType.Left);
 				m_pText[(int)(TextID.GraphicsDesign)].SetColor(tempColor);
 				GameUtils.ApplyGameObjectTextToScaleFactor(m_pText[(int)(TextID.GraphicsDesign)], 0.75f);
 			}
 
 			if(m_pText[(int)(TextID.Laurence)] == null)
 			{
-				m_pText[(int)(TextID.Laurence)] = MelbeTor.Engine.ObjectSpawnText(pTexture, eObjectCategory.eObject_Layer2, (int)Sorting.MsgTextSpr0);
-				m_pText[(int)(TextID.Laurence)].SetJustification(eTextJustifyType.eTextJustify_Left);
+				m_pText[(int)(TextID.Laurence)] = MelbeTor.Engine.ObjectSpawnText(pTexture, eObjectCategory.UI, (int)Sorting.MsgTextSpr0);
+				m_pText[(int)(TextID.Laurence)].SetJustification(eTextJustifyType.Left);
 				GameUtils.ApplyGameObjectTextToScaleFactor(m_pText[(int)(TextID.Laurence)], 1.0f);
 			}
 
 			if(m_pText[(int)(TextID.TelrebexLegals)] == null)
 			{
-				m_pText[(int)(TextID.TelrebexLegals)] = MelbeTor.Engine.ObjectSpawnText(pTexture, eObjectCategory.eObject_Layer2, (int)Sorting.MsgTextSpr0);
-				m_pText[(int)(TextID.TelrebexLegals)].SetJustification(eTextJustifyType.eTextJustify_Left);
+				m_pText[(int)(TextID.TelrebexLegals)] = MelbeTor.Engine.ObjectSpawnText(pTexture, eObjectCategory.UI, (int)Sorting.MsgTextSpr0);
+				m_pText[(int)(TextID.TelrebexLegals)].SetJustification(eTextJustifyType.Left);
 				m_pText[(int)(TextID.TelrebexLegals)].SetColor(tempColor);
 				GameUtils.ApplyGameObjectTextToScaleFactor(m_pText[(int)(TextID.TelrebexLegals)], 0.75f);
 			}
 
 			if(m_pText[(int)(TextID.Legals)] == null)
 			{
-				m_pText[(int)(TextID.Legals)] = MelbeTor.Engine.ObjectSpawnText(pTexture, eObjectCategory.eObject_Layer2, (int)Sorting.MsgTextSpr0);
-				m_pText[(int)(TextID.Legals)].SetJustification(eTextJustifyType.eTextJustify_Left);
+				m_pText[(int)(TextID.Legals)] = MelbeTor.Engine.ObjectSpawnText(pTexture, eObjectCategory.UI, (int)Sorting.MsgTextSpr0);
+				m_pText[(int)(TextID.Legals)].SetJustification(eTextJustifyType.Left);
 				GameUtils.ApplyGameObjectTextToScaleFactor(m_pText[(int)(TextID.Legals)], 1.0f);
 			}
 
 			if(m_pText[(int)(TextID.OriginOpen)] == null)
 			{
-				m_pText[(int)(TextID.OriginOpen)] = MelbeTor.Engine.ObjectSpawnText(pTexture, eObjectCategory.eObject_Layer2, (int)Sorting.MsgTextSpr0);
-				m_pText[(int)(TextID.OriginOpen)].SetJustification(eTextJustifyType.eTextJustify_Left);
+				m_pText[(int)(TextID.OriginOpen)] = MelbeTor.Engine.ObjectSpawnText(pTexture, eObjectCategory.UI, (int)Sorting.MsgTextSpr0);
+				m_pText[(int)(TextID.OriginOpen)].SetJustification(eTextJustifyType.Left);
 				m_pText[(int)(TextID.OriginOpen)].SetColor(tempColor);
 				GameUtils.ApplyGameObjectTextToScaleFactor(m_pText[(int)(TextID.OriginOpen)], 0.75f);
 			}
 
 			if(m_pText[(int)(TextID.OriginName)] == null)
 			{
-				m_pText[(int)(TextID.OriginName)] = MelbeTor.Engine.ObjectSpawnText(pTexture, eObjectCategory.eObject_Layer2, (int)Sorting.MsgTextSpr0);
-				m_pText[(int)(TextID.OriginName)].SetJustification(eTextJustifyType.eTextJustify_Left);
+				m_pText[(int)(TextID.OriginName)] = MelbeTor.Engine.ObjectSpawnText(pTexture, eObjectCategory.UI, (int)Sorting.MsgTextSpr0);
+				m_pText[(int)(TextID.OriginName)].SetJustification(eTextJustifyType.Left);
 				GameUtils.ApplyGameObjectTextToScaleFactor(m_pText[(int)(TextID.OriginName)], 1.0f);
 			}
 
 			if(m_pText[(int)(TextID.Music)] == null)
 			{
-				m_pText[(int)(TextID.Music)] = MelbeTor.Engine.ObjectSpawnText(pTexture, eObjectCategory.eObject_Layer2, (int)Sorting.MsgTextSpr0);
-				m_pText[(int)(TextID.Music)].SetJustification(eTextJustifyType.eTextJustify_Left);
+				m_pText[(int)(TextID.Music)] = MelbeTor.Engine.ObjectSpawnText(pTexture, eObjectCategory.UI, (int)Sorting.MsgTextSpr0);
+				m_pText[(int)(TextID.Music)].SetJustification(eTextJustifyType.Left);
 				m_pText[(int)(TextID.Music)].SetColor(tempColor);
 				GameUtils.ApplyGameObjectTextToScaleFactor(m_pText[(int)(TextID.Music)], 0.75f);
 			}
 
 			if(m_pText[(int)(TextID.Paul)] == null)
 			{
-				m_pText[(int)(TextID.Paul)] = MelbeTor.Engine.ObjectSpawnText(pTexture, eObjectCategory.eObject_Layer2, (int)Sorting.MsgTextSpr0);
-				m_pText[(int)(TextID.Paul)].SetJustification(eTextJustifyType.eTextJustify_Left);
+				m_pText[(int)(TextID.Paul)] = MelbeTor.Engine.ObjectSpawnText(pTexture, eObjectCategory.UI, (int)Sorting.MsgTextSpr0);
+				m_pText[(int)(TextID.Paul)].SetJustification(eTextJustifyType.Left);
 				GameUtils.ApplyGameObjectTextToScaleFactor(m_pText[(int)(TextID.Paul)], 1.0f);
 			}
 
 			if(m_pText[(int)(TextID.TelrebexSite)] == null)
 			{
-				m_pText[(int)(TextID.TelrebexSite)] = MelbeTor.Engine.ObjectSpawnText(pTexture, eObjectCategory.eObject_Layer2, (int)Sorting.MsgTextSpr0);
-				m_pText[(int)(TextID.TelrebexSite)].SetJustification(eTextJustifyType.eTextJustify_Left);
+				m_pText[(int)(TextID.TelrebexSite)] = MelbeTor.Engine.ObjectSpawnText(pTexture, eObjectCategory.UI, (int)Sorting.MsgTextSpr0);
+				m_pText[(int)(TextID.TelrebexSite)].SetJustification(eTextJustifyType.Left);
 				GameUtils.ApplyGameObjectTextToScaleFactor(m_pText[(int)(TextID.TelrebexSite)], 1.0f);
 			}
 
@@ -190,15 +190,15 @@ namespace TractorTrails
 			{
 				if(m_pText[(int)(TextID.Battle)] == null)
 				{
-					m_pText[(int)(TextID.Battle)] = MelbeTor.Engine.ObjectSpawnText(pTexture, eObjectCategory.eObject_Layer2, (int)Sorting.MsgTextSpr0);
-					m_pText[(int)(TextID.Battle)].SetJustification(eTextJustifyType.eTextJustify_Center);
+					m_pText[(int)(TextID.Battle)] = MelbeTor.Engine.ObjectSpawnText(pTexture, eObjectCategory.UI, (int)Sorting.MsgTextSpr0);
+					m_pText[(int)(TextID.Battle)].SetJustification(eTextJustifyType.Centre);
 					m_pText[(int)(TextID.Battle)].SetColor(tempColor);
 					GameUtils.ApplyGameObjectTextToScaleFactor(m_pText[(int)(TextID.Battle)], 0.75f);
 				}
 
 				if(m_pFacebookButton == null)
 				{
-					m_pFacebookButton = MelbeTor.Engine.ObjectSpawnSpriteBtn(null, eObjectCategory.eObject_Layer2, (int)Sorting.MsgSpr0, 0, null, (int)SpecialTouchID.Undefined);
+					m_pFacebookButton = MelbeTor.Engine.ObjectSpawnSpriteBtn(null, eObjectCategory.UI, (int)Sorting.MsgSpr0, 0, null, (int)SpecialTouchID.Undefined);
 					m_pFacebookButton.SetNormalTexture(Globals.g_pAsset.GetTexture((int)(DataResource.Frontend)), (int)FrontendRegion.SocialMedia_FBB);
 					m_pFacebookButton.SetSelectedTexture(Globals.g_pAsset.GetTexture((int)(DataResource.Frontend)), (int)FrontendRegion.SocialMedia_FBB1);
 					m_pFacebookButton.SetAutoSizeToRegion(false);
@@ -208,7 +208,7 @@ namespace TractorTrails
 
 				if(m_pTwitterButton == null)
 				{
-					m_pTwitterButton = MelbeTor.Engine.ObjectSpawnSpriteBtn(null, eObjectCategory.eObject_Layer2, (int)Sorting.MsgSpr0, 0, null, (int)SpecialTouchID.Undefined);
+					m_pTwitterButton = MelbeTor.Engine.ObjectSpawnSpriteBtn(null, eObjectCategory.UI, (int)Sorting.MsgSpr0, 0, null, (int)SpecialTouchID.Undefined);
 					m_pTwitterButton.SetNormalTexture(Globals.g_pAsset.GetTexture((int)(DataResource.Frontend)), (int)FrontendRegion.SocialMedia_TWB);
 					m_pTwitterButton.SetSelectedTexture(Globals.g_pAsset.GetTexture((int)(DataResource.Frontend)), (int)FrontendRegion.SocialMedia_TWB1);
 					m_pTwitterButton.SetAutoSizeToRegion(false);
@@ -219,14 +219,14 @@ namespace TractorTrails
 
 			if(m_pText[(int)(TextID.MoreGames)] == null)
 			{
-				m_pText[(int)(TextID.MoreGames)] = MelbeTor.Engine.ObjectSpawnText(pTexture, eObjectCategory.eObject_Layer2, (int)Sorting.MsgTextSpr0);
-				m_pText[(int)(TextID.MoreGames)].SetJustification(eTextJustifyType.eTextJustify_Center);
+				m_pText[(int)(TextID.MoreGames)] = MelbeTor.Engine.ObjectSpawnText(pTexture, eObjectCategory.UI, (int)Sorting.MsgTextSpr0);
+				m_pText[(int)(TextID.MoreGames)].SetJustification(eTextJustifyType.Centre);
 				GameUtils.ApplyGameObjectTextToScaleFactor(m_pText[(int)(TextID.MoreGames)], 0.75f);
 			}
 
 			if(m_pTelrebexButton == null)
 			{
-				m_pTelrebexButton = MelbeTor.Engine.ObjectSpawnSpriteBtn(null, eObjectCategory.eObject_Layer2, (int)Sorting.MsgSpr0, 0, null, (int)SpecialTouchID.Undefined);
+				m_pTelrebexButton = MelbeTor.Engine.ObjectSpawnSpriteBtn(null, eObjectCategory.UI, (int)Sorting.MsgSpr0, 0, null, (int)SpecialTouchID.Undefined);
 				m_pTelrebexButton.SetNormalTexture(Globals.g_pAsset.GetTexture((int)(DataResource.Logo)), (int)LogoRegions.Telrebex);
 				m_pTelrebexButton.SetSelectedTexture(Globals.g_pAsset.GetTexture((int)(DataResource.Logo)), (int)LogoRegions.Telrebexfx);
 				m_pTelrebexButton.SetApplyHalfTexelFix(true);
@@ -237,7 +237,7 @@ namespace TractorTrails
 
 			if(m_pSelratorLogo == null)
 			{
-				m_pSelratorLogo = MelbeTor.Engine.ObjectSpawnSprite(Globals.g_pAsset.GetTexture((int)DataResource.Logo), eObjectCategory.eObject_Layer2, (int)Sorting.MsgSpr0, 0);
+				m_pSelratorLogo = MelbeTor.Engine.ObjectSpawnSprite(Globals.g_pAsset.GetTexture((int)DataResource.Logo), eObjectCategory.UI, (int)Sorting.MsgSpr0, 0);
 				m_pSelratorLogo.SetDisplayedRegion((int)LogoRegions.RT, true);
 				m_pSelratorLogo.SetApplyHalfTexelFix(true);
 

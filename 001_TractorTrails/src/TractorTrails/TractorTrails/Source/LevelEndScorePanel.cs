@@ -116,7 +116,7 @@ namespace TractorTrails
         {
             if (m_pLeftBack == null) {
                 m_pLeftBack = MelbeTor.Engine.ObjectSpawnSprite(Globals.g_pAsset.GetTexture(2),
-                    eObjectCategory.GOC_OverlayUI, 6, 0);
+                    eObjectCategory.UI, 6, 0);
 
                 m_pLeftBack.SetDisplayedRegion((int)AssetRegion2.HighScoresOverlay, true);
                 m_pLeftBack.SetApplyHalfTexelFix(true);
@@ -125,23 +125,23 @@ namespace TractorTrails
             }
             if (m_pLeftScoreText == null) {
                 m_pLeftScoreText = MelbeTor.Engine.ObjectSpawnText(Globals.g_pAsset.GetTexture(1),
-                    eObjectCategory.GOC_OverlayUI, 6);
+                    eObjectCategory.UI, 6);
 
                 m_pLeftScoreText.SetText(GameUtils.MLT("SCORE"));
-                m_pLeftScoreText.SetJustification(eTextJustifyType.TJ_Center);
+                m_pLeftScoreText.SetJustification(eTextJustifyType.Centre);
                 GameUtils.ApplyGameObjectTextToScaleFactor(m_pLeftScoreText, 1.0f);
             }
             if (m_pLeftScoreNumText == null) {
                 m_pLeftScoreNumText = MelbeTor.Engine.ObjectSpawnText(Globals.g_pAsset.GetTexture(2),
-                    eObjectCategory.GOC_OverlayUI, 6);
+                    eObjectCategory.UI, 6);
 
                 m_pLeftScoreNumText.SetText("0");
-                m_pLeftScoreNumText.SetJustification(eTextJustifyType.TJ_Left);
+                m_pLeftScoreNumText.SetJustification(eTextJustifyType.Left);
                 GameUtils.ApplyGameObjectTextToScaleFactor(m_pLeftScoreNumText, 0.75f);
             }
             if (m_pRightBack == null) {
                 m_pRightBack = MelbeTor.Engine.ObjectSpawnSprite(Globals.g_pAsset.GetTexture(2),
-                    eObjectCategory.GOC_OverlayUI, 6, 0);
+                    eObjectCategory.UI, 6, 0);
 
                 m_pRightBack.SetDisplayedRegion((int)AssetRegion2.HighScoresOverlay, true);
                 m_pRightBack.SetApplyHalfTexelFix(true);
@@ -150,31 +150,31 @@ namespace TractorTrails
             }
             if (m_pRightScoreText1 == null) {
                 m_pRightScoreText1 = MelbeTor.Engine.ObjectSpawnText(Globals.g_pAsset.GetTexture(1),
-                    eObjectCategory.GOC_OverlayUI, 6);
+                    eObjectCategory.UI, 6);
 
                 m_pRightScoreText1.SetText(GameUtils.MLT("SUPER"));
-                m_pRightScoreText1.SetJustification(eTextJustifyType.TJ_Center);
+                m_pRightScoreText1.SetJustification(eTextJustifyType.Centre);
                 GameUtils.ApplyGameObjectTextToScaleFactor(m_pRightScoreText1, 0.75f);
             }
             if (m_pRightScoreText2 == null) {
                 m_pRightScoreText2 = MelbeTor.Engine.ObjectSpawnText(Globals.g_pAsset.GetTexture(1),
-                    eObjectCategory.GOC_OverlayUI, 6);
+                    eObjectCategory.UI, 6);
 
                 m_pRightScoreText2.SetText(GameUtils.MLT("SCORE"));
-                m_pRightScoreText2.SetJustification(eTextJustifyType.TJ_Center);
+                m_pRightScoreText2.SetJustification(eTextJustifyType.Centre);
                 GameUtils.ApplyGameObjectTextToScaleFactor(m_pRightScoreText2, 0.75f);
             }
             if (m_pRightScoreNumText == null) {
                 m_pRightScoreNumText = MelbeTor.Engine.ObjectSpawnText(Globals.g_pAsset.GetTexture(2),
-                    eObjectCategory.GOC_OverlayUI, 6);
+                    eObjectCategory.UI, 6);
 
                 m_pRightScoreNumText.SetText("0");
-                m_pRightScoreNumText.SetJustification(eTextJustifyType.TJ_Left);
+                m_pRightScoreNumText.SetJustification(eTextJustifyType.Left);
                 GameUtils.ApplyGameObjectTextToScaleFactor(m_pRightScoreNumText, 0.75f);
             }
             if (m_pMiniIcon == null) {
                 m_pMiniIcon = MelbeTor.Engine.ObjectSpawnSprite(Globals.g_pAsset.GetTexture(2),
-                    eObjectCategory.GOC_OverlayUI, 6, 0);
+                    eObjectCategory.UI, 6, 0);
             }
         }
 

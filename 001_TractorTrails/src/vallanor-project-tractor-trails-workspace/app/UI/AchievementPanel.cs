@@ -133,7 +133,7 @@ namespace TractorTrails
 			{
 				m_pTitleText = MelbeTor.Engine.ObjectSpawnText(Globals.g_pAsset.GetTexture(AssetDefines.Texture.UIFont), eObjectCategory.UI, 3);
 				m_pTitleText.SetText(GameUtils.MLT(pInfo.name));
-				m_pTitleText.SetJustification(eTextJustifyType.LEFT);
+				m_pTitleText.SetJustification(eTextJustifyType.Left);
 				GameUtils.ApplyGameObjectTextToScaleFactor(m_pTitleText, 1.0f);
 			}
 			for(int i=0;i < 4;i++)
@@ -141,7 +141,7 @@ namespace TractorTrails
 				if(m_pDescriptionText[i] == null)
 				{
 					m_pDescriptionText[i] = MelbeTor.Engine.ObjectSpawnText(Globals.g_pAsset.GetTexture(AssetDefines.Texture.UIFont), eObjectCategory.UI, 3);
-					m_pDescriptionText[i].SetJustification(eTextJustifyType.LEFT);
+					m_pDescriptionText[i].SetJustification(eTextJustifyType.Left);
 					GameUtils.ApplyGameObjectTextToScaleFactor(m_pDescriptionText[i], 1.0f);
 				}
 			}
@@ -159,7 +159,7 @@ namespace TractorTrails
 			if(m_pScoreText == null)
 			{
 				m_pScoreText = MelbeTor.Engine.ObjectSpawnText(Globals.g_pAsset.GetTexture(AssetDefines.Texture.UICommon), eObjectCategory.UI, 3);
-				m_pScoreText.SetJustification(eTextJustifyType.RIGHT);
+				m_pScoreText.SetJustification(eTextJustifyType.Right);
 				GameUtils.ApplyGameObjectTextToScaleFactor(m_pScoreText, 0.5f);
 			}
 		}

@@ -93,7 +93,7 @@ namespace TractorTrails
 		{
 			if(m_pShelf == null)
 			{
-				m_pShelf = GarnoLio.MelbeTor.Engine.ObjectSpawnSprite(Globals.g_pAsset.GetTexture(AssetDefines.Texture.UIFrontendB), GarnoLio.eObjectCategory.OBJ_RENDER_BASIC);
+				m_pShelf = GarnoLio.MelbeTor.Engine.ObjectSpawnSprite(Globals.g_pAsset.GetTexture(AssetDefines.Texture.UIFrontendB), GarnoLio.eObjectCategory.UI);
 				m_pShelf.SetDisplayedRegion(ShopDefines.RD_SHOP_SHELF,true);
 				m_pShelf.SetApplyHalfTexelFix(true);
 				GameUtils.ApplyGameObjectSpriteToScaleFactor(m_pShelf, ShopDefines.RD_SHOP_SHELF);

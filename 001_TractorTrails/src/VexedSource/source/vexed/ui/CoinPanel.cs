@@ -83,10 +83,10 @@ namespace TractorTrails
 
             if (m_pCoinNumText == null)
             {
-                m_pCoinNumText = MelbeTor.Engine.ObjectSpawnText(Globals.g_pAsset.GetTexture(2), eObjectCategory.OBJ_CAT_UI, 9);
+                m_pCoinNumText = MelbeTor.Engine.ObjectSpawnText(Globals.g_pAsset.GetTexture(2), eObjectCategory.UI, 9);
 
                 m_pCoinNumText.SetText("0");
-                m_pCoinNumText.SetJustification(eTextJustifyType.TJUST_Right);
+                m_pCoinNumText.SetJustification(eTextJustifyType.Right);
                 m_pCoinNumText.SetApplyHalfTexelFix(true);
 
                 GameUtils.ApplyGameObjectTextToScaleFactor(m_pCoinNumText, 0.66f);
@@ -97,7 +97,7 @@ namespace TractorTrails
                 const float fCoinSizeX = 48.0f;
                 const float fCoinSizeY = 48.0f;
 
-                m_pCoin = MelbeTor.Engine.ObjectSpawnSprite(Globals.g_pAsset.GetTexture(2), eObjectCategory.OBJ_CAT_UI, 9, 0);
+                m_pCoin = MelbeTor.Engine.ObjectSpawnSprite(Globals.g_pAsset.GetTexture(2), eObjectCategory.UI, 9, 0);
                 m_pCoin.SetDisplayedRegion(17, false);
                 m_pCoin.SetApplyHalfTexelFix(true);
                 m_pCoin.SetSize(fCoinSizeX * fScreenFactor, fCoinSizeY * fScreenFactor);

@@ -140,7 +140,7 @@ namespace TractorTrails
 	        			
 		        m_pText = MelbeTor.Engine.ObjectSpawnText(Globals.g_pAsset.GetTexture(AssetDefines.Texture.UIFont),eObjectCategory.UI,6);
 		        m_pText.SetText(strText);
-		        m_pText.SetJustification(eTextJustifyType.Center);
+		        m_pText.SetJustification(eTextJustifyType.Centre);
 		        if(showStars == true)
 		        m_pText.SetAlpha(1.0f);
 		        else

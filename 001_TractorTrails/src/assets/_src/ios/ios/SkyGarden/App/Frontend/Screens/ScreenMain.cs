@@ -55,7 +55,7 @@ namespace TractorTrails
 				FrontendManager frontend = Globals.g_pFrontendManager;
 				if(frontend!=null) { frontend.GetPositionFromGrid(OE_SCREEN_Y_POS_CENTRE, OE_SCREEN_X_POS_LEFT, ref pos); }
 
-				matTran.SetPosition(pos);
+				OEMaths.Matrix43_SetPosition(ref matTran, pos);
 				Utils.Matrix43_MultMatrix43(ref m_mat, matTran, m_pParent.GetMatrix());
 			}
 

@@ -50,7 +50,7 @@ namespace TractorTrails
 		{
 			if(m_pTitle==null)
 			{
-				m_pTitle = MelbeTor.Engine.ObjectSpawnSprite(Globals.g_pAsset.GetTexture(Constants.TEXTURE_MAIN), eObjectCategory.GUI, Constants.TOUCHABLE_FLAG_ANY, 0);
+				m_pTitle = MelbeTor.Engine.ObjectSpawnSprite(Globals.g_pAsset.GetTexture(Constants.TEXTURE_MAIN), eObjectCategory.UI, Constants.TOUCHABLE_FLAG_ANY, 0);
 				m_pTitle.SetDisplayedRegion(Constants.TITLE_ADDICTIVE_WATER, true);
 
 				m_pTitle.SetApplyHalfTexelFix( true );
@@ -136,7 +136,7 @@ namespace TractorTrails
 			// Update mat
 			if(m_pParent!=null)
 			{
-				matTran.SetPosition(m_currentPosition);
+				OEMaths.Matrix43_SetPosition(ref matTran, m_currentPosition);
 
 				Utils.Matrix43_MultMatrix43(ref m_mat, matTran, m_pParent.GetMatrix());
 			}
@@ -155,7 +155,7 @@ namespace TractorTrails
 				pos.x = 0.0f*screenScale;
 				pos.y = 0.0f*screenScale;
 
-				matTran.SetPosition(pos);
+				OEMaths.Matrix43_SetPosition(ref matTran, pos);
 				Utils.Matrix43_MultMatrix43(m_pTitle, matTran, m_mat);
 			}
 		}
@@ -298,7 +298,7 @@ namespace TractorTrails
 
 			if(m_pParent!=null)
 			{
-				matTran.SetPosition(pos);
+				OEMaths.Matrix43_SetPosition(ref matTran, pos);
 				Utils.Matrix43_MultMatrix43(ref m_mat, matTran, m_pParent.GetMatrix());
 			}
 		}
