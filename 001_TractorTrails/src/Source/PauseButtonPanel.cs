@@ -407,7 +407,7 @@ namespace TractorTrails
                     PointPosition.x = 0.0f;
                     PointPosition.y = (m_pResumeButton.GetUVScaledHeight() * 3.0f * 0.5f) - (m_pResumeButton.GetUVScaledHeight()*0.5f);
                 }
-                OEMaths.Matrix43_ComputeRotateZ(ref ObjectMat, 0.0f);
+                OEMaths.Matrix43_RotateZ(ref ObjectMat, 0.0f);
                 OEMaths.Matrix43_SetPosition (ref ObjectMat, PointPosition);
                 Utils.Matrix43_MultMatrix43(m_pResumeButton, ObjectMat, m_mat);
             }

@@ -1,0 +1,10 @@
+namespace GarnoLio
+{
+	public class SimpleCamera
+	{
+	}
+}
+
+namespace CSharpCommon
+{
+}
