@@ -11,7 +11,6 @@ namespace GarnoLio
 
 		public GameObject()
 		{
-			m_Type = eObjectType.None;
 			m_Color = OEColor4.White();
 			m_Matrix = new OEMatrix43(true);
 		}
