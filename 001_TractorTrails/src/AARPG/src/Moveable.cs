@@ -624,7 +624,7 @@ namespace TractorTrails
 			m_historyStatePosition = v3Position;
 		}
 
-		public override void OnSaveHistory( System.Xml.XmlWriter writer )
+		public override void OnSaveHistory( global::System.Xml.XmlWriter writer )
 		{
 			base.OnSaveHistory(writer);
 
@@ -633,11 +633,11 @@ namespace TractorTrails
 			writer.WriteAttributeString("position.z", m_historyStatePosition.z.ToString());
 		}
 
-		public override void OnLoadHistory( System.Xml.XmlNode xmlNode )
+		public override void OnLoadHistory( global::System.Xml.XmlNode xmlNode )
 		{
 			base.OnLoadHistory(xmlNode);
 
-			System.Xml.XmlAttribute xmlAttribute = null;
+			global::System.Xml.XmlAttribute xmlAttribute = null;
 
 			GarnoLio.OEVector3 v3Position = new GarnoLio.OEVector3();
 			v3Position.Set(0.0f, 0.0f, 0.0f);

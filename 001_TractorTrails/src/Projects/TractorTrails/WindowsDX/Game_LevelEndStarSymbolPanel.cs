@@ -224,7 +224,7 @@ namespace TractorTrails
                 pos.x = 0.0f;
                 pos.y = (80.0f * scaleFactor) + ((1.0f - moveCoef) * (64.0f * scaleFactor));
                 OEMaths.Matrix43_SetPosition(ref mat, ref pos);
-                GameUtils.Matrix43_MultMatrix43(m_pSymbol, ref mat, ref m_mat);
+                Utils.Matrix43_MultMatrix43(m_pSymbol, ref mat, ref m_mat);
 
                 // alpha
                 m_pSymbol.SetAlpha(moveCoef);
@@ -233,7 +233,7 @@ namespace TractorTrails
             {
                 pos.y -= (32.0f * scaleFactor);
                 OEMaths.Matrix43_SetPosition(ref mat, ref pos);
-                GameUtils.Matrix43_MultMatrix43(m_pText1, ref mat, ref m_mat);
+                Utils.Matrix43_MultMatrix43(m_pText1, ref mat, ref m_mat);
 
                 // alpha
                 m_pText1.SetAlpha(moveCoef);
@@ -242,7 +242,7 @@ namespace TractorTrails
             {
                 pos.y += (20.0f * scaleFactor);
                 OEMaths.Matrix43_SetPosition(ref mat, ref pos);
-                GameUtils.Matrix43_MultMatrix43(m_pText2, ref mat, ref m_mat);
+                Utils.Matrix43_MultMatrix43(m_pText2, ref mat, ref m_mat);
 
                 // alpha
                 m_pText2.SetAlpha(moveCoef);
@@ -252,7 +252,7 @@ namespace TractorTrails
                 pos.x = 0.0f;
                 pos.y = (16.0f * scaleFactor) - ((1.0f - moveCoef) * (32.0f * scaleFactor));
                 OEMaths.Matrix43_SetPosition(ref mat, ref pos);
-                GameUtils.Matrix43_MultMatrix43(m_pStarBack, ref mat, ref m_mat);
+                Utils.Matrix43_MultMatrix43(m_pStarBack, ref mat, ref m_mat);
 
                 // alpha
                 m_pStarBack.SetAlpha(moveCoef);
@@ -271,7 +271,7 @@ namespace TractorTrails
                 OEMatrix43 localMat = new OEMatrix43(true);
                 OEMaths.Matrix43_ComputeScale(ref localMat, starScale, starScale, starScale);
                 OEMaths.Matrix43_SetPosition(ref localMat, ref pos);
-                GameUtils.Matrix43_MultMatrix43(m_pStar, ref localMat, ref m_mat);
+                Utils.Matrix43_MultMatrix43(m_pStar, ref localMat, ref m_mat);
 
                 // alpha
                 m_pStar.SetAlpha(starInCoef);

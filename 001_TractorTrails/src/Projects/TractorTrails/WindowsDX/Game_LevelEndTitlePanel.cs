@@ -133,7 +133,7 @@ namespace TractorTrails
             {
                 pos.Set(0.0f, 0.0f, 0.0f);
                 OEMaths.Matrix43_SetPosition(ref mat, ref pos);
-                GameUtils.Matrix43_MultMatrix43(m_pLevelText, ref mat, ref m_mat);
+                Utils.Matrix43_MultMatrix43(m_pLevelText, ref mat, ref m_mat);
             }
         }
 

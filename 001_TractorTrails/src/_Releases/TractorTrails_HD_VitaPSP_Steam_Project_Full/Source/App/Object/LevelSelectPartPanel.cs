@@ -121,7 +121,7 @@ namespace TractorTrails
 				        {
 					        m_pLevelButton[d] = new LevelSelectButtonPanel();
         		
-					        m_pLevelButton[d].SetParent((GameObject)this);
+					        m_pLevelButton[d].SetParent(this);
 					
 					        m_pLevelButton[d].Create(packIndex,m_levelFrom+d,packPartUnlocked);
 				        }

@@ -1,0 +1,8 @@
+namespace TractorTrails
+{
+	public class PathFinderResult
+	{
+		public PathNode pStartNode;
+		public int nodeCount;
+	}
+}
