@@ -195,12 +195,12 @@ namespace TractorTrails
 		public CommonSoundManager()
 			: base()
 		{
-			AddConfig((int)CommonSoundType.Title, 1, 1.0f, 1.0f, 0.75f, false);
-			AddConfig((int)CommonSoundType.TypeWrite, 1, 1.0f, 1.0f, 0.75f, false);
-			AddConfig((int)CommonSoundType.UIButton, 2, 1.0f, 1.0f, 0.75f, false);
-			AddConfig((int)CommonSoundType.Win, 5, 1.0f, 1.0f, 0.65f, false);
-			AddConfig((int)CommonSoundType.Preview, 1, 1.0f, 1.0f, 0.4f, false);
-			AddConfig((int)CommonSoundType.PreviewStamp, 1, 1.0f, 1.0f, 0.4f, false);
+			AddConfig((int)AssetDefines.Sound.UIClick, 2, 1.0f, 1.0f, 0.75f, false);
+			AddConfig((int)AssetDefines.Sound.UIClickBack, 2, 1.0f, 1.0f, 0.75f, false);
+			AddConfig((int)AssetDefines.Sound.UIPurchase, 1, 1.0f, 1.0f, 0.75f, false);
+			AddConfig((int)AssetDefines.Sound.UIScore, 5, 1.0f, 1.0f, 0.65f, false);
+			AddConfig((int)AssetDefines.Sound.UIFadeIn, 1, 1.0f, 1.0f, 0.4f, false);
+			AddConfig((int)AssetDefines.Sound.UIFadeOut, 1, 1.0f, 1.0f, 0.4f, false);
 		}
 
 		public override DataSound GetSound(int soundIndex)
@@ -220,40 +220,40 @@ namespace TractorTrails
 		public LevelSoundManager()
 			: base()
 		{
-			AddConfig((int)LevelSoundType.FieldTumble, 3, 1.0f, 1.0f, 0.65f, false);
-			AddConfig((int)LevelSoundType.BurstSteam, 1, 1.0f, 1.0f, 0.75f, false);
+			AddConfig((int)AssetDefines.Sound.UIStarPop, 3, 1.0f, 1.0f, 0.65f, false);
+			AddConfig((int)AssetDefines.Sound.UIAllStars, 1, 1.0f, 1.0f, 0.75f, false);
 
-			AddConfig((int)LevelSoundType.Ignition, 1, 1.0f, 1.0f, 0.75f, false);
-			AddConfig((int)LevelSoundType.RatchetingIdle, 1, 1.0f, 1.0f, 0.75f, false);
-			AddConfig((int)LevelSoundType.RatchetingExhaust, 1, 1.0f, 1.0f, 0.75f, false);
+			AddConfig((int)AssetDefines.Sound.UICleared, 1, 1.0f, 1.0f, 0.75f, false);
+			AddConfig((int)AssetDefines.Sound.UIGameOver, 1, 1.0f, 1.0f, 0.75f, false);
+			AddConfig((int)AssetDefines.Sound.UITractorPass, 1, 1.0f, 1.0f, 0.75f, false);
 
-			AddConfig((int)LevelSoundType.TractorIdleLoop, 1, 1.0f, 1.0f, 0.0f, true);
-			AddConfig((int)LevelSoundType.TractorExhaust, 1, 1.0f, 1.0f, 0.0f, true);
+			AddConfig((int)AssetDefines.Sound.EngineLoop, 1, 1.0f, 1.0f, 0.0f, true);
+			AddConfig((int)AssetDefines.Sound.EngineIdleLoop, 1, 1.0f, 1.0f, 0.0f, true);
 
-			AddConfig((int)LevelSoundType.ChugOneShot, 1, 1.0f, 1.0f, 0.75f, false);
-			AddConfig((int)LevelSoundType.ExhaustBurst, 2, 1.0f, 1.25f, 0.75f, false);
-			AddConfig((int)LevelSoundType.TractorRev, 2, 1.0f, 1.25f, 0.75f, false);
+			AddConfig((int)AssetDefines.Sound.TractorLand, 1, 1.0f, 1.0f, 0.75f, false);
+			AddConfig((int)AssetDefines.Sound.CarBump1, 2, 1.0f, 1.25f, 0.75f, false);
+			AddConfig((int)AssetDefines.Sound.CarBump2, 2, 1.0f, 1.25f, 0.75f, false);
 
-			AddConfig((int)LevelSoundType.DieJuice, 1, 1.0f, 1.0f, 0.8f, false);
-			AddConfig((int)LevelSoundType.DieSnap, 1, 1.0f, 1.0f, 0.8f, false);
-			AddConfig((int)LevelSoundType.ItemShortBonus, 1, 1.0f, 1.0f, 0.8f, false);
+			AddConfig((int)AssetDefines.Sound.CarJump1, 1, 1.0f, 1.0f, 0.8f, false);
+			AddConfig((int)AssetDefines.Sound.CarJump2, 1, 1.0f, 1.0f, 0.8f, false);
+			AddConfig((int)AssetDefines.Sound.CarJump3, 1, 1.0f, 1.0f, 0.8f, false);
 
-			AddConfig((int)LevelSoundType.ItemGasPump, 2, 1.0f, 1.0f, 1.0f, false);
-			AddConfig((int)LevelSoundType.ItemGasShake, 1, 1.0f, 1.0f, 1.0f, false);
-			AddConfig((int)LevelSoundType.ItemWarpDeliver, 4, 1.0f, 1.0f, 1.0f, false);
-			AddConfig((int)LevelSoundType.ItemWarpTravel, 4, 1.0f, 1.0f, 0.8f, false);
-			AddConfig((int)LevelSoundType.ItemWarpCollect, 4, 0.75f, 1.25f, 0.25f, false);
+			AddConfig((int)AssetDefines.Sound.CarMud1, 2, 1.0f, 1.0f, 1.0f, false);
+			AddConfig((int)AssetDefines.Sound.Horn, 1, 1.0f, 1.0f, 1.0f, false);
+			AddConfig((int)AssetDefines.Sound.TreeShootPop, 4, 1.0f, 1.0f, 1.0f, false);
+			AddConfig((int)AssetDefines.Sound.TreePop, 4, 1.0f, 1.0f, 0.8f, false);
+			AddConfig((int)AssetDefines.Sound.TreeBurst1, 4, 0.75f, 1.25f, 0.25f, false);
 
-			AddConfig((int)LevelSoundType.DispenserConsume, 2, 1.0f, 1.0f, 1.0f, false);
-			AddConfig((int)LevelSoundType.DispenserDispense, 1, 1.0f, 1.0f, 1.0f, false);
+			AddConfig((int)AssetDefines.Sound.HayBurst, 2, 1.0f, 1.0f, 1.0f, false);
+			AddConfig((int)AssetDefines.Sound.WaterSplash, 1, 1.0f, 1.0f, 1.0f, false);
 
-			AddConfig((int)LevelSoundType.GoalBell, 2, 0.95f, 1.05f, 0.65f, false);
-			AddConfig((int)LevelSoundType.GoalBang, 1, 1.0f, 1.0f, 1.0f, false);
+			AddConfig((int)AssetDefines.Sound.BirdStartle, 2, 0.95f, 1.05f, 0.65f, false);
+			AddConfig((int)AssetDefines.Sound.StarPickup, 1, 1.0f, 1.0f, 1.0f, false);
 
-			AddConfig((int)LevelSoundType.CrankUp, 1, 1.0f, 1.0f, 0.5f, true);
-			AddConfig((int)LevelSoundType.CrankDown, 1, 1.0f, 1.0f, 0.5f, true);
-			AddConfig((int)LevelSoundType.CrankClick, 1, 1.0f, 1.0f, 0.5f, true);
-			AddConfig((int)LevelSoundType.CrankReset, 1, 1.0f, 1.0f, 0.5f, true);
+			AddConfig((int)AssetDefines.Sound.Rain, 1, 1.0f, 1.0f, 0.5f, true);
+			AddConfig((int)AssetDefines.Sound.Birds, 1, 1.0f, 1.0f, 0.5f, true);
+			AddConfig((int)AssetDefines.Sound.Snow, 1, 1.0f, 1.0f, 0.5f, true);
+			AddConfig((int)AssetDefines.Sound.Windy, 1, 1.0f, 1.0f, 0.5f, true);
 		}
 
 		public override DataSound GetSound(int soundIndex)
