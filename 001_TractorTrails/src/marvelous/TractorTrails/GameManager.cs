@@ -1793,7 +1793,7 @@ namespace TractorTrails
                             {
                                 j = (int)DialogID.DirectionMove;
                             }
-                            else if (String.Compare(atrib.Value, "DialogIDPickupCoins") == 0)
+                            else if (String.Compare(atrib.Value, "DialogIDPickupCoinsStars") == 0)
                             {
                                 j = (int)DialogID.PickupCoins;
                             }
