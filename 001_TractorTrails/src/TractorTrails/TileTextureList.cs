@@ -87,7 +87,7 @@ namespace TractorTrails
 				m_setAutoRegion[ index ] = true;
 				m_textureName[ index ] = string.Format( "{0}", pName );
 				m_needTexture[ index ] = true;
-				m_texturesToLoadCount++;
+				if ( m_pTileTexture[ index ] != null ) m_texturesToLoadCount++;
 				
 				return m_pTileTexture[ index ];
 			}

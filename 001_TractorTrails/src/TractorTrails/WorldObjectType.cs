@@ -9,7 +9,7 @@ namespace TractorTrails
 		Furniture = 1,
 		FakeTree = 2,
 		Grass = 3,
-        ypeMushroom = 4,        
+        Mushroom = 4,        
         Flower = 5,
 		Butterfly = 6,
 		FloatingStar = 7,

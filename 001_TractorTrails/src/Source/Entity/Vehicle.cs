@@ -1841,7 +1841,7 @@ namespace TractorTrails
         public Tile FindNextWalkableTile(Tile pFromTile, DirectionType directionType)
         {
             Tile pNextTile = pFromTile.GetAdjacentTile((int)directionType);
-            if (pNextTile.IsBlocked())
+            if (pNextTile == null || pNextTile.IsBlocked())
             {
                 return null;
             }

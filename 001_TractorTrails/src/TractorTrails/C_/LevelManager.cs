@@ -1135,7 +1135,14 @@ namespace TractorTrails
 		}
 		public void UndoLevel()
 		{
-			return;
+			if ( m_pWorld != null && m_pWorld.UndoLevel() )
+			{
+				if ( m_pLevelUIScreen != null )
+				{
+					m_pLevelUIScreen.OnUndo();
+				}
+				GenerateConsolidatedTexture();
+			}
 		}
 		public void UIUpdateTreeCount()
 		{
