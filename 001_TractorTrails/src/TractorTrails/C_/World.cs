@@ -101,6 +101,8 @@ namespace TractorTrails
 		// play
 		protected int m_moveCount;
 		protected bool m_hintUsed;
+		protected ItemType m_selectedItem;
+		protected int m_selectedSlot;
 		protected float m_treePopSoundTime;
 		protected float m_rainDropTime;
 		protected int m_raftRideCount;
@@ -201,6 +203,7 @@ namespace TractorTrails
 			m_height = 0;
 			m_moveCount = 0;
 			m_hintUsed = false;
+			m_selectedItem = ItemType.None;
 			m_raftRideCount = 0;
 			m_scarecrowCrashCount = 0;
 			m_touchActive = false;
@@ -313,6 +316,7 @@ namespace TractorTrails
 			m_pCursor.Update(TElapse);
 
 			UpdateDialogs(TElapse);
+			UseSelectedItem();
 		}
 
 		public void OnPrepareToPlay()
@@ -1384,8 +1388,21 @@ namespace TractorTrails
 		#endregion
 
 		#region Items
+		// the item panel selects an item, it is used on the next update
 		public void SetSelectedItem(ItemType itemType, int slotIndex)
 		{
+			m_selectedItem = itemType;
+			m_selectedSlot = slotIndex;
+		}
+
+		protected void UseSelectedItem()
+		{
+			ItemType itemType = m_selectedItem;
+			if (itemType == ItemType.None)
+			{
+				return;
+			}
+			m_selectedItem = ItemType.None;
 			bool used = false;
 			if (itemType == ItemType.Undo)
 			{
@@ -1415,12 +1432,12 @@ namespace TractorTrails
 				{
 					pGameData.itemUsedCount[pLevelConfig.packIndex, pLevelConfig.levelIndex]++;
 				}
-				Globals.LevelManager_UIRemoveItem(slotIndex);
+				Globals.LevelManager_UIRemoveItem(m_selectedSlot);
 			}
 			else
 			{
 				pGameData.itemCanceledTotalCount++;
-				Globals.LevelManager_UICancelItem(slotIndex);
+				Globals.LevelManager_UICancelItem(m_selectedSlot);
 			}
 		}
 
