@@ -3442,6 +3442,7 @@ namespace TractorTrails
                         percent = ((curF / maxF) * 100.0f);
                     }
                     m_pLoadText.SetText(((int)percent).ToString() + "%");
+                    OEUtils.Log("Loading {0}%", (int)percent);
                 }
             }
         }

@@ -439,6 +439,7 @@ namespace TractorTrails
 			m_pScreen.SetParent(m_pRootPanel);
 			m_pScreen.SetDimension(config.screenWidth, config.screenHeight);
 			m_pScreen.Create();
+			OEUtils.Log("FrontendManager: {0}", m_pScreen.GetFrontendScreenType());
 			m_pScreen.OnWillAppear();
 			m_pScreen.SetUpdate();
 			m_pScreen.Update(0.0f);
