@@ -770,6 +770,7 @@ namespace TractorTrails
 
 			FrameCamera();
 			m_saveHistory = true;
+			OEUtils.Log("World: " + m_path + " " + m_width + "x" + m_height + ", " + GetNumberOfFieldTiles() + " field tiles");
 		}
 
 		protected void FrameCamera()
