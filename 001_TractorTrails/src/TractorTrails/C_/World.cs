@@ -1159,18 +1159,13 @@ namespace TractorTrails
 			}
 		}
 
+		// the scarecrow (Rock) counts its own hits
 		public void OnScarecrowCrash(int crashCount)
 		{
 			Camera pCamera = Globals.LevelManager_GetCamera();
 			if (pCamera != null)
 			{
 				pCamera.SetShake(8.0f, 0.3f);
-			}
-			GameData pGameData = GetGameData();
-			pGameData.scarecrowHitTotalCount++;
-			if (crashCount == 2)
-			{
-				pGameData.scarecrowDestroyTotalCount++;
 			}
 			m_scarecrowCrashCount++;
 			if (m_scarecrowCrashCount >= 7)
