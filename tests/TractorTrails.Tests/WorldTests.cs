@@ -100,6 +100,7 @@ namespace TractorTrails.Tests
 			Pad("Left", 200);
 			Assert.True(Globals.LevelManager_IsEndOfLevel());
 			Assert.Equal(0x2u | 0x4u | 0x8u, Globals.LevelManager_GetStarFlag());
+			Assert.Equal(3u, Globals.g_pGameManager.GetGameData().highestStarCount[1, 0]);
 			Assert.Equal(7, pWorld.GetNumberOfGrownTrees());
 		}
 
@@ -188,6 +189,23 @@ namespace TractorTrails.Tests
 			Assert.False(pWorld.GetTile(2, 1).IsBlocked());
 			Assert.Equal(0, pWorld.GetVehicleMoveCount());
 			Assert.Equal(used + 1, Globals.g_pGameManager.GetGameData().itemUsedTotalCount);
+		}
+
+		[Fact]
+		public void AHintIsUsedOnlyBeforeTheFirstMove()
+		{
+			World pWorld = Load("/Application/Assets/Pack01_Level01.tmx");
+			GameData pGameData = Globals.g_pGameManager.GetGameData();
+			int used = pGameData.itemUsedTotalCount;
+			int canceled = pGameData.itemCanceledTotalCount;
+
+			pWorld.SetSelectedItem(ItemType.Hint, 0);
+			GameBoot.Run("2 quit\n");
+			Assert.Equal(used + 1, pGameData.itemUsedTotalCount);
+			Pad("Right", 100);
+			pWorld.SetSelectedItem(ItemType.SuperHint, 1);
+			GameBoot.Run("2 quit\n");
+			Assert.Equal(canceled + 1, pGameData.itemCanceledTotalCount);
 		}
 	}
 }
