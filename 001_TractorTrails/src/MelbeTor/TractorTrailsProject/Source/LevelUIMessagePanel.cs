@@ -14,7 +14,7 @@ namespace TractorTrails
         protected float        m_messageAccMax;
         protected int          m_messageBounceCount;
         protected LevelUIMessageType m_messageType;
-        protected float[]      m_trackVerts = new float[32*2*3*3];
+        protected float[]      m_trackVerts = new float[32*2*6*3];
         protected float[]      m_trackCoords = new float[32*2*4*3];
         protected bool         m_showTrack;
         protected int          m_showTrackIndex;
