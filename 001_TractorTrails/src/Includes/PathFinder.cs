@@ -105,6 +105,8 @@ namespace TractorTrails
 		public void setup()
 		{
 			m_nodeCount									= PathDefines.PATH__MAX_NODES;
+			m_createCount								= 0;
+			m_createHead								= 0;
 			
 			for (int i = 0; i < m_nodeCount; ++i)
 			{
