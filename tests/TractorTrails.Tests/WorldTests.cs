@@ -192,6 +192,27 @@ namespace TractorTrails.Tests
 		}
 
 		[Fact]
+		public void TheItemPanelOffersAnEquippedItemToUse()
+		{
+			File.Delete("/Documents/GameData.xml");
+			GameManager pGameManager = GameBoot.Start();
+			GameBoot.Run("100 quit\n");
+			pGameManager.SetPlayerNumOfCoins(20);
+			pGameManager.BuyItem(ItemType.Undo);
+
+			// Play, pack 1, level 1, close the intro dialog, drive east, slide the item panel out, tap Undo
+			string script = "";
+			foreach (int[] tap in new[] { new[] { 120, 242, 323 }, new[] { 220, 480, 218 }, new[] { 320, 290, 116 }, new[] { 720, 834, 510 }, new[] { 900, 34, 500 }, new[] { 950, 44, 500 } })
+			{
+				script += tap[0] + " touch 0 down " + tap[1] + " " + tap[2] + "\n" + (tap[0] + 2) + " touch 0 up " + tap[1] + " " + tap[2] + "\n";
+			}
+			GameBoot.Run(script + "780 pad Right down\n782 pad Right up\n1000 quit\n");
+			World pWorld = Globals.LevelManager_GetWorld();
+			Assert.Same(pWorld.GetTile(1, 1), VehicleTile(pWorld));
+			Assert.Equal(0, pGameManager.GetItemCount(ItemType.Undo));
+		}
+
+		[Fact]
 		public void AHintIsUsedOnlyBeforeTheFirstMove()
 		{
 			World pWorld = Load("/Application/Assets/Pack01_Level01.tmx");

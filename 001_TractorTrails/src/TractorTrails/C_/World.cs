@@ -321,14 +321,19 @@ namespace TractorTrails
 
 		public void OnPrepareToPlay()
 		{
+			LevelUIScreen pLevelUIScreen = Globals.LevelManager_GetLevelUIScreen();
+			if (pLevelUIScreen == null)
+			{
+				return;
+			}
 			if (m_introDialogs.Count > 0)
 			{
-				LevelUIScreen pLevelUIScreen = Globals.LevelManager_GetLevelUIScreen();
-				if (pLevelUIScreen != null)
-				{
-					pLevelUIScreen.CreateDialogButton();
-				}
+				pLevelUIScreen.CreateDialogButton();
 			}
+			// the item panel offers the equipped items
+			ItemUIConfig config = new ItemUIConfig();
+			pLevelUIScreen.GetItemPanel().GetConfigFromEquipped(config, true);
+			pLevelUIScreen.GetItemPanel().SetConfig(config);
 		}
 
 		public void OnReadyToPlay()
