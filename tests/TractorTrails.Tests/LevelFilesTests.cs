@@ -1,3 +1,5 @@
+using System;
+using System.IO;
 using GarnoLio;
 using Xunit;
 
@@ -46,6 +48,38 @@ namespace TractorTrails.Tests
 				}
 			}
 			GameDefines.DEBUG__START_LEVEL = false;
+		}
+
+		[Fact]
+		public void EveryObjectOfTheLevelsFindsItsArt()
+		{
+			GameDefines.DEBUG__START_LEVEL = true;
+			GameDefines.DEBUG__START_LEVEL_INFO = new int[] { 1, 1 };
+			GameManager pGameManager = GameBoot.Start();
+			RunToPlayLevel();
+			StringWriter log = new StringWriter();
+			TextWriter console = Console.Out;
+			Console.SetOut(log);
+			try
+			{
+				for (int pack = 1; pack <= 5; pack++)
+				{
+					for (int level = 0; level < pGameManager.GetNumOfLevelsInPack(pack); level++)
+					{
+						LevelConfig pLevelConfig = pGameManager.GetLevelConfig();
+						pGameManager.GetLevelPath(pack, level, out pLevelConfig.filePath);
+						Globals.g_pLevelManager.RetryLevel();
+						RunToPlayLevel();
+						GameBoot.Run("2 quit");
+					}
+				}
+			}
+			finally
+			{
+				Console.SetOut(console);
+				GameDefines.DEBUG__START_LEVEL = false;
+			}
+			Assert.DoesNotContain("AssetLoader: ID invalid!", log.ToString());
 		}
 	}
 }
