@@ -558,6 +558,7 @@ namespace TractorTrails
 						{
 							logisticManag.LogEventParam(LogisticType.ProfileUI, "PRESS", "CONFIRM_TERMINATE");
 						}
+						AppMain.m_pEngine.RequestQuit();
 					}
 					Hide();
 					hide = true;

@@ -17,6 +17,7 @@ namespace GarnoLio
 		};
 
 		private int[] m_TouchID = new int[OEDefines.TOUCH_NUM_MAX];
+		private bool m_QuitRequested;
 
 		public static PSSGfxContext GfxContext { get; private set; }
 
@@ -33,7 +34,7 @@ namespace GarnoLio
 		public void PSS_MainLoop()
 		{
 			Stopwatch pTimer = Stopwatch.StartNew();
-			while (!SystemEvents.QuitRequested)
+			while (!SystemEvents.QuitRequested && !m_QuitRequested)
 			{
 				SystemEvents.CheckEvents();
 				float TElapse = (float)pTimer.Elapsed.TotalSeconds;
@@ -44,6 +45,12 @@ namespace GarnoLio
 				ObjectsUpdate(TElapse);
 				Draw();
 			}
+		}
+
+		// The game asks the main loop to end after the current frame
+		public void RequestQuit()
+		{
+			m_QuitRequested = true;
 		}
 
 		// PSM touch (-0.5..0.5, y down) to screen pixels (origin bottom left, y up), one slot per finger
