@@ -1,4 +1,4 @@
-// Stand-in for the PSM runtime: system parameters and the host's event pump.
+// Stand-in for the PSM runtime: system parameters, the host's event pump and its shell.
 using Sce.PlayStation.StandIn;
 
 namespace Sce.PlayStation.Core.Environment
@@ -25,6 +25,25 @@ namespace Sce.PlayStation.Core.Environment
 		public static void CheckEvents()
 		{
 			InputScript.NextFrame();
+		}
+	}
+
+	// The device's browser is a host program: the stand-in prints the URL it is asked to open.
+	public static class Shell
+	{
+		public struct Action
+		{
+			internal string m_url;
+
+			public static Action BrowserAction(string url)
+			{
+				return new Action { m_url = url };
+			}
+		}
+
+		public static void Execute(ref Action action)
+		{
+			global::System.Console.WriteLine("Shell: browser " + action.m_url);
 		}
 	}
 }

@@ -1,6 +1,8 @@
+using Sce.PlayStation.Core.Environment;
+
 namespace TractorTrails
 {
-	// The game's platform services (created in AppMain.Main); nothing can be launched on this host
+	// The game's platform services (created in AppMain.Main); the device's browser opens links, no store or social app is launched
 	public class System
 	{
 		public void Dispose()
@@ -14,11 +16,13 @@ namespace TractorTrails
 
 		public bool CanLaunchBrowser()
 		{
-			return false;
+			return true;
 		}
 
 		public void LaunchBrowser(string url)
 		{
+			Shell.Action action = Shell.Action.BrowserAction(url);
+			Shell.Execute(ref action);
 		}
 
 		public bool CanLaunchStoreToGift()
