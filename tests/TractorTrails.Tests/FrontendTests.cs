@@ -1,6 +1,7 @@
 using System;
 using System.IO;
 using System.Linq;
+using Sce.PlayStation.StandIn;
 using Xunit;
 
 namespace TractorTrails.Tests
@@ -18,8 +19,8 @@ namespace TractorTrails.Tests
 			return frame + " pad " + button + " down\n" + (frame + 2) + " pad " + button + " up\n";
 		}
 
-		// main menu buttons: Play, Profile & Options, About
-		private static readonly string Play = "242 323", Profile = "242 408", About = "242 483";
+		// main menu buttons: Play, Profile & Options, About; a question dialog's Yes and No
+		private static readonly string Play = "242 323", Profile = "242 408", About = "242 483", Yes = "670 496", No = "806 496";
 
 		private static string Tap(int frame, string pos)
 		{
@@ -66,6 +67,45 @@ namespace TractorTrails.Tests
 			Assert.Equal(new[] { "MainScreen", "PackSelectScreen", "LevelSelectScreen", "PackSelectScreen", "ShopScreen", "PackSelectScreen",
 				"MainScreen", "ProfileScreen", "AchievementScreen", "ProfileScreen", "MainScreen", "AboutScreen", "MainScreen" }, screens);
 			Assert.Equal(DialogID.AskToQuit, Globals.g_pGameManager.GetMessageScreen().GetCurrentDialogID());
+		}
+
+		[Fact]
+		public void ConfirmingTheQuitDialogEndsTheMainLoopAndNoKeepsPlaying()
+		{
+			Start();
+			GameBoot.Run(Pad(120, "Back") + Tap(200, No) + Pad(300, "Back") + Tap(400, Yes) + "2000 quit\n");
+
+			Assert.Equal(402, InputScript.Frame);
+		}
+
+		[Fact]
+		public void ATapOnAShowingDialogLeavesTheMenuBehindIt()
+		{
+			Start();
+			GameBoot.Run(Pad(120, "Back") + Tap(200, About) + "400 quit\n");
+
+			Assert.True(Globals.g_pFrontendManager.IsShowingMainScreen());
+			Assert.Equal(DialogID.AskToQuit, Globals.g_pGameManager.GetMessageScreen().GetCurrentDialogID());
+		}
+
+		[Fact]
+		public void AConfirmedAboutLinkOpensItsUrlInTheBrowser()
+		{
+			Start();
+			StringWriter log = new StringWriter();
+			TextWriter console = Console.Out;
+			Console.SetOut(log);
+			try
+			{
+				// About, the studio button (bottom right), Yes
+				GameBoot.Run(Tap(120, About) + Tap(220, 885, 484) + Tap(320, Yes) + "400 quit\n");
+			}
+			finally
+			{
+				Console.SetOut(console);
+			}
+
+			Assert.Contains("Shell: browser http://www.examplestudio.example\n", log.ToString());
 		}
 
 		[Fact]

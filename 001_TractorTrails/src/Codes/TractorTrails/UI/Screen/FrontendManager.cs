@@ -263,6 +263,12 @@ namespace TractorTrails
 
 		public override void TouchBtnPressed(GameObjectSpriteBtn pBtn)
 		{
+			// the dialog's own buttons go to the message screen
+			MessageScreen pMessageScreen = Globals.g_pGameManager.GetMessageScreen();
+			if (pMessageScreen != null && pMessageScreen.IsShowingDialog())
+			{
+				return;
+			}
 			if (m_pScreen != null)
 			{
 				m_pScreen.TouchBtnPressed(pBtn);
@@ -275,6 +281,12 @@ namespace TractorTrails
 
 		public override void TouchBtnTouched(GameObjectSpriteBtn pBtn)
 		{
+			// the dialog's own buttons go to the message screen
+			MessageScreen pMessageScreen = Globals.g_pGameManager.GetMessageScreen();
+			if (pMessageScreen != null && pMessageScreen.IsShowingDialog())
+			{
+				return;
+			}
 			if (m_pScreen != null)
 			{
 				m_pScreen.TouchBtnTouched(pBtn);
