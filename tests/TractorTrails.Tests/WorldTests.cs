@@ -177,18 +177,23 @@ namespace TractorTrails.Tests
 		}
 
 		[Fact]
-		public void UndoRestoresTheLastMove()
+		public void UndoRestoresTheLastMoveAndTakesBackItsCorn()
 		{
 			World pWorld = Load(Map("", "#####", "#S..#", "#...#", "#####"));
 			int used = Globals.g_pGameManager.GetGameData().itemUsedTotalCount;
+			pWorld.GetTile(3, 2).SetTileProp(TilePropType.Coin);
 
 			Pad("Right", 100);
+			long corn = Globals.g_pGameManager.GetPlayerNumOfCoins();
+			Pad("Down", 60);
+			Assert.Equal(corn + 1, Globals.g_pGameManager.GetPlayerNumOfCoins());
 			pWorld.SetSelectedItem(ItemType.Undo, 0);
 			GameBoot.Run("5 quit\n");
-			Assert.Same(pWorld.GetTile(1, 1), VehicleTile(pWorld));
-			Assert.False(pWorld.GetTile(2, 1).IsBlocked());
-			Assert.Equal(0, pWorld.GetVehicleMoveCount());
+			Assert.Same(pWorld.GetTile(3, 1), VehicleTile(pWorld));
+			Assert.False(pWorld.GetTile(3, 2).IsBlocked());
+			Assert.Equal(1, pWorld.GetVehicleMoveCount());
 			Assert.Equal(used + 1, Globals.g_pGameManager.GetGameData().itemUsedTotalCount);
+			Assert.Equal(corn, Globals.g_pGameManager.GetPlayerNumOfCoins());
 		}
 
 		[Fact]

@@ -1300,6 +1300,11 @@ namespace TractorTrails
 			m_doubleCoins = true;
 		}
 		
+		public bool IsDoubleCoins()
+		{
+			return m_doubleCoins;
+		}
+		
 		public void SetMinusCoinTime()
 		{
 			m_canMinusTimeWithCoin = true;

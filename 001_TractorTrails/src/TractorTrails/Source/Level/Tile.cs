@@ -1316,6 +1316,7 @@ namespace TractorTrails
         //xmlNode is the node of this tile, we're setting up overrides from the history of this tile
         public virtual void OnLoadHistory(XmlNode xmlNode)
         {
+            bool coinPickedUp = m_pCoin == null;
             Reset();
 
             XmlAttribute attrib;
@@ -1358,6 +1359,10 @@ namespace TractorTrails
             if (coinSpawned)
             {
                 CreateCoin();
+                if (coinPickedUp)
+                {
+                    Globals.g_pGameManager.RemoveCoin(Globals.g_pLevelManager.IsDoubleCoins());
+                }
             }
 
             bool rockSpawned = false;
