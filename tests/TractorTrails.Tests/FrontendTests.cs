@@ -28,6 +28,23 @@ namespace TractorTrails.Tests
 			return Tap(frame, int.Parse(xy[0]), int.Parse(xy[1]));
 		}
 
+		// runs the script and returns what the game logged meanwhile
+		private static string RunLogged(string script)
+		{
+			StringWriter log = new StringWriter();
+			TextWriter console = Console.Out;
+			Console.SetOut(log);
+			try
+			{
+				GameBoot.Run(script);
+			}
+			finally
+			{
+				Console.SetOut(console);
+			}
+			return log.ToString();
+		}
+
 		// a first start: no save file
 		private static GameManager Start()
 		{
@@ -48,22 +65,12 @@ namespace TractorTrails.Tests
 		public void EachScreenOpensFromItsButtonAndBackReturns()
 		{
 			Start();
-			StringWriter log = new StringWriter();
-			TextWriter console = Console.Out;
-			Console.SetOut(log);
-			try
-			{
-				// pack 1, shop, trophies; Back (or Circle) after each; Back on the main menu asks to quit
-				GameBoot.Run(Tap(120, Play) + Tap(220, 480, 218) + Pad(320, "Back") + Tap(420, 480, 503) + Pad(520, "Circle") +
-					Pad(620, "Back") + Tap(720, Profile) + Tap(820, 744, 381) + Pad(920, "Back") + Pad(1020, "Back") +
-					Tap(1120, About) + Pad(1220, "Back") + Pad(1320, "Back") + "1400 quit\n");
-			}
-			finally
-			{
-				Console.SetOut(console);
-			}
+			// pack 1, shop, trophies; Back (or Circle) after each; Back on the main menu asks to quit
+			string log = RunLogged(Tap(120, Play) + Tap(220, 480, 218) + Pad(320, "Back") + Tap(420, 480, 503) + Pad(520, "Circle") +
+				Pad(620, "Back") + Tap(720, Profile) + Tap(820, 744, 381) + Pad(920, "Back") + Pad(1020, "Back") +
+				Tap(1120, About) + Pad(1220, "Back") + Pad(1320, "Back") + "1400 quit\n");
 
-			string[] screens = log.ToString().Split('\n').Where(l => l.StartsWith("FrontendManager: ")).Select(l => l.Substring(17).Trim()).ToArray();
+			string[] screens = log.Split('\n').Where(l => l.StartsWith("FrontendManager: ")).Select(l => l.Substring(17).Trim()).ToArray();
 			Assert.Equal(new[] { "MainScreen", "PackSelectScreen", "LevelSelectScreen", "PackSelectScreen", "ShopScreen", "PackSelectScreen",
 				"MainScreen", "ProfileScreen", "AchievementScreen", "ProfileScreen", "MainScreen", "AboutScreen", "MainScreen" }, screens);
 			Assert.Equal(DialogID.AskToQuit, Globals.g_pGameManager.GetMessageScreen().GetCurrentDialogID());
@@ -92,20 +99,10 @@ namespace TractorTrails.Tests
 		public void AConfirmedAboutLinkOpensItsUrlInTheBrowser()
 		{
 			Start();
-			StringWriter log = new StringWriter();
-			TextWriter console = Console.Out;
-			Console.SetOut(log);
-			try
-			{
-				// About, the studio button (bottom right), Yes
-				GameBoot.Run(Tap(120, About) + Tap(220, 885, 484) + Tap(320, Yes) + "400 quit\n");
-			}
-			finally
-			{
-				Console.SetOut(console);
-			}
+			// About, the studio button (bottom right), Yes
+			string log = RunLogged(Tap(120, About) + Tap(220, 885, 484) + Tap(320, Yes) + "400 quit\n");
 
-			Assert.Contains("Shell: browser http://www.examplestudio.example\n", log.ToString());
+			Assert.Contains("Shell: browser http://www.examplestudio.example\n", log);
 		}
 
 		[Fact]
