@@ -457,7 +457,7 @@ namespace TractorTrails
 						ShopCenterPanel shopCenterPanel = (ShopCenterPanel)m_pParent;
 						if (shopCenterPanel != null)
 						{
-							shopCenterPanel.HideInfoPanel();
+							shopCenterPanel.HideIAPPanel();
 						}
 
 						CommonSoundManager commonSoundManager = Globals.g_pGameManager.GetCommonSoundManager();
@@ -587,9 +587,6 @@ namespace TractorTrails
 					maxVerts.y = m_frameVerts[i+1];
 				}
 			}
-
-			OEMaths.Matrix43_ApplyVector2(m_mat, ref minVerts);
-			OEMaths.Matrix43_ApplyVector2(m_mat, ref maxVerts);
 
 			if (pPos.x >= minVerts.x && pPos.x <= maxVerts.x && pPos.y >= minVerts.y && pPos.y <= maxVerts.y)
 			{
