@@ -243,6 +243,7 @@ namespace TractorTrails
 					
 					m_node[nodeIndex].pData.reset();
 					m_node[nodeIndex].reset();
+					m_createCount--;
 				}
 			}
 		}
@@ -657,6 +658,10 @@ namespace TractorTrails
 							pAdjacentNode.G					= gValue;
 							pAdjacentNode.F					= calculateFScore(pAdjacentNode.G, pAdjacentNode.H);
 							pAdjacentNode.pParentNode		= m_pParentNode;
+							
+							// Keep the open list ordered by F
+							removeFromOpenList(pAdjacentNode);
+							addToOpenList(pAdjacentNode);
 						}
 					}
 				}
