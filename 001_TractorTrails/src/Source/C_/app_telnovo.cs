@@ -555,7 +555,7 @@ namespace TractorTrails
                 	}
                 	attr = n.Attributes[ "percentage" ];
                 	if( attr != null ) {
-			            m_achData[ type ].percentage = Convert.ToInt32(attr.Value);
+			            m_achData[ type ].percentage = Convert.ToSingle(attr.Value);
                 	}
         	    }
             }
