@@ -648,7 +648,7 @@ namespace TractorTrails
 					Dictionary<string, string> props;
 					if (m_tileProps.TryGetValue(pLayer.gids[i], out props))
 					{
-						Enum.TryParse<TilePropType>(GetProp(props, "prop", "None"), true, out prop);
+						Enum.TryParse<TilePropType>(GetProp(props, "prop", prop.ToString()), true, out prop);
 						secretNest |= GetProp(props, "secretNest", "false").ToLowerInvariant() == "true";
 						group = int.Parse(GetProp(props, "group", group.ToString()));
 					}
