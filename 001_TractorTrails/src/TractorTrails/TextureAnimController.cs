@@ -111,6 +111,7 @@ namespace TractorTrails
 								this.m_frame = 0;								
 								this.m_state = TextureAnimControllerState.STOPPING;
 								OnEvent( TextureAnimEvent.STOPPED, m_animID );								
+								break;
 							}
 						}
 					}
