@@ -124,6 +124,22 @@ namespace TractorTrails.Tests
 		}
 
 		[Fact]
+		public void TheCornCountCatchesUpAfterAWhileHidden()
+		{
+			GameManager pGameManager = Start();
+			GameBoot.Run("120 quit\n");
+			pGameManager.SetPlayerNumOfCoins(100);
+			// the main menu hides the corn count for 36 seconds, then pack select shows it
+			for (int i = 0; i < 12; ++i)
+			{
+				Globals.g_pFrontendManager.Update(3.0f);
+			}
+			GameBoot.Run(Tap(1, Play) + "200 quit\n");
+
+			Assert.Equal(100, pGameManager.GetGameData().UINumOfCoins);
+		}
+
+		[Fact]
 		public void SaveThenLoadGivesBackTheSameProgress()
 		{
 			GameManager pGameManager = Start();

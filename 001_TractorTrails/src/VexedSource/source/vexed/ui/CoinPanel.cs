@@ -186,7 +186,7 @@ namespace TractorTrails
                 m_deltaIncreaseTime -= TElapse;
                 if (m_deltaIncreaseTime <= 0.0f)
                 {
-                    m_deltaCount *= 10;
+                    if (m_deltaCount <= int.MaxValue / 10) { m_deltaCount *= 10; }
                     m_deltaIncreaseTime = 3.0f;
                 }
             }
