@@ -279,7 +279,7 @@ namespace TractorTrails
 				pos.x = (-button_total_w * 0.5f) + button_w * 0.5f;
 				for(int w=0;w<wCount;w++)
 				{
-					m_buttonPosition[levelIndex] = pos;
+					if(levelIndex < m_buttonPosition.Length) m_buttonPosition[levelIndex] = pos;
 					levelIndex++;
 					pos.x += (button_w + pad);
 				}
