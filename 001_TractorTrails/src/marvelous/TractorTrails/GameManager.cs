@@ -449,6 +449,19 @@ namespace TractorTrails
 
                 m_state = GameState.Frontend;
             }
+            else if (m_state == GameState.ResetFrontend)
+            {
+                if (m_pFader != null && m_pFader.IsOpaque())
+                {
+                    if (m_pFrontendManager != null)
+                    {
+                        m_pFrontendManager.Dispose();
+                        m_pFrontendManager = null;
+                    }
+                    
+                    m_state = GameState.CreateFrontend;
+                }
+            }
             else if (m_state == GameState.FrontendFadeToCreateLevel)
             {
                 if (m_pFader != null && m_pFader.IsOpaque())
