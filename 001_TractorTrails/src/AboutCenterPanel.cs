@@ -96,14 +96,14 @@ namespace TractorTrails
 		
 			if(m_pText[(int)(AboutTextType.Version)] == null)
 			{
-				m_pText[(int)(AboutTextType.Version)] = MelbeTor.Engine.ObjectSpawnText(pTexture, eObjectCategory.UI, (int)GameDefines.LAYER_UI_MID2);
+				m_pText[(int)(AboutTextType.Version)] = MelbeTor.Engine.ObjectSpawnText(pTexture, eObjectCategory.UI, GameDefines.LAYER_UI_MID2);
 				m_pText[(int)(AboutTextType.Version)].SetJustification(eTextJustifyType.Right);
 				GameUtils.ApplyGameObjectTextToScaleFactor(m_pText[(int)(AboutTextType.Version)], 0.75f);
 			}
 
 			if(m_pText[(int)(AboutTextType.CodeDesc)] == null)
 			{
-				m_pText[(int)(AboutTextType.CodeDesc)] = MelbeTor.Engine.ObjectSpawnText(pTexture, eObjectCategory.UI, (int)GameDefines.LAYER_UI_MID2);
+				m_pText[(int)(AboutTextType.CodeDesc)] = MelbeTor.Engine.ObjectSpawnText(pTexture, eObjectCategory.UI, GameDefines.LAYER_UI_MID2);
 				m_pText[(int)(AboutTextType.CodeDesc)].SetJustification(eTextJustifyType.Left);
 				m_pText[(int)(AboutTextType.CodeDesc)].SetColor(tempColor);
 				GameUtils.ApplyGameObjectTextToScaleFactor(m_pText[(int)(AboutTextType.CodeDesc)], 0.75f);
@@ -111,14 +111,14 @@ namespace TractorTrails
 		
 			if(m_pText[(int)(AboutTextType.Code)] == null)
 			{
-				m_pText[(int)(AboutTextType.Code)] = MelbeTor.Engine.ObjectSpawnText(pTexture, eObjectCategory.UI, (int)GameDefines.LAYER_UI_MID2);
+				m_pText[(int)(AboutTextType.Code)] = MelbeTor.Engine.ObjectSpawnText(pTexture, eObjectCategory.UI, GameDefines.LAYER_UI_MID2);
 				m_pText[(int)(AboutTextType.Code)].SetJustification(eTextJustifyType.Left);
 				GameUtils.ApplyGameObjectTextToScaleFactor(m_pText[(int)(AboutTextType.Code)], 1.0f);
 			}
 
 			if(m_pText[(int)(AboutTextType.ArtDesc)] == null)
 			{
-				m_pText[(int)(AboutTextType.ArtDesc)] = MelbeTor.Engine.ObjectSpawnText(pTexture, eObjectCategory.UI, (int)GameDefines.LAYER_UI_MID2);
+				m_pText[(int)(AboutTextType.ArtDesc)] = MelbeTor.Engine.ObjectSpawnText(pTexture, eObjectCategory.UI, GameDefines.LAYER_UI_MID2);
 				m_pText[(int)(AboutTextType.ArtDesc)].SetJustification(eTextJustifyType.Left);
 				m_pText[(int)(AboutTextType.ArtDesc)].SetColor(tempColor);
 				GameUtils.ApplyGameObjectTextToScaleFactor(m_pText[(int)(AboutTextType.ArtDesc)], 0.75f);
@@ -126,14 +126,14 @@ namespace TractorTrails
 
 			if(m_pText[(int)(AboutTextType.Art)] == null)
 			{
-				m_pText[(int)(AboutTextType.Art)] = MelbeTor.Engine.ObjectSpawnText(pTexture, eObjectCategory.UI, (int)GameDefines.LAYER_UI_MID2);
+				m_pText[(int)(AboutTextType.Art)] = MelbeTor.Engine.ObjectSpawnText(pTexture, eObjectCategory.UI, GameDefines.LAYER_UI_MID2);
 				m_pText[(int)(AboutTextType.Art)].SetJustification(eTextJustifyType.Left);
 				GameUtils.ApplyGameObjectTextToScaleFactor(m_pText[(int)(AboutTextType.Art)], 1.0f);
 			}
 
 			if(m_pText[(int)(AboutTextType.Thanks)] == null)
 			{
-				m_pText[(int)(AboutTextType.Thanks)] = MelbeTor.Engine.ObjectSpawnText(pTexture, eObjectCategory.UI, (int)GameDefines.LAYER_UI_MID2);
+				m_pText[(int)(AboutTextType.Thanks)] = MelbeTor.Engine.ObjectSpawnText(pTexture, eObjectCategory.UI, GameDefines.LAYER_UI_MID2);
 				m_pText[(int)(AboutTextType.Thanks)].SetJustification(eTextJustifyType.Left);
 				m_pText[(int)(AboutTextType.Thanks)].SetColor(tempColor);
 				GameUtils.ApplyGameObjectTextToScaleFactor(m_pText[(int)(AboutTextType.Thanks)], 0.75f);
@@ -141,14 +141,14 @@ namespace TractorTrails
 
 			if(m_pText[(int)(AboutTextType.People1)] == null)
 			{
-				m_pText[(int)(AboutTextType.People1)] = MelbeTor.Engine.ObjectSpawnText(pTexture, eObjectCategory.UI, (int)GameDefines.LAYER_UI_MID2);
+				m_pText[(int)(AboutTextType.People1)] = MelbeTor.Engine.ObjectSpawnText(pTexture, eObjectCategory.UI, GameDefines.LAYER_UI_MID2);
 				m_pText[(int)(AboutTextType.People1)].SetJustification(eTextJustifyType.Left);
 				GameUtils.ApplyGameObjectTextToScaleFactor(m_pText[(int)(AboutTextType.People1)], 1.0f);
 			}
 
 			if(m_pText[(int)(AboutTextType.People2)] == null)
 			{
-				m_pText[(int)(AboutTextType.People2)] = MelbeTor.Engine.ObjectSpawnText(pTexture, eObjectCategory.UI, (int)GameDefines.LAYER_UI_MID2);
+				m_pText[(int)(AboutTextType.People2)] = MelbeTor.Engine.ObjectSpawnText(pTexture, eObjectCategory.UI, GameDefines.LAYER_UI_MID2);
 				m_pText[(int)(AboutTextType.People2)].SetJustification(eTextJustifyType.Left);
 				m_pText[(int)(AboutTextType.People2)].SetColor(tempColor);
 				GameUtils.ApplyGameObjectTextToScaleFactor(m_pText[(int)(AboutTextType.People2)], 0.75f);
@@ -156,14 +156,14 @@ namespace TractorTrails
 
 			if(m_pText[(int)(AboutTextType.People3)] == null)
 			{
-				m_pText[(int)(AboutTextType.People3)] = MelbeTor.Engine.ObjectSpawnText(pTexture, eObjectCategory.UI, (int)GameDefines.LAYER_UI_MID2);
+				m_pText[(int)(AboutTextType.People3)] = MelbeTor.Engine.ObjectSpawnText(pTexture, eObjectCategory.UI, GameDefines.LAYER_UI_MID2);
 				m_pText[(int)(AboutTextType.People3)].SetJustification(eTextJustifyType.Left);
 				GameUtils.ApplyGameObjectTextToScaleFactor(m_pText[(int)(AboutTextType.People3)], 1.0f);
 			}
 
 			if(m_pText[(int)(AboutTextType.AudioDesc)] == null)
 			{
-				m_pText[(int)(AboutTextType.AudioDesc)] = MelbeTor.Engine.ObjectSpawnText(pTexture, eObjectCategory.UI, (int)GameDefines.LAYER_UI_MID2);
+				m_pText[(int)(AboutTextType.AudioDesc)] = MelbeTor.Engine.ObjectSpawnText(pTexture, eObjectCategory.UI, GameDefines.LAYER_UI_MID2);
 				m_pText[(int)(AboutTextType.AudioDesc)].SetJustification(eTextJustifyType.Left);
 				m_pText[(int)(AboutTextType.AudioDesc)].SetColor(tempColor);
 				GameUtils.ApplyGameObjectTextToScaleFactor(m_pText[(int)(AboutTextType.AudioDesc)], 0.75f);
@@ -171,14 +171,14 @@ namespace TractorTrails
 
 			if(m_pText[(int)(AboutTextType.Audio)] == null)
 			{
-				m_pText[(int)(AboutTextType.Audio)] = MelbeTor.Engine.ObjectSpawnText(pTexture, eObjectCategory.UI, (int)GameDefines.LAYER_UI_MID2);
+				m_pText[(int)(AboutTextType.Audio)] = MelbeTor.Engine.ObjectSpawnText(pTexture, eObjectCategory.UI, GameDefines.LAYER_UI_MID2);
 				m_pText[(int)(AboutTextType.Audio)].SetJustification(eTextJustifyType.Left);
 				GameUtils.ApplyGameObjectTextToScaleFactor(m_pText[(int)(AboutTextType.Audio)], 1.0f);
 			}
 
 			if(m_pText[(int)(AboutTextType.People4)] == null)
 			{
-				m_pText[(int)(AboutTextType.People4)] = MelbeTor.Engine.ObjectSpawnText(pTexture, eObjectCategory.UI, (int)GameDefines.LAYER_UI_MID2);
+				m_pText[(int)(AboutTextType.People4)] = MelbeTor.Engine.ObjectSpawnText(pTexture, eObjectCategory.UI, GameDefines.LAYER_UI_MID2);
 				m_pText[(int)(AboutTextType.People4)].SetJustification(eTextJustifyType.Left);
 				GameUtils.ApplyGameObjectTextToScaleFactor(m_pText[(int)(AboutTextType.People4)], 1.0f);
 			}
@@ -190,7 +190,7 @@ namespace TractorTrails
 			{
 				if(m_pText[(int)(AboutTextType.FollowUs)] == null)
 				{
-					m_pText[(int)(AboutTextType.FollowUs)] = MelbeTor.Engine.ObjectSpawnText(pTexture, eObjectCategory.UI, (int)GameDefines.LAYER_UI_MID2);
+					m_pText[(int)(AboutTextType.FollowUs)] = MelbeTor.Engine.ObjectSpawnText(pTexture, eObjectCategory.UI, GameDefines.LAYER_UI_MID2);
 					m_pText[(int)(AboutTextType.FollowUs)].SetJustification(eTextJustifyType.Centre);
 					m_pText[(int)(AboutTextType.FollowUs)].SetColor(tempColor);
 					GameUtils.ApplyGameObjectTextToScaleFactor(m_pText[(int)(AboutTextType.FollowUs)], 0.75f);
@@ -198,7 +198,7 @@ namespace TractorTrails
 
 				if(m_pFacebookButton == null)
 				{
-					m_pFacebookButton = MelbeTor.Engine.ObjectSpawnSpriteBtn(null, eObjectCategory.UI, (int)GameDefines.LAYER_UI_MID1, 0, null, 0);
+					m_pFacebookButton = MelbeTor.Engine.ObjectSpawnSpriteBtn(null, eObjectCategory.UI, GameDefines.LAYER_UI_MID1, 0, null, 0);
 					m_pFacebookButton.SetNormalTexture(Globals.g_pAsset.GetTexture((int)(AssetDefines.Texture.UIFrontendA)), (int)AssetDefines.UIFrontendA_TextureRegion.Facebook);
 					m_pFacebookButton.SetSelectedTexture(Globals.g_pAsset.GetTexture((int)(AssetDefines.Texture.UIFrontendA)), (int)AssetDefines.UIFrontendA_TextureRegion.FacebookPushed);
 					m_pFacebookButton.SetAutoSizeToRegion(false);
@@ -208,7 +208,7 @@ namespace TractorTrails
 
 				if(m_pTwitterButton == null)
 				{
-					m_pTwitterButton = MelbeTor.Engine.ObjectSpawnSpriteBtn(null, eObjectCategory.UI, (int)GameDefines.LAYER_UI_MID1, 0, null, 0);
+					m_pTwitterButton = MelbeTor.Engine.ObjectSpawnSpriteBtn(null, eObjectCategory.UI, GameDefines.LAYER_UI_MID1, 0, null, 0);
 					m_pTwitterButton.SetNormalTexture(Globals.g_pAsset.GetTexture((int)(AssetDefines.Texture.UIFrontendA)), (int)AssetDefines.UIFrontendA_TextureRegion.Twitter);
 					m_pTwitterButton.SetSelectedTexture(Globals.g_pAsset.GetTexture((int)(AssetDefines.Texture.UIFrontendA)), (int)AssetDefines.UIFrontendA_TextureRegion.TwitterPushed);
 					m_pTwitterButton.SetAutoSizeToRegion(false);
@@ -219,14 +219,14 @@ namespace TractorTrails
 
 			if(m_pText[(int)(AboutTextType.MoreGames)] == null)
 			{
-				m_pText[(int)(AboutTextType.MoreGames)] = MelbeTor.Engine.ObjectSpawnText(pTexture, eObjectCategory.UI, (int)GameDefines.LAYER_UI_MID2);
+				m_pText[(int)(AboutTextType.MoreGames)] = MelbeTor.Engine.ObjectSpawnText(pTexture, eObjectCategory.UI, GameDefines.LAYER_UI_MID2);
 				m_pText[(int)(AboutTextType.MoreGames)].SetJustification(eTextJustifyType.Centre);
 				GameUtils.ApplyGameObjectTextToScaleFactor(m_pText[(int)(AboutTextType.MoreGames)], 0.75f);
 			}
 
 			if(m_pTelrebexButton == null)
 			{
-				m_pTelrebexButton = MelbeTor.Engine.ObjectSpawnSpriteBtn(null, eObjectCategory.UI, (int)GameDefines.LAYER_UI_MID1, 0, null, 0);
+				m_pTelrebexButton = MelbeTor.Engine.ObjectSpawnSpriteBtn(null, eObjectCategory.UI, GameDefines.LAYER_UI_MID1, 0, null, 0);
 				m_pTelrebexButton.SetNormalTexture(Globals.g_pAsset.GetTexture((int)(AssetDefines.Texture.UIFrontendA)), (int)AssetDefines.UIFrontendA_TextureRegion.Telrebex);
 				m_pTelrebexButton.SetSelectedTexture(Globals.g_pAsset.GetTexture((int)(AssetDefines.Texture.UIFrontendA)), (int)AssetDefines.UIFrontendA_TextureRegion.TelrebexPushed);
 				m_pTelrebexButton.SetApplyHalfTexelFix(true);
@@ -237,7 +237,7 @@ namespace TractorTrails
 
 			if(m_pSelratorLogo == null)
 			{
-				m_pSelratorLogo = MelbeTor.Engine.ObjectSpawnSprite(Globals.g_pAsset.GetTexture((int)AssetDefines.Texture.UIFrontendA), eObjectCategory.UI, (int)GameDefines.LAYER_UI_MID1, 0);
+				m_pSelratorLogo = MelbeTor.Engine.ObjectSpawnSprite(Globals.g_pAsset.GetTexture((int)AssetDefines.Texture.UIFrontendA), eObjectCategory.UI, GameDefines.LAYER_UI_MID1, 0);
 				m_pSelratorLogo.SetDisplayedRegion((int)AssetDefines.UIFrontendA_TextureRegion.Logo, true);
 				m_pSelratorLogo.SetApplyHalfTexelFix(true);
 

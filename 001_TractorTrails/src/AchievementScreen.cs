@@ -113,7 +113,7 @@ namespace TractorTrails
 		
 		public override void UIDraw( int layer )
 		{
-			if ( layer == (int)GameDefines.LAYER_UI_FRAMES1 )
+			if ( layer == GameDefines.LAYER_UI_FRAMES1 )
 			{
 				if ( m_pCenterPanel != null )
 				{

@@ -101,9 +101,9 @@ namespace TractorTrails
             Globals.g_pGameManager = this;
             
             MelbeTor.Engine.RegisterExternalUpdateObject(this);
-            MelbeTor.Engine.RegisterExternalDrawUIObject(this, (int)GameDefines.LAYER_UI_DIALOG_FRAMES);
-            MelbeTor.Engine.RegisterExternalDrawUIObject(this, (int)GameDefines.LAYER_UI_SOCIAL_FRAMES);
-            MelbeTor.Engine.RegisterExternalDrawUIObject(this, (int)GameDefines.LAYER_UI_ABOVE_FADE);
+            MelbeTor.Engine.RegisterExternalDrawUIObject(this, GameDefines.LAYER_UI_DIALOG_FRAMES);
+            MelbeTor.Engine.RegisterExternalDrawUIObject(this, GameDefines.LAYER_UI_SOCIAL_FRAMES);
+            MelbeTor.Engine.RegisterExternalDrawUIObject(this, GameDefines.LAYER_UI_ABOVE_FADE);
             MelbeTor.Engine.RegisterExternalTouchHandler(this);
 
             // Create the asset as it'll never change
@@ -1214,7 +1214,7 @@ namespace TractorTrails
 
             if (m_pLoadText == null)
             {
-                m_pLoadText = MelbeTor.Engine.ObjectSpawnText(Globals.g_pAsset.GetTexture((int)AssetDefines.Texture.FarmLoad), eObjectCategory.UI, (int)GameDefines.LAYER_UI_ABOVE_FADE);
+                m_pLoadText = MelbeTor.Engine.ObjectSpawnText(Globals.g_pAsset.GetTexture((int)AssetDefines.Texture.FarmLoad), eObjectCategory.UI, GameDefines.LAYER_UI_ABOVE_FADE);
                 m_pLoadText.SetPosition(config.screenWidth * 0.1f, config.screenHeight * 0.06f, 0.0f);
                 m_pLoadText.SetJustification(eTextJustifyType.Left);
                 m_pLoadText.SetText("0%");
@@ -1223,7 +1223,7 @@ namespace TractorTrails
             
             if (m_pLoadSprite == null)
             {
-                m_pLoadSprite = MelbeTor.Engine.ObjectSpawnSprite(Globals.g_pAsset.GetTexture((int)AssetDefines.Texture.FarmLoad), eObjectCategory.UI, (int)GameDefines.LAYER_UI_ABOVE_FADE, 0);
+                m_pLoadSprite = MelbeTor.Engine.ObjectSpawnSprite(Globals.g_pAsset.GetTexture((int)AssetDefines.Texture.FarmLoad), eObjectCategory.UI, GameDefines.LAYER_UI_ABOVE_FADE, 0);
                 m_pLoadSprite.SetDisplayedRegion(10, false);
                 m_pLoadSprite.SetPosition(config.screenWidth * 0.05f, config.screenHeight * 0.06f, 0.0f);
                 m_pLoadSprite.SetSize(64.0f, 56.0f);
@@ -1253,7 +1253,7 @@ namespace TractorTrails
                 
                 if (m_pFPSText == null)
                 {
-                    m_pFPSText = MelbeTor.Engine.ObjectSpawnText(Globals.g_pAsset.GetTexture((int)AssetDefines.Texture.UIFont), eObjectCategory.UI, (int)GameDefines.LAYER_UI_ABOVE_FADE);
+                    m_pFPSText = MelbeTor.Engine.ObjectSpawnText(Globals.g_pAsset.GetTexture((int)AssetDefines.Texture.UIFont), eObjectCategory.UI, GameDefines.LAYER_UI_ABOVE_FADE);
                     m_pFPSText.SetPosition(config.screenWidth * 0.0125f, config.screenHeight * 0.975f, 0.0f);
                     m_pFPSText.SetJustification(eTextJustifyType.Left);
                 }
@@ -1318,7 +1318,7 @@ namespace TractorTrails
             
             writer.WriteAttributeString("hotRodEnbd", Convert.ToInt32(pGameData.hotRodEnabled).ToString());
             
-            for (int i = 0; i < (int)GameDefines.DATA_MAX_EQUIP_ITEMS; i++)
+            for (int i = 0; i < GameDefines.DATA_MAX_EQUIP_ITEMS; i++)
             {
                 String attrib = new String('\0', 64);
                 attrib = String.Format("itmEqpd{0:D}", i);
@@ -1614,7 +1614,7 @@ namespace TractorTrails
                 pGameData.hotRodEnabled = Convert.ToBoolean(Convert.ToInt32(atrib.Value));
             }
             
-            for (int i = 0; i < (int)GameDefines.DATA_MAX_EQUIP_ITEMS; i++)
+            for (int i = 0; i < GameDefines.DATA_MAX_EQUIP_ITEMS; i++)
             {
                 String attrib = new String('\0', 64);
                 attrib = String.Format("itmEqpd{0:D}", i);
@@ -2340,7 +2340,7 @@ namespace TractorTrails
         
         public int GetItemSlotCount()
         {
-            int count = (int)GameDefines.DATA_MIN_EQUIP_ITEMS;
+            int count = GameDefines.DATA_MIN_EQUIP_ITEMS;
             
             count += GetItemCount(ItemType.ItemSlot);
             
@@ -2933,7 +2933,7 @@ namespace TractorTrails
             if (CanEquipItem(itemType) == true)
             {
                 int equippedCount = 0;
-                for (int i = 0; i < (int)GameDefines.DATA_MAX_EQUIP_ITEMS; i++)
+                for (int i = 0; i < GameDefines.DATA_MAX_EQUIP_ITEMS; i++)
                 {
                     if (m_gameData.itemEquipped[i] == (int)itemType)
                     {
@@ -2943,7 +2943,7 @@ namespace TractorTrails
                 
                 if (equippedCount >= GetItemCount(itemType))
                 {
-                    for (int i = 0; i < (int)GameDefines.DATA_MAX_EQUIP_ITEMS; i++)
+                    for (int i = 0; i < GameDefines.DATA_MAX_EQUIP_ITEMS; i++)
                     {
                         if (m_gameData.itemEquipped[i] == (int)itemType)
                         {
@@ -2978,7 +2978,7 @@ namespace TractorTrails
 
         public void RemoveEquippedItem(int index)
         {
-            if (index < 0 || index >= (int)GameDefines.DATA_MAX_EQUIP_ITEMS)
+            if (index < 0 || index >= GameDefines.DATA_MAX_EQUIP_ITEMS)
             {
                 return;
             }
@@ -2999,7 +2999,7 @@ namespace TractorTrails
             }
             
             int itemTotalEquipped = 0;
-            for (int i = 0; i < (int)GameDefines.DATA_MAX_EQUIP_ITEMS; i++)
+            for (int i = 0; i < GameDefines.DATA_MAX_EQUIP_ITEMS; i++)
             {
                 if (m_gameData.itemEquipped[i] == (int)itemType)
                 {

@@ -212,7 +212,7 @@ namespace TractorTrails
 			{
 				if (m_pItemButtons[i] == null)
 				{
-					m_pItemButtons[i] = (GameObjectSpriteBtn)MelbeTor.Engine.ObjectSpawnSpriteBtn(null, eObjectCategory.UI, (int)GameDefines.LAYER_UI_MID3, 0, null, 0);
+					m_pItemButtons[i] = (GameObjectSpriteBtn)MelbeTor.Engine.ObjectSpawnSpriteBtn(null, eObjectCategory.UI, GameDefines.LAYER_UI_MID3, 0, null, 0);
 					m_pItemButtons[i].SetNormalTexture(Globals.g_pAsset.GetTexture((int)AssetDefines.Texture.UICommon), 24);
 					m_pItemButtons[i].SetSelectedTexture(Globals.g_pAsset.GetTexture((int)AssetDefines.Texture.UICommon), 24);
 					m_pItemButtons[i].SetAlpha(0.0f);
@@ -222,14 +222,14 @@ namespace TractorTrails
 				}
 				if (m_pItem[i] == null)
 				{
-					m_pItem[i] = MelbeTor.Engine.ObjectSpawnSprite(Globals.g_pAsset.GetTexture((int)AssetDefines.Texture.UICommon), eObjectCategory.UI, (int)GameDefines.LAYER_UI_INFO, 0);
+					m_pItem[i] = MelbeTor.Engine.ObjectSpawnSprite(Globals.g_pAsset.GetTexture((int)AssetDefines.Texture.UICommon), eObjectCategory.UI, GameDefines.LAYER_UI_INFO, 0);
 					m_pItem[i].SetAlpha(0.0f);
 					m_pItem[i].SetClickable(false);
 				}
 			}
 			if (m_pItemSelect == null)
 			{
-				m_pItemSelect = MelbeTor.Engine.ObjectSpawnSprite(Globals.g_pAsset.GetTexture((int)AssetDefines.Texture.UICommon), eObjectCategory.UI, (int)GameDefines.LAYER_UI_INFO, 0);
+				m_pItemSelect = MelbeTor.Engine.ObjectSpawnSprite(Globals.g_pAsset.GetTexture((int)AssetDefines.Texture.UICommon), eObjectCategory.UI, GameDefines.LAYER_UI_INFO, 0);
 				m_pItemSelect.SetDisplayedRegion(56);
 				m_pItemSelect.SetAlpha(0.0f);
 				m_pItemSelect.SetClickable(false);
@@ -238,7 +238,7 @@ namespace TractorTrails
 			}
 			if (m_pSlideButton == null)
 			{
-				m_pSlideButton = (GameObjectSpriteBtn)MelbeTor.Engine.ObjectSpawnSpriteBtn(null, eObjectCategory.UI, (int)GameDefines.LAYER_UI_INFO, 0, null, 0);
+				m_pSlideButton = (GameObjectSpriteBtn)MelbeTor.Engine.ObjectSpawnSpriteBtn(null, eObjectCategory.UI, GameDefines.LAYER_UI_INFO, 0, null, 0);
 				m_pSlideButton.SetNormalTexture(Globals.g_pAsset.GetTexture((int)AssetDefines.Texture.UICommon), 127);
 				m_pSlideButton.SetSelectedTexture(Globals.g_pAsset.GetTexture((int)AssetDefines.Texture.UICommon), 128);
 				m_pSlideButton.SetAlpha(0.0f);

@@ -65,7 +65,7 @@ namespace TractorTrails
 		{
 			if (m_pRetryButton == null)
 			{
-				m_pRetryButton = MelbeTor.Engine.ObjectSpawnSpriteBtn(null, eObjectCategory.UI, (int)GameDefines.LAYER_UI_MID2, 0, null, 0);
+				m_pRetryButton = MelbeTor.Engine.ObjectSpawnSpriteBtn(null, eObjectCategory.UI, GameDefines.LAYER_UI_MID2, 0, null, 0);
 				m_pRetryButton.SetNormalTexture(Globals.g_pAsset.GetTexture((int)AssetDefines.Texture.UICommon), (int)AssetDefines.UICommon_TextureRegion.Retry);
 				m_pRetryButton.SetSelectedTexture(Globals.g_pAsset.GetTexture((int)AssetDefines.Texture.UICommon), (int)AssetDefines.UICommon_TextureRegion.RetryPushed);
 				m_pRetryButton.SetAutoSizeToRegion(false);
@@ -73,7 +73,7 @@ namespace TractorTrails
 			}
 			if (m_pShopButton == null)
 			{
-				m_pShopButton = MelbeTor.Engine.ObjectSpawnSpriteBtn(null, eObjectCategory.UI, (int)GameDefines.LAYER_UI_MID2, 0, null, 0);
+				m_pShopButton = MelbeTor.Engine.ObjectSpawnSpriteBtn(null, eObjectCategory.UI, GameDefines.LAYER_UI_MID2, 0, null, 0);
 				m_pShopButton.SetNormalTexture(Globals.g_pAsset.GetTexture((int)AssetDefines.Texture.UICommon), (int)AssetDefines.UICommon_TextureRegion.Shop);
 				m_pShopButton.SetSelectedTexture(Globals.g_pAsset.GetTexture((int)AssetDefines.Texture.UICommon), (int)AssetDefines.UICommon_TextureRegion.ShopPushed);
 				m_pShopButton.SetAutoSizeToRegion(false);
@@ -81,7 +81,7 @@ namespace TractorTrails
 			}
 			if (m_pLevelSelectButton == null)
 			{
-				m_pLevelSelectButton = MelbeTor.Engine.ObjectSpawnSpriteBtn(null, eObjectCategory.UI, (int)GameDefines.LAYER_UI_MID2, 0, null, 0);
+				m_pLevelSelectButton = MelbeTor.Engine.ObjectSpawnSpriteBtn(null, eObjectCategory.UI, GameDefines.LAYER_UI_MID2, 0, null, 0);
 				m_pLevelSelectButton.SetNormalTexture(Globals.g_pAsset.GetTexture((int)AssetDefines.Texture.UICommon), (int)AssetDefines.UICommon_TextureRegion.Levels);
 				m_pLevelSelectButton.SetSelectedTexture(Globals.g_pAsset.GetTexture((int)AssetDefines.Texture.UICommon), (int)AssetDefines.UICommon_TextureRegion.LevelsPushed);
 				m_pLevelSelectButton.SetAutoSizeToRegion(false);
@@ -89,7 +89,7 @@ namespace TractorTrails
 			}
 			if (m_pNextButton == null)
 			{
-				m_pNextButton = MelbeTor.Engine.ObjectSpawnSpriteBtn(null, eObjectCategory.UI, (int)GameDefines.LAYER_UI_MID2, 0, null, 0);
+				m_pNextButton = MelbeTor.Engine.ObjectSpawnSpriteBtn(null, eObjectCategory.UI, GameDefines.LAYER_UI_MID2, 0, null, 0);
 				m_pNextButton.SetNormalTexture(Globals.g_pAsset.GetTexture((int)AssetDefines.Texture.UICommon), (int)AssetDefines.UICommon_TextureRegion.Next);
 				m_pNextButton.SetSelectedTexture(Globals.g_pAsset.GetTexture((int)AssetDefines.Texture.UICommon), (int)AssetDefines.UICommon_TextureRegion.NextPushed);
 				m_pNextButton.SetAutoSizeToRegion(false);
@@ -101,7 +101,7 @@ namespace TractorTrails
 			}
 			if (m_pLock == null)
 			{
-				m_pLock = MelbeTor.Engine.ObjectSpawnSprite(Globals.g_pAsset.GetTexture((int)AssetDefines.Texture.UICommon), eObjectCategory.UI, (int)GameDefines.LAYER_UI_MID2, 0);
+				m_pLock = MelbeTor.Engine.ObjectSpawnSprite(Globals.g_pAsset.GetTexture((int)AssetDefines.Texture.UICommon), eObjectCategory.UI, GameDefines.LAYER_UI_MID2, 0);
 				m_pLock.SetDisplayedRegion((int)AssetDefines.UICommon_TextureRegion.Lock, false);
 				GameUtils.ApplyGameObjectSpriteToScaleFactor(m_pLock, (int)AssetDefines.UICommon_TextureRegion.Lock, 1.0f);
 			}

@@ -64,10 +64,10 @@ namespace TractorTrails
 			Globals.g_pLevelManager = this;
 			
 			MelbeTor.Engine.RegisterExternalUpdateObject (this);
-			MelbeTor.Engine.RegisterExternalDrawObject (this, (int)GameDefines.LAYER_WORLD);
-			MelbeTor.Engine.RegisterExternalDrawUIObject (this, (int)GameDefines.LAYER_UI_BACKGROUND2);
-			MelbeTor.Engine.RegisterExternalDrawUIObject (this, (int)GameDefines.LAYER_UI_MID1);
-			MelbeTor.Engine.RegisterExternalDrawUIObject (this, (int)GameDefines.LAYER_UI_FOREGOUND1);
+			MelbeTor.Engine.RegisterExternalDrawObject (this, GameDefines.LAYER_WORLD);
+			MelbeTor.Engine.RegisterExternalDrawUIObject (this, GameDefines.LAYER_UI_BACKGROUND2);
+			MelbeTor.Engine.RegisterExternalDrawUIObject (this, GameDefines.LAYER_UI_MID1);
+			MelbeTor.Engine.RegisterExternalDrawUIObject (this, GameDefines.LAYER_UI_FOREGOUND1);
 			
 			m_pCamera = null;
 			m_pWorld = null;

@@ -306,7 +306,7 @@ namespace TractorTrails
 
         public override void UIDraw(int layer)
         {
-            if (layer == (int)GameDefines.LAYER_UI_FOREGOUND1)
+            if (layer == GameDefines.LAYER_UI_FOREGOUND1)
             {
                 PSSGfxContext gfxCont = MelbeTorPSS.GfxContext;
                 if (gfxCont == null)

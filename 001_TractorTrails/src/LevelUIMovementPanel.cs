@@ -47,7 +47,7 @@ namespace TractorTrails
 		    for (int i=0; i<8; i++) {
                 if (m_pDirections[i] == null)
                 {
-                    m_pDirections[i] = MelbeTor.Engine.ObjectSpawnSprite(Globals.g_pAsset.GetTexture(AssetDefines.Texture.UICommon), eObjectCategory.UI, (int)GameDefines.LAYER_UI_BACKGROUND1, 0);
+                    m_pDirections[i] = MelbeTor.Engine.ObjectSpawnSprite(Globals.g_pAsset.GetTexture(AssetDefines.Texture.UICommon), eObjectCategory.UI, GameDefines.LAYER_UI_BACKGROUND1, 0);
                     if (i == 0) m_pDirections[i].SetDisplayedRegion((int)AssetDefines.UICommon_TextureRegion.DirectionNow, true);
                     else m_pDirections[i].SetDisplayedRegion((int)AssetDefines.UICommon_TextureRegion.Direction, true);
                     m_pDirections[i].SetApplyHalfTexelFix(true);

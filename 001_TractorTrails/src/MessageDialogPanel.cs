@@ -126,7 +126,7 @@ namespace TractorTrails
             {
                 if (m_pMessageText[i] == null)
                 {
-                    m_pMessageText[i] = MelbeTor.Engine.ObjectSpawnText(Globals.g_pAsset.GetTexture(AssetDefines.Texture.UIFont), eObjectCategory.UI, (int)GameDefines.LAYER_UI_DIALOG);
+                    m_pMessageText[i] = MelbeTor.Engine.ObjectSpawnText(Globals.g_pAsset.GetTexture(AssetDefines.Texture.UIFont), eObjectCategory.UI, GameDefines.LAYER_UI_DIALOG);
                     m_pMessageText[i].SetJustification(eTextJustifyType.Left);
                     GameUtils.ApplyGameObjectTextToScaleFactor(m_pMessageText[i], 0.95f);
                 }
@@ -136,7 +136,7 @@ namespace TractorTrails
 
 			if (m_pCharacter == null)
             {
-                m_pCharacter = MelbeTor.Engine.ObjectSpawnSprite(Globals.g_pAsset.GetTexture(AssetDefines.Texture.UICommon), eObjectCategory.UI, (int)GameDefines.LAYER_UI_DIALOG, 0);
+                m_pCharacter = MelbeTor.Engine.ObjectSpawnSprite(Globals.g_pAsset.GetTexture(AssetDefines.Texture.UICommon), eObjectCategory.UI, GameDefines.LAYER_UI_DIALOG, 0);
                 m_pCharacter.SetApplyHalfTexelFix(true);
 			}
 
@@ -144,7 +144,7 @@ namespace TractorTrails
 
 			if (m_pYesButton == null)
             {
-                m_pYesButton = MelbeTor.Engine.ObjectSpawnSpriteBtn(null, eObjectCategory.UI, (int)GameDefines.LAYER_UI_DIALOG, 0, null, 0);
+                m_pYesButton = MelbeTor.Engine.ObjectSpawnSpriteBtn(null, eObjectCategory.UI, GameDefines.LAYER_UI_DIALOG, 0, null, 0);
                 m_pYesButton.SetNormalTexture(Globals.g_pAsset.GetTexture(AssetDefines.Texture.UICommon), 102);
                 m_pYesButton.SetSelectedTexture(Globals.g_pAsset.GetTexture(AssetDefines.Texture.UICommon), 103);
                 m_pYesButton.SetAutoSizeToRegion(false);
@@ -153,7 +153,7 @@ namespace TractorTrails
 
 			if (m_pNoButton == null)
             {
-                m_pNoButton = MelbeTor.Engine.ObjectSpawnSpriteBtn(null, eObjectCategory.UI, (int)GameDefines.LAYER_UI_DIALOG, 0, null, 0);
+                m_pNoButton = MelbeTor.Engine.ObjectSpawnSpriteBtn(null, eObjectCategory.UI, GameDefines.LAYER_UI_DIALOG, 0, null, 0);
                 m_pNoButton.SetNormalTexture(Globals.g_pAsset.GetTexture(AssetDefines.Texture.UICommon), 104);
                 m_pNoButton.SetSelectedTexture(Globals.g_pAsset.GetTexture(AssetDefines.Texture.UICommon), 105);
                 m_pNoButton.SetAutoSizeToRegion(false);
@@ -162,7 +162,7 @@ namespace TractorTrails
 
 			if (m_pNextButton == null)
             {
-                m_pNextButton = MelbeTor.Engine.ObjectSpawnSpriteBtn(null, eObjectCategory.UI, (int)GameDefines.LAYER_UI_DIALOG, 0, null, 0);
+                m_pNextButton = MelbeTor.Engine.ObjectSpawnSpriteBtn(null, eObjectCategory.UI, GameDefines.LAYER_UI_DIALOG, 0, null, 0);
                 m_pNextButton.SetNormalTexture(Globals.g_pAsset.GetTexture(AssetDefines.Texture.UICommon), 108);
                 m_pNextButton.SetSelectedTexture(Globals.g_pAsset.GetTexture(AssetDefines.Texture.UICommon), 109);
                 m_pNextButton.SetAlpha(0.0f);

@@ -220,14 +220,14 @@ namespace TractorTrails
 		
 		public override void UIDraw( int layer )
 		{
-			if ( layer == (int)GameDefines.LAYER_UI_DIALOG_FRAMES )
+			if ( layer == GameDefines.LAYER_UI_DIALOG_FRAMES )
 			{
 				if ( m_pMessageDialog != null )
 				{
 					m_pMessageDialog.DrawFrame();
 				}
 			}
-			else if ( layer == (int)GameDefines.LAYER_UI_SOCIAL_FRAMES )
+			else if ( layer == GameDefines.LAYER_UI_SOCIAL_FRAMES )
 			{
 				if ( m_pMessageNotify != null )
 				{

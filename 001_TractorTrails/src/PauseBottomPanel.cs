@@ -100,7 +100,7 @@ namespace TractorTrails
             // create attributes
             if (m_pMusicButton == null)
             {
-                m_pMusicButton = MelbeTor.Engine.ObjectSpawnSpriteBtn(null, eObjectCategory.UI, (int)GameDefines.LAYER_UI_MID2, 0);
+                m_pMusicButton = MelbeTor.Engine.ObjectSpawnSpriteBtn(null, eObjectCategory.UI, GameDefines.LAYER_UI_MID2, 0);
                 if (gameData.musicMute)
                     m_pMusicButton.SetNormalTexture(Globals.g_pAsset.GetTexture(AssetDefines.Texture.UICommon), (int)AssetDefines.UICommon_TextureRegion.MusicMute);
                 else
@@ -112,7 +112,7 @@ namespace TractorTrails
 
             if (m_pSoundButton == null)
             {
-                m_pSoundButton = MelbeTor.Engine.ObjectSpawnSpriteBtn(null, eObjectCategory.UI, (int)GameDefines.LAYER_UI_MID2, 0);
+                m_pSoundButton = MelbeTor.Engine.ObjectSpawnSpriteBtn(null, eObjectCategory.UI, GameDefines.LAYER_UI_MID2, 0);
                 if (gameData.soundMute)
                     m_pSoundButton.SetNormalTexture(Globals.g_pAsset.GetTexture(AssetDefines.Texture.UICommon), (int)AssetDefines.UICommon_TextureRegion.SoundMute);
                 else
@@ -125,7 +125,7 @@ namespace TractorTrails
             Social social = Globals.g_pGameManager.GetSocial();
             if ((social != null) && social.CanSupportiGameCenter() && (m_pGCButton == null))
             {
-                m_pGCButton = MelbeTor.Engine.ObjectSpawnSpriteBtn(null, eObjectCategory.UI, (int)GameDefines.LAYER_UI_MID2, 0);
+                m_pGCButton = MelbeTor.Engine.ObjectSpawnSpriteBtn(null, eObjectCategory.UI, GameDefines.LAYER_UI_MID2, 0);
                 m_pGCButton.SetNormalTexture(Globals.g_pAsset.GetTexture(AssetDefines.Texture.UICommon), (int)AssetDefines.UICommon_TextureRegion.GameCenter);
                 m_pGCButton.SetSelectedTexture(Globals.g_pAsset.GetTexture(AssetDefines.Texture.UICommon), (int)AssetDefines.UICommon_TextureRegion.GameCenterPushed);
                 m_pGCButton.SetAutoSizeToRegion(false);
@@ -137,7 +137,7 @@ namespace TractorTrails
 
             if (m_pTree == null)
             {
-                m_pTree = MelbeTor.Engine.ObjectSpawnSprite(Globals.g_pAsset.GetTexture(AssetDefines.Texture.UICommon), eObjectCategory.UI, (int)GameDefines.LAYER_UI_MID2, 0);
+                m_pTree = MelbeTor.Engine.ObjectSpawnSprite(Globals.g_pAsset.GetTexture(AssetDefines.Texture.UICommon), eObjectCategory.UI, GameDefines.LAYER_UI_MID2, 0);
                 m_pTree.SetDisplayedRegion((int)AssetDefines.UICommon_TextureRegion.IconTree, true);
                 m_pTree.SetApplyHalfTexelFix(true);
                 m_pTree.SetAlpha(0.0f);
@@ -146,14 +146,14 @@ namespace TractorTrails
 
             if (m_pTreeCount == null)
             {
-                m_pTreeCount = MelbeTor.Engine.ObjectSpawnText(Globals.g_pAsset.GetTexture(AssetDefines.Texture.UIFont), eObjectCategory.UI, (int)GameDefines.LAYER_UI_MID2);
+                m_pTreeCount = MelbeTor.Engine.ObjectSpawnText(Globals.g_pAsset.GetTexture(AssetDefines.Texture.UIFont), eObjectCategory.UI, GameDefines.LAYER_UI_MID2);
                 m_pTreeCount.SetJustification(eTextJustifyType.Left);
                 GameUtils.ApplyGameObjectTextToScaleFactor(m_pTreeCount);
             }
 
             if (m_pTimeIcon == null)
             {
-                m_pTimeIcon = MelbeTor.Engine.ObjectSpawnSprite(Globals.g_pAsset.GetTexture(AssetDefines.Texture.UICommon), eObjectCategory.UI, (int)GameDefines.LAYER_UI_MID2, 0);
+                m_pTimeIcon = MelbeTor.Engine.ObjectSpawnSprite(Globals.g_pAsset.GetTexture(AssetDefines.Texture.UICommon), eObjectCategory.UI, GameDefines.LAYER_UI_MID2, 0);
                 m_pTimeIcon.SetDisplayedRegion((int)AssetDefines.UICommon_TextureRegion.IconClock, true);
                 m_pTimeIcon.SetApplyHalfTexelFix(true);
                 m_pTimeIcon.SetAlpha(0.0f);
@@ -163,7 +163,7 @@ namespace TractorTrails
             if (m_pTimeToBeat == null)
             {
                 c.Set(0.95f, 0.95f, 0.60f, 1.0f);
-                m_pTimeToBeat = MelbeTor.Engine.ObjectSpawnText(Globals.g_pAsset.GetTexture(AssetDefines.Texture.UIFont), eObjectCategory.UI, (int)GameDefines.LAYER_UI_MID2);
+                m_pTimeToBeat = MelbeTor.Engine.ObjectSpawnText(Globals.g_pAsset.GetTexture(AssetDefines.Texture.UIFont), eObjectCategory.UI, GameDefines.LAYER_UI_MID2);
                 m_pTimeToBeat.SetJustification(eTextJustifyType.Right);
                 m_pTimeToBeat.SetColor(c);
                 GameUtils.ApplyGameObjectTextToScaleFactor(m_pTimeToBeat, 0.8f);
@@ -171,7 +171,7 @@ namespace TractorTrails
 
             if (m_pTime == null)
             {
-                m_pTime = MelbeTor.Engine.ObjectSpawnText(Globals.g_pAsset.GetTexture(AssetDefines.Texture.UIFont), eObjectCategory.UI, (int)GameDefines.LAYER_UI_MID2);
+                m_pTime = MelbeTor.Engine.ObjectSpawnText(Globals.g_pAsset.GetTexture(AssetDefines.Texture.UIFont), eObjectCategory.UI, GameDefines.LAYER_UI_MID2);
                 m_pTime.SetJustification(eTextJustifyType.Right);
                 GameUtils.ApplyGameObjectTextToScaleFactor(m_pTime, 0.8f);
             }

@@ -48,7 +48,7 @@ namespace TractorTrails
 			if (m_pName == null) 
 			{
 				m_pName = MelbeTor.Engine.ObjectSpawnText(Globals.g_pAsset.GetTexture((int)AssetDefines.Texture.UIFont), 
-				                eObjectCategory.UI, (int)GameDefines.LAYER_UI_MID2);
+				                eObjectCategory.UI, GameDefines.LAYER_UI_MID2);
 				m_pName.SetText(GameUtils.MLT("Profile & Options"));
 				m_pName.SetJustification(eTextJustifyType.Centre);
 				GameUtils.ApplyGameObjectTextToScaleFactor(m_pName, 1.0f);

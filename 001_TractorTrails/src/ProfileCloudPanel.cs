@@ -73,7 +73,7 @@ namespace TractorTrails
 				
 				partData.Init();	
 				
-				partData.layer = (int)GameDefines.LAYER_UI_FOREGOUND1;
+				partData.layer = GameDefines.LAYER_UI_FOREGOUND1;
 				
 				int[] region = new int[3]
 				{

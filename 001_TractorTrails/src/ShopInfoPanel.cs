@@ -114,14 +114,14 @@ namespace TractorTrails
 
 			if(m_pIcon == null)
 			{
-				m_pIcon = MelbeTor.Engine.ObjectSpawnSprite(Globals.g_pAsset.GetTexture(AssetDefines.Texture.UICommon), eObjectCategory.UI, (int)GameDefines.LAYER_UI_MID2, 0);
+				m_pIcon = MelbeTor.Engine.ObjectSpawnSprite(Globals.g_pAsset.GetTexture(AssetDefines.Texture.UICommon), eObjectCategory.UI, GameDefines.LAYER_UI_MID2, 0);
 				m_pIcon.SetDisplayedRegion(GameDefines.g_itemInfoList.list[m_itemIndex].buttonRegion, true);
 				m_pIcon.SetApplyHalfTexelFix(true);
 				GameUtils.ApplyGameObjectSpriteToScaleFactor(m_pIcon, GameDefines.g_itemInfoList.list[m_itemIndex].buttonRegion);
 			}
 			if(m_pClose == null)
 			{
-				m_pClose = MelbeTor.Engine.ObjectSpawnSpriteBtn(null, eObjectCategory.UI, (int)GameDefines.LAYER_UI_MID2, 0, null, 0);
+				m_pClose = MelbeTor.Engine.ObjectSpawnSpriteBtn(null, eObjectCategory.UI, GameDefines.LAYER_UI_MID2, 0, null, 0);
 				m_pClose.SetAutoSizeToRegion(true);
 				m_pClose.SetNormalTexture(Globals.g_pAsset.GetTexture(AssetDefines.Texture.UICommon), 26);
 				m_pClose.SetSelectedTexture(Globals.g_pAsset.GetTexture(AssetDefines.Texture.UICommon), 27);
@@ -130,7 +130,7 @@ namespace TractorTrails
 			}
 			if(m_pText == null)
 			{
-				m_pText = MelbeTor.Engine.ObjectSpawnText(Globals.g_pAsset.GetTexture(AssetDefines.Texture.UIFont), eObjectCategory.UI, (int)GameDefines.LAYER_UI_MID2);
+				m_pText = MelbeTor.Engine.ObjectSpawnText(Globals.g_pAsset.GetTexture(AssetDefines.Texture.UIFont), eObjectCategory.UI, GameDefines.LAYER_UI_MID2);
 				m_pText.SetText(GameUtils.MLT(GameDefines.g_itemInfoList.list[m_itemIndex].name));
 				m_pText.SetJustification(eTextJustifyType.Centre);
 				GameUtils.ApplyGameObjectTextToScaleFactor(m_pText);
@@ -141,7 +141,7 @@ namespace TractorTrails
 				{
 					text = string.Format("{0:D}", Globals.g_pGameManager.GetItemCost((ItemType)m_itemIndex));
 				}
-				m_pCoinNumText = MelbeTor.Engine.ObjectSpawnText(Globals.g_pAsset.GetTexture(AssetDefines.Texture.UICommon), eObjectCategory.UI, (int)GameDefines.LAYER_UI_MID2);	//non standard font
+				m_pCoinNumText = MelbeTor.Engine.ObjectSpawnText(Globals.g_pAsset.GetTexture(AssetDefines.Texture.UICommon), eObjectCategory.UI, GameDefines.LAYER_UI_MID2);	//non standard font
 				m_pCoinNumText.SetText(text);
 				m_pCoinNumText.SetJustification(eTextJustifyType.Right);
 				m_pCoinNumText.SetApplyHalfTexelFix(true);
@@ -149,7 +149,7 @@ namespace TractorTrails
 			}
 			if(m_pMax == null)
 			{
-				m_pMax = MelbeTor.Engine.ObjectSpawnSprite(Globals.g_pAsset.GetTexture(AssetDefines.Texture.UICommon), eObjectCategory.UI, (int)GameDefines.LAYER_UI_MID2, 0);
+				m_pMax = MelbeTor.Engine.ObjectSpawnSprite(Globals.g_pAsset.GetTexture(AssetDefines.Texture.UICommon), eObjectCategory.UI, GameDefines.LAYER_UI_MID2, 0);
 				m_pMax.SetDisplayedRegion(86, false);
 				m_pMax.SetApplyHalfTexelFix(true);
 				GameUtils.ApplyGameObjectSpriteToScaleFactor(m_pMax, 86, 0.5f);
@@ -162,7 +162,7 @@ namespace TractorTrails
 					width = pTexture.GetRegionSourceWidth(118) * 0.5f;
 					pTexture.GetRegionSourceHeight(118);
 				}
-				m_pCoin = MelbeTor.Engine.ObjectSpawnSprite(pTexture, eObjectCategory.UI, (int)GameDefines.LAYER_UI_MID2, 0);
+				m_pCoin = MelbeTor.Engine.ObjectSpawnSprite(pTexture, eObjectCategory.UI, GameDefines.LAYER_UI_MID2, 0);
 				m_pCoin.SetDisplayedRegion(118, false);
 				m_pCoin.SetApplyHalfTexelFix(true);
 				GameUtils.ApplyGameObjectSpriteToScaleFactor(m_pCoin, 118, 0.5f);
@@ -171,18 +171,18 @@ namespace TractorTrails
 			{
 				if(m_pDescriptionText[i] == null)
 				{
-					m_pDescriptionText[i] = MelbeTor.Engine.ObjectSpawnText(Globals.g_pAsset.GetTexture(AssetDefines.Texture.UIFont), eObjectCategory.UI, (int)GameDefines.LAYER_UI_MID2);
+					m_pDescriptionText[i] = MelbeTor.Engine.ObjectSpawnText(Globals.g_pAsset.GetTexture(AssetDefines.Texture.UIFont), eObjectCategory.UI, GameDefines.LAYER_UI_MID2);
 					m_pDescriptionText[i].SetJustification(eTextJustifyType.Left);
 					GameUtils.ApplyGameObjectTextToScaleFactor(m_pDescriptionText[i]);
 				}
 			}
 			width = (368.0f * pScaleFactor);
 			Utils.SetTextWithWidth(m_pDescriptionText, 5, width, GameUtils.MLT(GameDefines.g_itemInfoList.list[m_itemIndex].description));
-			if((GameDefines.g_itemInfoList.list[m_itemIndex].flag & (int)GameDefines.ITEM_FLAG_EQUIP) == (int)GameDefines.ITEM_FLAG_EQUIP)
+			if((GameDefines.g_itemInfoList.list[m_itemIndex].flag & GameDefines.ITEM_FLAG_EQUIP) == GameDefines.ITEM_FLAG_EQUIP)
 			{
 				if(m_pEquipButton == null)
 				{
-					m_pEquipButton = MelbeTor.Engine.ObjectSpawnSpriteBtn(null, eObjectCategory.UI, (int)GameDefines.LAYER_UI_MID2, 0, null, 0);
+					m_pEquipButton = MelbeTor.Engine.ObjectSpawnSpriteBtn(null, eObjectCategory.UI, GameDefines.LAYER_UI_MID2, 0, null, 0);
 					m_pEquipButton.SetAutoSizeToRegion(true);
 					m_pEquipButton.SetNormalTexture(Globals.g_pAsset.GetTexture(AssetDefines.Texture.UIFrontendA), 60);
 					m_pEquipButton.SetSelectedTexture(Globals.g_pAsset.GetTexture(AssetDefines.Texture.UIFrontendA), 61);
@@ -191,7 +191,7 @@ namespace TractorTrails
 				}
 				if(m_pEquipText == null)
 				{
-					m_pEquipText = MelbeTor.Engine.ObjectSpawnText(Globals.g_pAsset.GetTexture(AssetDefines.Texture.UIFont), eObjectCategory.UI, (int)GameDefines.LAYER_UI_MID2);
+					m_pEquipText = MelbeTor.Engine.ObjectSpawnText(Globals.g_pAsset.GetTexture(AssetDefines.Texture.UIFont), eObjectCategory.UI, GameDefines.LAYER_UI_MID2);
 					m_pEquipText.SetText(GameUtils.MLT("Equip"));
 					m_pEquipText.SetJustification(eTextJustifyType.Centre);
 					GameUtils.ApplyGameObjectTextToScaleFactor(m_pEquipText);
@@ -199,7 +199,7 @@ namespace TractorTrails
 			}
 			if(m_pBuyButton == null)
 			{
-				m_pBuyButton = MelbeTor.Engine.ObjectSpawnSpriteBtn(null, eObjectCategory.UI, (int)GameDefines.LAYER_UI_MID2, 0, null, 0);
+				m_pBuyButton = MelbeTor.Engine.ObjectSpawnSpriteBtn(null, eObjectCategory.UI, GameDefines.LAYER_UI_MID2, 0, null, 0);
 				m_pBuyButton.SetAutoSizeToRegion(true);
 				m_pBuyButton.SetNormalTexture(Globals.g_pAsset.GetTexture(AssetDefines.Texture.UIFrontendA), 60);
 				m_pBuyButton.SetSelectedTexture(Globals.g_pAsset.GetTexture(AssetDefines.Texture.UIFrontendA), 61);
@@ -208,7 +208,7 @@ namespace TractorTrails
 			}
 			if(m_pBuyText == null)
 			{
-				if((GameDefines.g_itemInfoList.list[m_itemIndex].flag & (int)GameDefines.ITEM_FLAG_UPGRADE) == (int)GameDefines.ITEM_FLAG_UPGRADE)
+				if((GameDefines.g_itemInfoList.list[m_itemIndex].flag & GameDefines.ITEM_FLAG_UPGRADE) == GameDefines.ITEM_FLAG_UPGRADE)
 				{
 					text = GameUtils.MLT("Upgrade");
 				}
@@ -216,16 +216,16 @@ namespace TractorTrails
 				{
 					text = GameUtils.MLT("Buy");
 				}
-				m_pBuyText = MelbeTor.Engine.ObjectSpawnText(Globals.g_pAsset.GetTexture(AssetDefines.Texture.UIFont), eObjectCategory.UI, (int)GameDefines.LAYER_UI_MID2);
+				m_pBuyText = MelbeTor.Engine.ObjectSpawnText(Globals.g_pAsset.GetTexture(AssetDefines.Texture.UIFont), eObjectCategory.UI, GameDefines.LAYER_UI_MID2);
 				m_pBuyText.SetText(text);
 				m_pBuyText.SetJustification(eTextJustifyType.Centre);
 				GameUtils.ApplyGameObjectTextToScaleFactor(m_pBuyText);
 			}
-			if((GameDefines.g_itemInfoList.list[m_itemIndex].flag & (int)GameDefines.ITEM_FLAG_UPGRADE_CHOICE) == (int)GameDefines.ITEM_FLAG_UPGRADE_CHOICE)
+			if((GameDefines.g_itemInfoList.list[m_itemIndex].flag & GameDefines.ITEM_FLAG_UPGRADE_CHOICE) == GameDefines.ITEM_FLAG_UPGRADE_CHOICE)
 			{
 				if(m_pEnableButton == null)
 				{
-					m_pEnableButton = MelbeTor.Engine.ObjectSpawnSpriteBtn(null, eObjectCategory.UI, (int)GameDefines.LAYER_UI_MID2, 0, null, 0);
+					m_pEnableButton = MelbeTor.Engine.ObjectSpawnSpriteBtn(null, eObjectCategory.UI, GameDefines.LAYER_UI_MID2, 0, null, 0);
 					m_pEnableButton.SetAutoSizeToRegion(true);
 					m_pEnableButton.SetNormalTexture(Globals.g_pAsset.GetTexture(AssetDefines.Texture.UIFrontendA), 60);
 					m_pEnableButton.SetSelectedTexture(Globals.g_pAsset.GetTexture(AssetDefines.Texture.UIFrontendA), 61);
@@ -234,20 +234,20 @@ namespace TractorTrails
 				}
 				if(m_pEnableText == null)
 				{
-					m_pEnableText = MelbeTor.Engine.ObjectSpawnText(Globals.g_pAsset.GetTexture(AssetDefines.Texture.UIFont), eObjectCategory.UI, (int)GameDefines.LAYER_UI_MID2);
+					m_pEnableText = MelbeTor.Engine.ObjectSpawnText(Globals.g_pAsset.GetTexture(AssetDefines.Texture.UIFont), eObjectCategory.UI, GameDefines.LAYER_UI_MID2);
 					m_pEnableText.SetText(GameUtils.MLT("Enable"));
 					m_pEnableText.SetJustification(eTextJustifyType.Centre);
 					GameUtils.ApplyGameObjectTextToScaleFactor(m_pEnableText);
 				}
 				if(m_pEnableTick == null)
 				{
-					m_pEnableTick = MelbeTor.Engine.ObjectSpawnSprite(Globals.g_pAsset.GetTexture(AssetDefines.Texture.UICommon), eObjectCategory.UI, (int)GameDefines.LAYER_UI_MID2, 0);
+					m_pEnableTick = MelbeTor.Engine.ObjectSpawnSprite(Globals.g_pAsset.GetTexture(AssetDefines.Texture.UICommon), eObjectCategory.UI, GameDefines.LAYER_UI_MID2, 0);
 				}
 				SetTickRegion();
 			}
 			if(m_pItemNumText == null)
 			{
-				m_pItemNumText = MelbeTor.Engine.ObjectSpawnText(Globals.g_pAsset.GetTexture(AssetDefines.Texture.UIFont), eObjectCategory.UI, (int)GameDefines.LAYER_UI_MID3);
+				m_pItemNumText = MelbeTor.Engine.ObjectSpawnText(Globals.g_pAsset.GetTexture(AssetDefines.Texture.UIFont), eObjectCategory.UI, GameDefines.LAYER_UI_MID3);
 				m_pItemNumText.SetJustification(eTextJustifyType.Centre);
 				GameUtils.ApplyGameObjectTextToScaleFactor(m_pItemNumText);
 			}
