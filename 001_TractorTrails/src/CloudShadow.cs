@@ -71,7 +71,7 @@ namespace TractorTrails
 
         public void Update(float TElapse)
         {
-            DataTexture pAsset = Globals.g_pAsset.GetTexture(14);
+            DataTexture pAsset = Globals.g_pAsset.GetTexture(AssetDefines.Texture.Clouds);
             if(pAsset == null) return;
 
             m_speedChangeTime -= TElapse;
@@ -183,7 +183,7 @@ namespace TractorTrails
             PSSGfxContext context = MelbeTorPSS.GfxContext;
             if(context == null) return;
 
-            DataTexture pAsset = Globals.g_pAsset.GetTexture(14);
+            DataTexture pAsset = Globals.g_pAsset.GetTexture(AssetDefines.Texture.Clouds);
             if(pAsset != null)
             {
                 OEColor4 color = new OEColor4();

@@ -53,7 +53,7 @@ namespace TractorTrails
         {
             if ( m_updateTexture )
             {
-                DataTexture asset = Globals.g_pAsset.GetTexture(13);
+                DataTexture asset = Globals.g_pAsset.GetTexture(AssetDefines.Texture.Generic);
                 if ( asset != null )
                 {
                     asset.GetRegionCoords(0, m_focusTexCoords);
@@ -84,7 +84,7 @@ namespace TractorTrails
 
         public virtual void Draw()
         {
-            DataTexture asset = Globals.g_pAsset.GetTexture(13);
+            DataTexture asset = Globals.g_pAsset.GetTexture(AssetDefines.Texture.Generic);
             if ( asset == null )
             {
                 return;

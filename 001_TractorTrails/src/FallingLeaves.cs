@@ -69,7 +69,7 @@ namespace TractorTrails
                 particleFlatData.layer = 4;
                 particleFlatData.stateCount = 3;
 
-                particleFlatData.texture = 13;
+                particleFlatData.texture = (int)AssetDefines.Texture.Generic;
                 particleFlatData.region = m_region;
 
                 particleFlatData.gravity.Set(0.0f, 0.0f);

@@ -374,7 +374,7 @@ namespace TractorTrails
                 ParticleBillboardData data = Globals.g_particleBillboardData;
                 data.Init();
                 data.stateCount = 2;
-                data.texture = 13;
+                data.texture = (int)AssetDefines.Texture.Generic;
                 data.region = 20;
                 data.additive = true;
                 data.gravity.Set( 0, 0, -64 );

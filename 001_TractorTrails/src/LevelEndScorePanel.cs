@@ -115,7 +115,7 @@ namespace TractorTrails
         public override void Create()
         {
             if (m_pLeftBack == null) {
-                m_pLeftBack = MelbeTor.Engine.ObjectSpawnSprite(Globals.g_pAsset.GetTexture(2),
+                m_pLeftBack = MelbeTor.Engine.ObjectSpawnSprite(Globals.g_pAsset.GetTexture(AssetDefines.Texture.UICommon),
                     eObjectCategory.UI, 6, 0);
 
                 m_pLeftBack.SetDisplayedRegion((int)AssetDefines.UICommon_TextureRegion.ScorePanel, true);
@@ -124,7 +124,7 @@ namespace TractorTrails
                     (int)AssetDefines.UICommon_TextureRegion.ScorePanel, 1.0f);
             }
             if (m_pLeftScoreText == null) {
-                m_pLeftScoreText = MelbeTor.Engine.ObjectSpawnText(Globals.g_pAsset.GetTexture(1),
+                m_pLeftScoreText = MelbeTor.Engine.ObjectSpawnText(Globals.g_pAsset.GetTexture(AssetDefines.Texture.UIFont),
                     eObjectCategory.UI, 6);
 
                 m_pLeftScoreText.SetText(GameUtils.MLT("SCORE"));
@@ -132,7 +132,7 @@ namespace TractorTrails
                 GameUtils.ApplyGameObjectTextToScaleFactor(m_pLeftScoreText, 1.0f);
             }
             if (m_pLeftScoreNumText == null) {
-                m_pLeftScoreNumText = MelbeTor.Engine.ObjectSpawnText(Globals.g_pAsset.GetTexture(2),
+                m_pLeftScoreNumText = MelbeTor.Engine.ObjectSpawnText(Globals.g_pAsset.GetTexture(AssetDefines.Texture.UICommon),
                     eObjectCategory.UI, 6);
 
                 m_pLeftScoreNumText.SetText("0");
@@ -140,7 +140,7 @@ namespace TractorTrails
                 GameUtils.ApplyGameObjectTextToScaleFactor(m_pLeftScoreNumText, 0.75f);
             }
             if (m_pRightBack == null) {
-                m_pRightBack = MelbeTor.Engine.ObjectSpawnSprite(Globals.g_pAsset.GetTexture(2),
+                m_pRightBack = MelbeTor.Engine.ObjectSpawnSprite(Globals.g_pAsset.GetTexture(AssetDefines.Texture.UICommon),
                     eObjectCategory.UI, 6, 0);
 
                 m_pRightBack.SetDisplayedRegion((int)AssetDefines.UICommon_TextureRegion.ScorePanel, true);
@@ -149,7 +149,7 @@ namespace TractorTrails
                     (int)AssetDefines.UICommon_TextureRegion.ScorePanel, 1.0f);
             }
             if (m_pRightScoreText1 == null) {
-                m_pRightScoreText1 = MelbeTor.Engine.ObjectSpawnText(Globals.g_pAsset.GetTexture(1),
+                m_pRightScoreText1 = MelbeTor.Engine.ObjectSpawnText(Globals.g_pAsset.GetTexture(AssetDefines.Texture.UIFont),
                     eObjectCategory.UI, 6);
 
                 m_pRightScoreText1.SetText(GameUtils.MLT("SUPER"));
@@ -157,7 +157,7 @@ namespace TractorTrails
                 GameUtils.ApplyGameObjectTextToScaleFactor(m_pRightScoreText1, 0.75f);
             }
             if (m_pRightScoreText2 == null) {
-                m_pRightScoreText2 = MelbeTor.Engine.ObjectSpawnText(Globals.g_pAsset.GetTexture(1),
+                m_pRightScoreText2 = MelbeTor.Engine.ObjectSpawnText(Globals.g_pAsset.GetTexture(AssetDefines.Texture.UIFont),
                     eObjectCategory.UI, 6);
 
                 m_pRightScoreText2.SetText(GameUtils.MLT("SCORE"));
@@ -165,7 +165,7 @@ namespace TractorTrails
                 GameUtils.ApplyGameObjectTextToScaleFactor(m_pRightScoreText2, 0.75f);
             }
             if (m_pRightScoreNumText == null) {
-                m_pRightScoreNumText = MelbeTor.Engine.ObjectSpawnText(Globals.g_pAsset.GetTexture(2),
+                m_pRightScoreNumText = MelbeTor.Engine.ObjectSpawnText(Globals.g_pAsset.GetTexture(AssetDefines.Texture.UICommon),
                     eObjectCategory.UI, 6);
 
                 m_pRightScoreNumText.SetText("0");
@@ -173,7 +173,7 @@ namespace TractorTrails
                 GameUtils.ApplyGameObjectTextToScaleFactor(m_pRightScoreNumText, 0.75f);
             }
             if (m_pMiniIcon == null) {
-                m_pMiniIcon = MelbeTor.Engine.ObjectSpawnSprite(Globals.g_pAsset.GetTexture(2),
+                m_pMiniIcon = MelbeTor.Engine.ObjectSpawnSprite(Globals.g_pAsset.GetTexture(AssetDefines.Texture.UICommon),
                     eObjectCategory.UI, 6, 0);
             }
         }

@@ -111,14 +111,14 @@ namespace TractorTrails
                 sizeX = 96.0f * scaleFactor;
                 sizeY = 96.0f * scaleFactor;
 
-                m_pSymbol = MelbeTor.Engine.ObjectSpawnSprite(Globals.g_pAsset.GetTexture(2), eObjectCategory.UI, GameDefines.LAYER_UI_FRAMES3, 0);
+                m_pSymbol = MelbeTor.Engine.ObjectSpawnSprite(Globals.g_pAsset.GetTexture(AssetDefines.Texture.UICommon), eObjectCategory.UI, GameDefines.LAYER_UI_FRAMES3, 0);
                 m_pSymbol.SetDisplayedRegion(m_symbolRegion, false);
                 m_pSymbol.SetSize(sizeX, sizeY);
             }
 
             if (m_pText1 == null)
             {
-                m_pText1 = MelbeTor.Engine.ObjectSpawnText(Globals.g_pAsset.GetTexture(1), eObjectCategory.UI, GameDefines.LAYER_UI_FRAMES3);
+                m_pText1 = MelbeTor.Engine.ObjectSpawnText(Globals.g_pAsset.GetTexture(AssetDefines.Texture.UIFont), eObjectCategory.UI, GameDefines.LAYER_UI_FRAMES3);
                 m_pText1.SetJustification(eTextJustifyType.Centre);
 
                 GameUtils.ApplyGameObjectTextToScaleFactor(m_pText1, 1);
@@ -129,7 +129,7 @@ namespace TractorTrails
                 if (m_pText2 == null)
                 {
                     col.Set(0.95f, 0.95f, 0.6f, 1); // "UI Text Off White / 242 / 242 / 152"
-                    m_pText2 = MelbeTor.Engine.ObjectSpawnText(Globals.g_pAsset.GetTexture(1), eObjectCategory.UI, GameDefines.LAYER_UI_FRAMES3);
+                    m_pText2 = MelbeTor.Engine.ObjectSpawnText(Globals.g_pAsset.GetTexture(AssetDefines.Texture.UIFont), eObjectCategory.UI, GameDefines.LAYER_UI_FRAMES3);
                     m_pText2.SetJustification(eTextJustifyType.Centre);
                     m_pText2.SetColor(col);
 
@@ -142,7 +142,7 @@ namespace TractorTrails
                 sizeX = 48.0f * scaleFactor;
                 sizeY = 48.0f * scaleFactor;
 
-                m_pStarBack = MelbeTor.Engine.ObjectSpawnSprite(Globals.g_pAsset.GetTexture(2), eObjectCategory.UI, GameDefines.LAYER_UI_FRAMES3, 0);
+                m_pStarBack = MelbeTor.Engine.ObjectSpawnSprite(Globals.g_pAsset.GetTexture(AssetDefines.Texture.UICommon), eObjectCategory.UI, GameDefines.LAYER_UI_FRAMES3, 0);
                 m_pStarBack.SetDisplayedRegion(77, false);
                 m_pStarBack.SetApplyHalfTexelFix(true);
                 m_pStarBack.SetSize(sizeX, sizeY);
@@ -152,7 +152,7 @@ namespace TractorTrails
                 sizeX = 48.0f * scaleFactor;
                 sizeY = 48.0f * scaleFactor;
 
-                m_pStar = MelbeTor.Engine.ObjectSpawnSprite(Globals.g_pAsset.GetTexture(2), eObjectCategory.UI, GameDefines.LAYER_UI_FRAMES3, 0);
+                m_pStar = MelbeTor.Engine.ObjectSpawnSprite(Globals.g_pAsset.GetTexture(AssetDefines.Texture.UICommon), eObjectCategory.UI, GameDefines.LAYER_UI_FRAMES3, 0);
                 m_pStar.SetDisplayedRegion(88, false);
                 m_pStar.SetApplyHalfTexelFix(true);
                 m_pStar.SetSize(sizeX, sizeY);

@@ -61,7 +61,7 @@ namespace TractorTrails
                     text = string.Format("{0} {1}", GameUtils.MLT("Level"), number);
                     if (m_pLevelText == null)
                     {
-                        m_pLevelText = MelbeTor.Engine.ObjectSpawnText(Globals.g_pAsset.GetTexture(1), eObjectCategory.UI, GameDefines.LAYER_UI_MID2);
+                        m_pLevelText = MelbeTor.Engine.ObjectSpawnText(Globals.g_pAsset.GetTexture(AssetDefines.Texture.UIFont), eObjectCategory.UI, GameDefines.LAYER_UI_MID2);
                         m_pLevelText.SetText(text);
                         m_pLevelText.SetJustification(eTextJustifyType.Centre);
 

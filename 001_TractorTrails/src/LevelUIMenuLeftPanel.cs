@@ -97,8 +97,8 @@ namespace TractorTrails
             {
                 m_pRetryButton = MelbeTor.Engine.ObjectSpawnSpriteBtn(null);
                 m_pRetryButton.SetAutoSizeToRegion(false);
-                m_pRetryButton.SetNormalTexture(Globals.g_pAsset.GetTexture(2), (int)AssetDefines.UICommon_TextureRegion.Retry);
-                m_pRetryButton.SetSelectedTexture(Globals.g_pAsset.GetTexture(2), (int)AssetDefines.UICommon_TextureRegion.RetryPushed);
+                m_pRetryButton.SetNormalTexture(Globals.g_pAsset.GetTexture(AssetDefines.Texture.UICommon), (int)AssetDefines.UICommon_TextureRegion.Retry);
+                m_pRetryButton.SetSelectedTexture(Globals.g_pAsset.GetTexture(AssetDefines.Texture.UICommon), (int)AssetDefines.UICommon_TextureRegion.RetryPushed);
                 m_pRetryButton.SetAlpha(0.0f);
                 m_pRetryButton.SetAutoSizeToRegion(false);
                 GameUtils.ApplyGameObjectSpriteToScaleFactor(m_pRetryButton, (int)AssetDefines.UICommon_TextureRegion.Retry);
@@ -106,7 +106,7 @@ namespace TractorTrails
 
             if (m_pTimeBack == null)
             {
-                m_pTimeBack = MelbeTor.Engine.ObjectSpawnSprite(Globals.g_pAsset.GetTexture(2));
+                m_pTimeBack = MelbeTor.Engine.ObjectSpawnSprite(Globals.g_pAsset.GetTexture(AssetDefines.Texture.UICommon));
                 m_pTimeBack.SetDisplayedRegion((int)AssetDefines.UICommon_TextureRegion.Timer);
                 m_pTimeBack.SetApplyHalfTexelFix(true);
                 m_pTimeBack.SetAlpha(0.0f);
@@ -271,7 +271,7 @@ namespace TractorTrails
                 Utils.Matrix43_MultMatrix43(m_pTimeBack, mat, m_mat);
             }
 
-            DataTexture pAsset = Globals.g_pAsset.GetTexture(2);
+            DataTexture pAsset = Globals.g_pAsset.GetTexture(AssetDefines.Texture.UICommon);
             if (pAsset == null)
                 return;
 
@@ -314,7 +314,7 @@ namespace TractorTrails
 
                 if (m_timeAlpha > 0.0f)
                 {
-                    DataTexture pText = Globals.g_pAsset.GetTexture(2);
+                    DataTexture pText = Globals.g_pAsset.GetTexture(AssetDefines.Texture.UICommon);
                     if (pText != null)
                     {
                         int totalLen = 36;

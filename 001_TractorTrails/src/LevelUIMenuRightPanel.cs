@@ -45,8 +45,8 @@ namespace TractorTrails
             if (m_pPauseButton == null)
             {
                 m_pPauseButton = MelbeTor.Engine.ObjectSpawnSpriteBtn(null);
-                m_pPauseButton.SetNormalTexture(Globals.g_pAsset.GetTexture(2), (int)AssetDefines.UICommon_TextureRegion.Pause);
-                m_pPauseButton.SetSelectedTexture(Globals.g_pAsset.GetTexture(2), (int)AssetDefines.UICommon_TextureRegion.PausePushed);
+                m_pPauseButton.SetNormalTexture(Globals.g_pAsset.GetTexture(AssetDefines.Texture.UICommon), (int)AssetDefines.UICommon_TextureRegion.Pause);
+                m_pPauseButton.SetSelectedTexture(Globals.g_pAsset.GetTexture(AssetDefines.Texture.UICommon), (int)AssetDefines.UICommon_TextureRegion.PausePushed);
                 m_pPauseButton.SetAlpha(0.0f);
                 m_pPauseButton.SetAutoSizeToRegion(false);
                 GameUtils.ApplyGameObjectSpriteToScaleFactor(m_pPauseButton, (int)AssetDefines.UICommon_TextureRegion.Pause);
@@ -200,8 +200,8 @@ namespace TractorTrails
             if (m_pDialogButton == null)
             {
                 m_pDialogButton = MelbeTor.Engine.ObjectSpawnSpriteBtn(null);
-                m_pDialogButton.SetNormalTexture(Globals.g_pAsset.GetTexture(2), (int)AssetDefines.UICommon_TextureRegion.Dialog);
-                m_pDialogButton.SetSelectedTexture(Globals.g_pAsset.GetTexture(2), (int)AssetDefines.UICommon_TextureRegion.DialogPushed);
+                m_pDialogButton.SetNormalTexture(Globals.g_pAsset.GetTexture(AssetDefines.Texture.UICommon), (int)AssetDefines.UICommon_TextureRegion.Dialog);
+                m_pDialogButton.SetSelectedTexture(Globals.g_pAsset.GetTexture(AssetDefines.Texture.UICommon), (int)AssetDefines.UICommon_TextureRegion.DialogPushed);
                 m_pDialogButton.SetAlpha(0.0f);
                 m_pDialogButton.SetAutoSizeToRegion(false);
                 GameUtils.ApplyGameObjectSpriteToScaleFactor(m_pDialogButton, (int)AssetDefines.UICommon_TextureRegion.Dialog);

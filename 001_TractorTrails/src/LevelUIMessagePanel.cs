@@ -76,7 +76,7 @@ namespace TractorTrails
         {
             if ( m_pMessage == null )
             {
-                m_pMessage = MelbeTor.Engine.ObjectSpawnSprite(Globals.g_pAsset.GetTexture(2), eObjectCategory.UI, 6, 0);
+                m_pMessage = MelbeTor.Engine.ObjectSpawnSprite(Globals.g_pAsset.GetTexture(AssetDefines.Texture.UICommon), eObjectCategory.UI, 6, 0);
                 m_pMessage.SetDisplayedRegion(66, true);
                 m_pMessage.SetApplyHalfTexelFix(true);
                 GameUtils.ApplyGameObjectSpriteToScaleFactor(m_pMessage, 66, 1.0f);
@@ -263,7 +263,7 @@ namespace TractorTrails
             float angleUp = Utils.GetAngleBetweenToVectors(xAxisUp, pointUp, zAxisUp);
             float texWidth = 0.0f;
             float texHeight = 0.0f;
-            DataTexture asset = Globals.g_pAsset.GetTexture(2);
+            DataTexture asset = Globals.g_pAsset.GetTexture(AssetDefines.Texture.UICommon);
             if ( asset != null )
             {
                 texWidth = asset.GetRegionSourceWidth(39);
@@ -387,7 +387,7 @@ namespace TractorTrails
                 {
                     return;
                 }
-                DataTexturePSS texture = (DataTexturePSS)Globals.g_pAsset.GetTexture(2);
+                DataTexturePSS texture = (DataTexturePSS)Globals.g_pAsset.GetTexture(AssetDefines.Texture.UICommon);
                 if ( texture != null )
                 {
                     Globals.g_color.Set(1.0f, 1.0f, 1.0f, m_trackAlpha);
@@ -549,7 +549,7 @@ namespace TractorTrails
                     pData.Init();
                     pData.layer = 4;
                     pData.stateCount = 4;
-                    pData.texture = 13;
+                    pData.texture = (int)AssetDefines.Texture.Generic;
                     pData.region = 42;
                     OEVector2 trackFrom;
                     trackFrom = new OEVector2();

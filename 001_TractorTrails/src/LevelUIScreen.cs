@@ -130,7 +130,7 @@ namespace TractorTrails
 												v.z = 0;
 
 												// load the texture
-												DataTexture pTexture = Globals.g_pAsset.GetTexture(17);
+												DataTexture pTexture = Globals.g_pAsset.GetTexture(AssetDefines.Texture.Vignette);
 
 												// spawn the object
 												m_pVignette = MelbeTor.Engine.ObjectSpawnSprite(pTexture, eObjectCategory.UI, 5, 0);
@@ -189,7 +189,7 @@ namespace TractorTrails
 										if (m_updateVignetteTexture == true)
 										{
 												// load the texture
-												DataTexture pTexture = Globals.g_pAsset.GetTexture(17);
+												DataTexture pTexture = Globals.g_pAsset.GetTexture(AssetDefines.Texture.Vignette);
 												if (pTexture != null)
 												{
 														m_updateVignetteTexture = true;

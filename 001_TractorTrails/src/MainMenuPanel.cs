@@ -99,15 +99,15 @@ namespace TractorTrails
 			if (m_pPlayButton == null)
 			{
 				m_pPlayButton = MelbeTor.Engine.ObjectSpawnSpriteBtn(null, eObjectCategory.UI, 6);
-				m_pPlayButton.SetNormalTexture(Globals.g_pAsset.GetTexture(3), 60);
-				m_pPlayButton.SetSelectedTexture(Globals.g_pAsset.GetTexture(3), 61);
+				m_pPlayButton.SetNormalTexture(Globals.g_pAsset.GetTexture(AssetDefines.Texture.UIFrontendA), 60);
+				m_pPlayButton.SetSelectedTexture(Globals.g_pAsset.GetTexture(AssetDefines.Texture.UIFrontendA), 61);
 				m_pPlayButton.SetAutoSizeToRegion(false);
 				GameUtils.ApplyGameObjectSpriteToScaleFactor(m_pPlayButton, 60, 1.0f);
 			}
 			
 			if (m_pPlayText == null)
 			{
-				m_pPlayText = MelbeTor.Engine.ObjectSpawnText(Globals.g_pAsset.GetTexture(1), eObjectCategory.UI, 6);
+				m_pPlayText = MelbeTor.Engine.ObjectSpawnText(Globals.g_pAsset.GetTexture(AssetDefines.Texture.UIFont), eObjectCategory.UI, 6);
 				m_pPlayText.SetText(GameUtils.MLT("Play"));
 				m_pPlayText.SetJustification(eTextJustifyType.Centre);
 				GameUtils.ApplyGameObjectTextToScaleFactor(m_pPlayText, 1.0f);
@@ -116,15 +116,15 @@ namespace TractorTrails
 			if (m_pProfileButton == null)
 			{
 				m_pProfileButton = MelbeTor.Engine.ObjectSpawnSpriteBtn(null, eObjectCategory.UI, 6);
-				m_pProfileButton.SetNormalTexture(Globals.g_pAsset.GetTexture(2), 66);
-				m_pProfileButton.SetSelectedTexture(Globals.g_pAsset.GetTexture(2), 67);
+				m_pProfileButton.SetNormalTexture(Globals.g_pAsset.GetTexture(AssetDefines.Texture.UICommon), 66);
+				m_pProfileButton.SetSelectedTexture(Globals.g_pAsset.GetTexture(AssetDefines.Texture.UICommon), 67);
 				m_pProfileButton.SetAutoSizeToRegion(false);
 				GameUtils.ApplyGameObjectSpriteToScaleFactor(m_pProfileButton, 66, 1.0f);
 			}
 			
 			if (m_pProfileText == null)
 			{
-				m_pProfileText = MelbeTor.Engine.ObjectSpawnText(Globals.g_pAsset.GetTexture(1), eObjectCategory.UI, 6);
+				m_pProfileText = MelbeTor.Engine.ObjectSpawnText(Globals.g_pAsset.GetTexture(AssetDefines.Texture.UIFont), eObjectCategory.UI, 6);
 				m_pProfileText.SetText(GameUtils.MLT("Profile & Options"));
 				m_pProfileText.SetJustification(eTextJustifyType.Centre);
 				GameUtils.ApplyGameObjectTextToScaleFactor(m_pProfileText, 1.0f);
@@ -133,15 +133,15 @@ namespace TractorTrails
 			if (m_pAboutButton == null)
 			{
 				m_pAboutButton = MelbeTor.Engine.ObjectSpawnSpriteBtn(null, eObjectCategory.UI, 6);
-				m_pAboutButton.SetNormalTexture(Globals.g_pAsset.GetTexture(3), 60);
-				m_pAboutButton.SetSelectedTexture(Globals.g_pAsset.GetTexture(3), 61);
+				m_pAboutButton.SetNormalTexture(Globals.g_pAsset.GetTexture(AssetDefines.Texture.UIFrontendA), 60);
+				m_pAboutButton.SetSelectedTexture(Globals.g_pAsset.GetTexture(AssetDefines.Texture.UIFrontendA), 61);
 				m_pAboutButton.SetAutoSizeToRegion(false);
 				GameUtils.ApplyGameObjectSpriteToScaleFactor(m_pAboutButton, 60, 1.0f);
 			}
 			
 			if (m_pAboutText == null)
 			{
-				m_pAboutText = MelbeTor.Engine.ObjectSpawnText(Globals.g_pAsset.GetTexture(1), eObjectCategory.UI, 6);
+				m_pAboutText = MelbeTor.Engine.ObjectSpawnText(Globals.g_pAsset.GetTexture(AssetDefines.Texture.UIFont), eObjectCategory.UI, 6);
 				m_pAboutText.SetText(GameUtils.MLT("About"));
 				m_pAboutText.SetJustification(eTextJustifyType.Centre);
 				GameUtils.ApplyGameObjectTextToScaleFactor(m_pAboutText, 1.0f);

@@ -92,7 +92,7 @@ namespace TractorTrails
                 velocity.z = 0.0f;
 
                 data.stateCount = 4;
-                data.texture = 13;
+                data.texture = (int)AssetDefines.Texture.Generic;
                 data.region = 23; // Mist is Region 23;
                 data.position = pos;
                 data.gravity.Set( 0, 0, 0.0f );

@@ -225,7 +225,7 @@ namespace TractorTrails
             m_pRay = new SunRay[16];
             m_externalMat = new OEMatrix43(true);
             m_pVertBuffer = new VertexBuffer(16*6, VertexFormat.Float3, VertexFormat.Float2, VertexFormat.Float4);
-            m_texture = 13;
+            m_texture = (int)AssetDefines.Texture.Generic;
             m_region = 12;
             int i;
             for (i = 0; i < 16; ++i)

@@ -452,7 +452,7 @@ namespace TractorTrails
 				ParticleFireTrackData t_Particle = Globals.g_particleFireTrackData;
 				t_Particle.Init();
 				t_Particle.stateCount = 2;
-				t_Particle.texture = 13;
+				t_Particle.texture = (int)AssetDefines.Texture.Generic;
 				t_Particle.region = 41;
 
 

@@ -153,7 +153,7 @@ namespace TractorTrails
                         // title
                         if(m_pLevelTextTitle==null)
                         {
-                            m_pLevelTextTitle = MelbeTor.Engine.ObjectSpawnText(Globals.g_pAsset.GetTexture(1),
+                            m_pLevelTextTitle = MelbeTor.Engine.ObjectSpawnText(Globals.g_pAsset.GetTexture(AssetDefines.Texture.UIFont),
                                 eObjectCategory.UI, 6);
                             m_pLevelTextTitle.SetText(GameUtils.MLT("Level"));
                             m_pLevelTextTitle.SetJustification(eTextJustifyType.Centre);
@@ -162,7 +162,7 @@ namespace TractorTrails
                         // text
                         if(m_pLevelText==null)
                         {
-                            m_pLevelText = MelbeTor.Engine.ObjectSpawnText(Globals.g_pAsset.GetTexture(2),
+                            m_pLevelText = MelbeTor.Engine.ObjectSpawnText(Globals.g_pAsset.GetTexture(AssetDefines.Texture.UICommon),
                                 eObjectCategory.UI, 6);
                             m_pLevelText.SetText(pLevelName);
                             m_pLevelText.SetJustification(eTextJustifyType.Centre);
@@ -174,7 +174,7 @@ namespace TractorTrails
                         {                                
                             tmpWidth = (24.0f * scaleFactor);
                             tmpHeight = (24.0f * scaleFactor);
-                            m_pStar[i] = MelbeTor.Engine.ObjectSpawnSprite(Globals.g_pAsset.GetTexture(2), 
+                            m_pStar[i] = MelbeTor.Engine.ObjectSpawnSprite(Globals.g_pAsset.GetTexture(AssetDefines.Texture.UICommon), 
                                 eObjectCategory.UI, 7, 0);
                             m_pStar[i].SetSize(tmpWidth, tmpHeight);
                             m_pStar[i].SetApplyHalfTexelFix(true);
@@ -188,15 +188,15 @@ namespace TractorTrails
             {
                 m_pResumeButton = MelbeTor.Engine.ObjectSpawnSpriteBtn(null, eObjectCategory.UI, 
                     6, 0, null, 0);
-                m_pResumeButton.SetNormalTexture(Globals.g_pAsset.GetTexture(2), 66);
-                m_pResumeButton.SetSelectedTexture(Globals.g_pAsset.GetTexture(2), 67);
+                m_pResumeButton.SetNormalTexture(Globals.g_pAsset.GetTexture(AssetDefines.Texture.UICommon), 66);
+                m_pResumeButton.SetSelectedTexture(Globals.g_pAsset.GetTexture(AssetDefines.Texture.UICommon), 67);
                 m_pResumeButton.SetAutoSizeToRegion(false);
                 GameUtils.ApplyGameObjectSpriteToScaleFactor(m_pResumeButton, 66, 1.0f);
             }
             // resume text
             if(m_pResumeText==null)
             {
-                m_pResumeText = MelbeTor.Engine.ObjectSpawnText(Globals.g_pAsset.GetTexture(1),
+                m_pResumeText = MelbeTor.Engine.ObjectSpawnText(Globals.g_pAsset.GetTexture(AssetDefines.Texture.UIFont),
                     eObjectCategory.UI, 6);
                 m_pResumeText.SetText(GameUtils.MLT("Resume"));
                 m_pResumeText.SetJustification(eTextJustifyType.Centre);
@@ -208,8 +208,8 @@ namespace TractorTrails
             {
                 m_pNextButton = MelbeTor.Engine.ObjectSpawnSpriteBtn(null, eObjectCategory.UI, 
                     6, 0, null, 0);
-                m_pNextButton.SetNormalTexture(Globals.g_pAsset.GetTexture(2), 66);
-                m_pNextButton.SetSelectedTexture(Globals.g_pAsset.GetTexture(2), 67);
+                m_pNextButton.SetNormalTexture(Globals.g_pAsset.GetTexture(AssetDefines.Texture.UICommon), 66);
+                m_pNextButton.SetSelectedTexture(Globals.g_pAsset.GetTexture(AssetDefines.Texture.UICommon), 67);
                 m_pNextButton.SetAutoSizeToRegion(false);
                 GameUtils.ApplyGameObjectSpriteToScaleFactor(m_pNextButton, 66, 1.0f);
                 if(Globals.g_pGameManager.CanGoToNextLevel()==false)
@@ -220,7 +220,7 @@ namespace TractorTrails
             // next level text
             if(m_pNextText==null)
             {
-                m_pNextText = MelbeTor.Engine.ObjectSpawnText(Globals.g_pAsset.GetTexture(1),
+                m_pNextText = MelbeTor.Engine.ObjectSpawnText(Globals.g_pAsset.GetTexture(AssetDefines.Texture.UIFont),
                     eObjectCategory.UI, 6);
                 m_pNextText.SetText(GameUtils.MLT("Skip Level"));
                 m_pNextText.SetJustification(eTextJustifyType.Centre);
@@ -229,7 +229,7 @@ namespace TractorTrails
             // lock
             if(m_pLock==null)
             {
-                m_pLock = MelbeTor.Engine.ObjectSpawnSprite(Globals.g_pAsset.GetTexture(2), 
+                m_pLock = MelbeTor.Engine.ObjectSpawnSprite(Globals.g_pAsset.GetTexture(AssetDefines.Texture.UICommon), 
                     eObjectCategory.UI, 6, 0);
                 m_pLock.SetDisplayedRegion(119, false);
                 if(Globals.g_pGameManager.IfNextLevelExist()==true && Globals.g_pGameManager.CanGoToNextLevel()==true)
@@ -241,15 +241,15 @@ namespace TractorTrails
             {
                 m_pLevelSelectButton = MelbeTor.Engine.ObjectSpawnSpriteBtn(null, eObjectCategory.UI, 
                     6, 0, null, 0);
-                m_pLevelSelectButton.SetNormalTexture(Globals.g_pAsset.GetTexture(2), 66);
-                m_pLevelSelectButton.SetSelectedTexture(Globals.g_pAsset.GetTexture(2), 67);
+                m_pLevelSelectButton.SetNormalTexture(Globals.g_pAsset.GetTexture(AssetDefines.Texture.UICommon), 66);
+                m_pLevelSelectButton.SetSelectedTexture(Globals.g_pAsset.GetTexture(AssetDefines.Texture.UICommon), 67);
                 m_pLevelSelectButton.SetAutoSizeToRegion(false);
                 GameUtils.ApplyGameObjectSpriteToScaleFactor(m_pLevelSelectButton, 66, 1.0f);
             }
             // level select text
             if(m_pLevelSelectText==null)
             {
-                m_pLevelSelectText = MelbeTor.Engine.ObjectSpawnText(Globals.g_pAsset.GetTexture(1),
+                m_pLevelSelectText = MelbeTor.Engine.ObjectSpawnText(Globals.g_pAsset.GetTexture(AssetDefines.Texture.UIFont),
                     eObjectCategory.UI, 6);
                 m_pLevelSelectText.SetText(GameUtils.MLT("Level Select"));
                 m_pLevelSelectText.SetJustification(eTextJustifyType.Centre);
@@ -261,15 +261,15 @@ namespace TractorTrails
             {
                 m_pShopButton = MelbeTor.Engine.ObjectSpawnSpriteBtn(null, eObjectCategory.UI, 
                     6, 0, null, 0);
-                m_pShopButton.SetNormalTexture(Globals.g_pAsset.GetTexture(2), 66);
-                m_pShopButton.SetSelectedTexture(Globals.g_pAsset.GetTexture(2), 67);
+                m_pShopButton.SetNormalTexture(Globals.g_pAsset.GetTexture(AssetDefines.Texture.UICommon), 66);
+                m_pShopButton.SetSelectedTexture(Globals.g_pAsset.GetTexture(AssetDefines.Texture.UICommon), 67);
                 m_pShopButton.SetAutoSizeToRegion(false);
                 GameUtils.ApplyGameObjectSpriteToScaleFactor(m_pShopButton, 66, 1.0f);
             }
             // shop text
             if(m_pShopText==null)
             {
-                m_pShopText = MelbeTor.Engine.ObjectSpawnText(Globals.g_pAsset.GetTexture(1),
+                m_pShopText = MelbeTor.Engine.ObjectSpawnText(Globals.g_pAsset.GetTexture(AssetDefines.Texture.UIFont),
                     eObjectCategory.UI, 6);
                 m_pShopText.SetText(GameUtils.MLT("Shop"));
                 m_pShopText.SetJustification(eTextJustifyType.Centre);

@@ -70,7 +70,7 @@ namespace TractorTrails
 
             m_dropTime = 0.0f;
             m_dropTimeMax = 0.75f;
-            m_rainTexture = 13;
+            m_rainTexture = (int)AssetDefines.Texture.Generic;
             m_rainTextureRegion = 14;
             m_rainFrom = v3Pos;
 			m_rainFrom.x += 256.0f;
@@ -326,7 +326,7 @@ namespace TractorTrails
 
 				particleData.Init();
 				particleData.stateCount = 2;
-				particleData.texture = 13;
+				particleData.texture = (int)AssetDefines.Texture.Generic;
 				particleData.region = 15;
 				particleData.position = v3Position;
 				particleData.gravity.Set(0.0f, 0.0f, 0.0f);

@@ -52,7 +52,7 @@ namespace TractorTrails
 
         public void Update(float TElapse)
         {
-            DataTexture pAsset = Globals.g_pAsset.GetTexture(18);
+            DataTexture pAsset = Globals.g_pAsset.GetTexture(AssetDefines.Texture.Rain);
             if(pAsset == null) return;
 
             float left, top;
@@ -156,7 +156,7 @@ namespace TractorTrails
             PSSGfxContext context = MelbeTorPSS.GfxContext;
             if(context == null) return;
 
-            DataTexture pAsset = Globals.g_pAsset.GetTexture(18);
+            DataTexture pAsset = Globals.g_pAsset.GetTexture(AssetDefines.Texture.Rain);
             if(pAsset != null)
             {
                 OEColor4 color = new OEColor4();

@@ -422,7 +422,7 @@ namespace TractorTrails
 				float vOff = 0.0f;
 				float sizeCoef;
 				pBD.stateCount = 3;
-				pBD.texture = 13;
+				pBD.texture = (int)AssetDefines.Texture.Generic;
 				pBD.region = 17;
 				pBD.position = pos+m_objUp*32.0f;
 				pBD.gravity.Set(0.0f, 0.0f, -128.0f);

@@ -60,7 +60,7 @@ namespace TractorTrails
 
         public void Update(float TElapse)
         {
-            DataTexture pAsset = Globals.g_pAsset.GetTexture(16);
+            DataTexture pAsset = Globals.g_pAsset.GetTexture(AssetDefines.Texture.Snow);
             if(pAsset == null) return;
 
             m_speedChangeTime -= TElapse;
@@ -172,7 +172,7 @@ namespace TractorTrails
             PSSGfxContext context = MelbeTorPSS.GfxContext;
             if(context == null) return;
 
-            DataTexture pAsset = Globals.g_pAsset.GetTexture(16);
+            DataTexture pAsset = Globals.g_pAsset.GetTexture(AssetDefines.Texture.Snow);
             if(pAsset != null)
             {
                 OEColor4 color = new OEColor4();

@@ -976,7 +976,7 @@ namespace TractorTrails
                 ParticleBillboardData pData = Globals.g_particleBillboardData;
                 pData.Init();
                 pData.stateCount = 3;
-                pData.texture = 13;
+                pData.texture = (int)AssetDefines.Texture.Generic;
                 pData.region = 5;
                 pData.position = position;
                 pData.size.Set(64, 64);
@@ -1024,7 +1024,7 @@ namespace TractorTrails
                 ParticleBillboardData pData = Globals.g_particleBillboardData;
                 pData.Init();
                 pData.stateCount = 3;
-                pData.texture = 13;
+                pData.texture = (int)AssetDefines.Texture.Generic;
                 pData.region = 13;
                 pData.position = position1;
                 pData.gravity.Set(0, 0, 0);
@@ -1069,7 +1069,7 @@ namespace TractorTrails
                 ParticleBillboardData pData = Globals.g_particleBillboardData;
                 pData.Init();
                 pData.stateCount = 3;
-                pData.texture = 13;
+                pData.texture = (int)AssetDefines.Texture.Generic;
                 pData.region = 13;
                 pData.gravity.Set(0, 0, 0);
                 pData.size.Set(64, 64);
@@ -1136,7 +1136,7 @@ namespace TractorTrails
                 ParticleBillboardData pData = Globals.g_particleBillboardData;
                 pData.Init();
                 pData.stateCount = 3;
-                pData.texture = 13;
+                pData.texture = (int)AssetDefines.Texture.Generic;
                 pData.region = 9;
                 pData.gravity.Set(0, 0, -64);
                 pData.size.Set(16, 32);
@@ -1186,7 +1186,7 @@ namespace TractorTrails
                 ParticleBillboardData pData = Globals.g_particleBillboardData;
                 pData.Init();
                 pData.stateCount = 2;
-                pData.texture = 13;
+                pData.texture = (int)AssetDefines.Texture.Generic;
                 pData.region = 21;
 
                 pData.gravity.Set(0, -256, -64);
@@ -1232,7 +1232,7 @@ namespace TractorTrails
                 ParticleBillboardData pData = Globals.g_particleBillboardData;
                 pData.Init();
                 pData.stateCount = 2;
-                pData.texture = 13;
+                pData.texture = (int)AssetDefines.Texture.Generic;
                 pData.region = 18;
 
                 pData.position = position;
@@ -1271,7 +1271,7 @@ namespace TractorTrails
                 }
 
                 pData.stateCount = 3;
-                pData.texture = 13;
+                pData.texture = (int)AssetDefines.Texture.Generic;
                 pData.region = 7;
 
                 pData.position = position;
@@ -1325,7 +1325,7 @@ namespace TractorTrails
                 for (int i = 0; i < 8; i += 1)
                 {
                     pData.stateCount = 3;
-                    pData.texture = 13;
+                    pData.texture = (int)AssetDefines.Texture.Generic;
                     pData.region = 19;
 
                     pData.position = splashPosition;
