@@ -125,13 +125,13 @@ namespace TractorTrails
 				w = 48.0f * scalef;
 				h = 48.0f * scalef;
 				
-				m_pIcon = MelbeTor.Engine.ObjectSpawnSprite(Globals.g_pAsset.GetTexture(AssetDefines.Texture.UICommon), eObjectCategory.UI, 3, 0);
+				m_pIcon = MelbeTor.Engine.ObjectSpawnSprite(Globals.g_pAsset.GetTexture(AssetDefines.Texture.UICommon), eObjectCategory.UI, GameDefines.LAYER_UI_MID1, 0);
 				m_pIcon.SetDisplayedRegion(pInfo.iconRegion);
 				m_pIcon.SetSize(w, h);
 			}
 			if(m_pTitleText == null)
 			{
-				m_pTitleText = MelbeTor.Engine.ObjectSpawnText(Globals.g_pAsset.GetTexture(AssetDefines.Texture.UIFont), eObjectCategory.UI, 3);
+				m_pTitleText = MelbeTor.Engine.ObjectSpawnText(Globals.g_pAsset.GetTexture(AssetDefines.Texture.UIFont), eObjectCategory.UI, GameDefines.LAYER_UI_MID1);
 				m_pTitleText.SetText(GameUtils.MLT(pInfo.name));
 				m_pTitleText.SetJustification(eTextJustifyType.Left);
 				GameUtils.ApplyGameObjectTextToScaleFactor(m_pTitleText, 1.0f);
@@ -140,7 +140,7 @@ namespace TractorTrails
 			{
 				if(m_pDescriptionText[i] == null)
 				{
-					m_pDescriptionText[i] = MelbeTor.Engine.ObjectSpawnText(Globals.g_pAsset.GetTexture(AssetDefines.Texture.UIFont), eObjectCategory.UI, 3);
+					m_pDescriptionText[i] = MelbeTor.Engine.ObjectSpawnText(Globals.g_pAsset.GetTexture(AssetDefines.Texture.UIFont), eObjectCategory.UI, GameDefines.LAYER_UI_MID1);
 					m_pDescriptionText[i].SetJustification(eTextJustifyType.Left);
 					GameUtils.ApplyGameObjectTextToScaleFactor(m_pDescriptionText[i], 1.0f);
 				}
@@ -151,14 +151,14 @@ namespace TractorTrails
 			
 			if(m_pTick == null)
 			{
-				m_pTick = MelbeTor.Engine.ObjectSpawnSprite(Globals.g_pAsset.GetTexture(AssetDefines.Texture.UICommon), eObjectCategory.UI, 3, 0);
+				m_pTick = MelbeTor.Engine.ObjectSpawnSprite(Globals.g_pAsset.GetTexture(AssetDefines.Texture.UICommon), eObjectCategory.UI, GameDefines.LAYER_UI_MID1, 0);
 				m_pTick.SetDisplayedRegion(25);
 				GameUtils.ApplyGameObjectSpriteToScaleFactor(m_pTick, 25, 1.0f);
 			}
 			
 			if(m_pScoreText == null)
 			{
-				m_pScoreText = MelbeTor.Engine.ObjectSpawnText(Globals.g_pAsset.GetTexture(AssetDefines.Texture.UICommon), eObjectCategory.UI, 3);
+				m_pScoreText = MelbeTor.Engine.ObjectSpawnText(Globals.g_pAsset.GetTexture(AssetDefines.Texture.UICommon), eObjectCategory.UI, GameDefines.LAYER_UI_MID1);
 				m_pScoreText.SetJustification(eTextJustifyType.Right);
 				GameUtils.ApplyGameObjectTextToScaleFactor(m_pScoreText, 0.5f);
 			}

@@ -83,7 +83,7 @@ namespace TractorTrails
 
             if (m_pCoinNumText == null)
             {
-                m_pCoinNumText = MelbeTor.Engine.ObjectSpawnText(Globals.g_pAsset.GetTexture(AssetDefines.Texture.UICommon), eObjectCategory.UI, 9);
+                m_pCoinNumText = MelbeTor.Engine.ObjectSpawnText(Globals.g_pAsset.GetTexture(AssetDefines.Texture.UICommon), eObjectCategory.UI, GameDefines.LAYER_UI_INFO);
 
                 m_pCoinNumText.SetText("0");
                 m_pCoinNumText.SetJustification(eTextJustifyType.Right);
@@ -97,7 +97,7 @@ namespace TractorTrails
                 const float fCoinSizeX = 48.0f;
                 const float fCoinSizeY = 48.0f;
 
-                m_pCoin = MelbeTor.Engine.ObjectSpawnSprite(Globals.g_pAsset.GetTexture(AssetDefines.Texture.UICommon), eObjectCategory.UI, 9, 0);
+                m_pCoin = MelbeTor.Engine.ObjectSpawnSprite(Globals.g_pAsset.GetTexture(AssetDefines.Texture.UICommon), eObjectCategory.UI, GameDefines.LAYER_UI_INFO, 0);
                 m_pCoin.SetDisplayedRegion(17, false);
                 m_pCoin.SetApplyHalfTexelFix(true);
                 m_pCoin.SetSize(fCoinSizeX * fScreenFactor, fCoinSizeY * fScreenFactor);

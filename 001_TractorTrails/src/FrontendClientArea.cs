@@ -66,7 +66,7 @@ public class LevelSelectScrollPanel : UIPanel
 		String text = new String (new char[128]);
 		if (m_pPackName == null) {
 			text = string.Format ("{0} {1}", GameUtils.MLT (GameDefines.g_gamePackList.list [packIndex].name[0]), GameUtils.MLT (GameDefines.g_gamePackList.list [packIndex].name[1]));
-			m_pPackName = MelbeTor.Engine.ObjectSpawnText (Globals.g_pAsset.GetTexture (AssetDefines.Texture.UIFont), eObjectCategory.UI, 6);
+			m_pPackName = MelbeTor.Engine.ObjectSpawnText (Globals.g_pAsset.GetTexture (AssetDefines.Texture.UIFont), eObjectCategory.UI, GameDefines.LAYER_UI_MID2);
 			m_pPackName.SetText (text);
 			m_pPackName.SetJustification (eTextJustifyType.Centre);
 			GameUtils.ApplyGameObjectTextToScaleFactor (m_pPackName, 1.0f);
@@ -499,7 +499,7 @@ public class AchievementBackPanel : UIPanel
 	public override void Create ()
 	{
 		if (m_pBackButton == null) {
-			m_pBackButton = MelbeTor.Engine.ObjectSpawnSpriteBtn (null, eObjectCategory.UI, 6, 0, null, 0);
+			m_pBackButton = MelbeTor.Engine.ObjectSpawnSpriteBtn (null, eObjectCategory.UI, GameDefines.LAYER_UI_MID2, 0, null, 0);
 			m_pBackButton.SetNormalTexture (Globals.g_pAsset.GetTexture (AssetDefines.Texture.UICommon), 78);
 			m_pBackButton.SetSelectedTexture (Globals.g_pAsset.GetTexture (AssetDefines.Texture.UICommon), 48);
 			m_pBackButton.SetAutoSizeToRegion (false);

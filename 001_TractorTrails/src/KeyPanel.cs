@@ -59,7 +59,7 @@ namespace TractorTrails
 
             if (m_pKeyButton == null)
             {
-                m_pKeyButton = MelbeTor.Engine.ObjectSpawnSpriteBtn(null, eObjectCategory.UI, 9, 0, null);
+                m_pKeyButton = MelbeTor.Engine.ObjectSpawnSpriteBtn(null, eObjectCategory.UI, GameDefines.LAYER_UI_INFO, 0, null);
                 m_pKeyButton.SetNormalTexture(Globals.g_pAsset.GetTexture(AssetDefines.Texture.UIFrontendA), 17);
                 m_pKeyButton.SetSelectedTexture(Globals.g_pAsset.GetTexture(AssetDefines.Texture.UIFrontendA), 18);
                 m_pKeyButton.SetAutoSizeToRegion(true);

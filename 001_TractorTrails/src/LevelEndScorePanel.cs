@@ -116,7 +116,7 @@ namespace TractorTrails
         {
             if (m_pLeftBack == null) {
                 m_pLeftBack = MelbeTor.Engine.ObjectSpawnSprite(Globals.g_pAsset.GetTexture(AssetDefines.Texture.UICommon),
-                    eObjectCategory.UI, 6, 0);
+                    eObjectCategory.UI, GameDefines.LAYER_UI_MID2, 0);
 
                 m_pLeftBack.SetDisplayedRegion((int)AssetDefines.UICommon_TextureRegion.ScorePanel, true);
                 m_pLeftBack.SetApplyHalfTexelFix(true);
@@ -125,7 +125,7 @@ namespace TractorTrails
             }
             if (m_pLeftScoreText == null) {
                 m_pLeftScoreText = MelbeTor.Engine.ObjectSpawnText(Globals.g_pAsset.GetTexture(AssetDefines.Texture.UIFont),
-                    eObjectCategory.UI, 6);
+                    eObjectCategory.UI, GameDefines.LAYER_UI_MID2);
 
                 m_pLeftScoreText.SetText(GameUtils.MLT("SCORE"));
                 m_pLeftScoreText.SetJustification(eTextJustifyType.Centre);
@@ -133,7 +133,7 @@ namespace TractorTrails
             }
             if (m_pLeftScoreNumText == null) {
                 m_pLeftScoreNumText = MelbeTor.Engine.ObjectSpawnText(Globals.g_pAsset.GetTexture(AssetDefines.Texture.UICommon),
-                    eObjectCategory.UI, 6);
+                    eObjectCategory.UI, GameDefines.LAYER_UI_MID2);
 
                 m_pLeftScoreNumText.SetText("0");
                 m_pLeftScoreNumText.SetJustification(eTextJustifyType.Left);
@@ -141,7 +141,7 @@ namespace TractorTrails
             }
             if (m_pRightBack == null) {
                 m_pRightBack = MelbeTor.Engine.ObjectSpawnSprite(Globals.g_pAsset.GetTexture(AssetDefines.Texture.UICommon),
-                    eObjectCategory.UI, 6, 0);
+                    eObjectCategory.UI, GameDefines.LAYER_UI_MID2, 0);
 
                 m_pRightBack.SetDisplayedRegion((int)AssetDefines.UICommon_TextureRegion.ScorePanel, true);
                 m_pRightBack.SetApplyHalfTexelFix(true);
@@ -150,7 +150,7 @@ namespace TractorTrails
             }
             if (m_pRightScoreText1 == null) {
                 m_pRightScoreText1 = MelbeTor.Engine.ObjectSpawnText(Globals.g_pAsset.GetTexture(AssetDefines.Texture.UIFont),
-                    eObjectCategory.UI, 6);
+                    eObjectCategory.UI, GameDefines.LAYER_UI_MID2);
 
                 m_pRightScoreText1.SetText(GameUtils.MLT("SUPER"));
                 m_pRightScoreText1.SetJustification(eTextJustifyType.Centre);
@@ -158,7 +158,7 @@ namespace TractorTrails
             }
             if (m_pRightScoreText2 == null) {
                 m_pRightScoreText2 = MelbeTor.Engine.ObjectSpawnText(Globals.g_pAsset.GetTexture(AssetDefines.Texture.UIFont),
-                    eObjectCategory.UI, 6);
+                    eObjectCategory.UI, GameDefines.LAYER_UI_MID2);
 
                 m_pRightScoreText2.SetText(GameUtils.MLT("SCORE"));
                 m_pRightScoreText2.SetJustification(eTextJustifyType.Centre);
@@ -166,7 +166,7 @@ namespace TractorTrails
             }
             if (m_pRightScoreNumText == null) {
                 m_pRightScoreNumText = MelbeTor.Engine.ObjectSpawnText(Globals.g_pAsset.GetTexture(AssetDefines.Texture.UICommon),
-                    eObjectCategory.UI, 6);
+                    eObjectCategory.UI, GameDefines.LAYER_UI_MID2);
 
                 m_pRightScoreNumText.SetText("0");
                 m_pRightScoreNumText.SetJustification(eTextJustifyType.Left);
@@ -174,7 +174,7 @@ namespace TractorTrails
             }
             if (m_pMiniIcon == null) {
                 m_pMiniIcon = MelbeTor.Engine.ObjectSpawnSprite(Globals.g_pAsset.GetTexture(AssetDefines.Texture.UICommon),
-                    eObjectCategory.UI, 6, 0);
+                    eObjectCategory.UI, GameDefines.LAYER_UI_MID2, 0);
             }
         }
 

@@ -164,7 +164,7 @@ namespace TractorTrails
 			        {
 				        size_x = 24.0f * scaleFactor;
 				        size_y = 24.0f * scaleFactor;
-                        m_pStar[d] = MelbeTor.Engine.ObjectSpawnSprite(Globals.g_pAsset.GetTexture(AssetDefines.Texture.UICommon), eObjectCategory.UI, 7, 0);
+                        m_pStar[d] = MelbeTor.Engine.ObjectSpawnSprite(Globals.g_pAsset.GetTexture(AssetDefines.Texture.UICommon), eObjectCategory.UI, GameDefines.LAYER_UI_FRAMES3, 0);
 				        m_pStar[d].SetSize(size_x,size_y);
 				        m_pStar[d].SetApplyHalfTexelFix(true);
 				        if(starNr > 0)

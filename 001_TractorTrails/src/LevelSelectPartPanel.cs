@@ -137,7 +137,7 @@ namespace TractorTrails
 
 			        size_x = 64.0f * scaleFactor;
 			        size_y = 64.0f * scaleFactor;
-			        m_pLock = MelbeTor.Engine.ObjectSpawnSprite(Globals.g_pAsset.GetTexture(AssetDefines.Texture.UIFrontendA),eObjectCategory.UI, 3,0);
+			        m_pLock = MelbeTor.Engine.ObjectSpawnSprite(Globals.g_pAsset.GetTexture(AssetDefines.Texture.UIFrontendA),eObjectCategory.UI, GameDefines.LAYER_UI_MID1,0);
 			        m_pLock.SetDisplayedRegion(1,true);
 			        m_pLock.SetApplyHalfTexelFix(true);
 			        m_pLock.SetSize(size_x,size_y);

@@ -76,7 +76,7 @@ namespace TractorTrails
         {
             if ( m_pMessage == null )
             {
-                m_pMessage = MelbeTor.Engine.ObjectSpawnSprite(Globals.g_pAsset.GetTexture(AssetDefines.Texture.UICommon), eObjectCategory.UI, 6, 0);
+                m_pMessage = MelbeTor.Engine.ObjectSpawnSprite(Globals.g_pAsset.GetTexture(AssetDefines.Texture.UICommon), eObjectCategory.UI, GameDefines.LAYER_UI_MID2, 0);
                 m_pMessage.SetDisplayedRegion(66, true);
                 m_pMessage.SetApplyHalfTexelFix(true);
                 GameUtils.ApplyGameObjectSpriteToScaleFactor(m_pMessage, 66, 1.0f);

@@ -133,7 +133,7 @@ namespace TractorTrails
 												DataTexture pTexture = Globals.g_pAsset.GetTexture(AssetDefines.Texture.Vignette);
 
 												// spawn the object
-												m_pVignette = MelbeTor.Engine.ObjectSpawnSprite(pTexture, eObjectCategory.UI, 5, 0);
+												m_pVignette = MelbeTor.Engine.ObjectSpawnSprite(pTexture, eObjectCategory.UI, GameDefines.LAYER_UI_FRAMES2, 0);
 												m_pVignette.SetApplyHalfTexelFix(true);
 												m_pVignette.SetPosition(v);
 												m_pVignette.SetAlpha(0);

@@ -98,7 +98,7 @@ namespace TractorTrails
 		{
 			if (m_pPlayButton == null)
 			{
-				m_pPlayButton = MelbeTor.Engine.ObjectSpawnSpriteBtn(null, eObjectCategory.UI, 6);
+				m_pPlayButton = MelbeTor.Engine.ObjectSpawnSpriteBtn(null, eObjectCategory.UI, GameDefines.LAYER_UI_MID2);
 				m_pPlayButton.SetNormalTexture(Globals.g_pAsset.GetTexture(AssetDefines.Texture.UIFrontendA), 60);
 				m_pPlayButton.SetSelectedTexture(Globals.g_pAsset.GetTexture(AssetDefines.Texture.UIFrontendA), 61);
 				m_pPlayButton.SetAutoSizeToRegion(false);
@@ -107,7 +107,7 @@ namespace TractorTrails
 			
 			if (m_pPlayText == null)
 			{
-				m_pPlayText = MelbeTor.Engine.ObjectSpawnText(Globals.g_pAsset.GetTexture(AssetDefines.Texture.UIFont), eObjectCategory.UI, 6);
+				m_pPlayText = MelbeTor.Engine.ObjectSpawnText(Globals.g_pAsset.GetTexture(AssetDefines.Texture.UIFont), eObjectCategory.UI, GameDefines.LAYER_UI_MID2);
 				m_pPlayText.SetText(GameUtils.MLT("Play"));
 				m_pPlayText.SetJustification(eTextJustifyType.Centre);
 				GameUtils.ApplyGameObjectTextToScaleFactor(m_pPlayText, 1.0f);
@@ -115,7 +115,7 @@ namespace TractorTrails
 			
 			if (m_pProfileButton == null)
 			{
-				m_pProfileButton = MelbeTor.Engine.ObjectSpawnSpriteBtn(null, eObjectCategory.UI, 6);
+				m_pProfileButton = MelbeTor.Engine.ObjectSpawnSpriteBtn(null, eObjectCategory.UI, GameDefines.LAYER_UI_MID2);
 				m_pProfileButton.SetNormalTexture(Globals.g_pAsset.GetTexture(AssetDefines.Texture.UICommon), 66);
 				m_pProfileButton.SetSelectedTexture(Globals.g_pAsset.GetTexture(AssetDefines.Texture.UICommon), 67);
 				m_pProfileButton.SetAutoSizeToRegion(false);
@@ -124,7 +124,7 @@ namespace TractorTrails
 			
 			if (m_pProfileText == null)
 			{
-				m_pProfileText = MelbeTor.Engine.ObjectSpawnText(Globals.g_pAsset.GetTexture(AssetDefines.Texture.UIFont), eObjectCategory.UI, 6);
+				m_pProfileText = MelbeTor.Engine.ObjectSpawnText(Globals.g_pAsset.GetTexture(AssetDefines.Texture.UIFont), eObjectCategory.UI, GameDefines.LAYER_UI_MID2);
 				m_pProfileText.SetText(GameUtils.MLT("Profile & Options"));
 				m_pProfileText.SetJustification(eTextJustifyType.Centre);
 				GameUtils.ApplyGameObjectTextToScaleFactor(m_pProfileText, 1.0f);
@@ -132,7 +132,7 @@ namespace TractorTrails
 			
 			if (m_pAboutButton == null)
 			{
-				m_pAboutButton = MelbeTor.Engine.ObjectSpawnSpriteBtn(null, eObjectCategory.UI, 6);
+				m_pAboutButton = MelbeTor.Engine.ObjectSpawnSpriteBtn(null, eObjectCategory.UI, GameDefines.LAYER_UI_MID2);
 				m_pAboutButton.SetNormalTexture(Globals.g_pAsset.GetTexture(AssetDefines.Texture.UIFrontendA), 60);
 				m_pAboutButton.SetSelectedTexture(Globals.g_pAsset.GetTexture(AssetDefines.Texture.UIFrontendA), 61);
 				m_pAboutButton.SetAutoSizeToRegion(false);
@@ -141,7 +141,7 @@ namespace TractorTrails
 			
 			if (m_pAboutText == null)
 			{
-				m_pAboutText = MelbeTor.Engine.ObjectSpawnText(Globals.g_pAsset.GetTexture(AssetDefines.Texture.UIFont), eObjectCategory.UI, 6);
+				m_pAboutText = MelbeTor.Engine.ObjectSpawnText(Globals.g_pAsset.GetTexture(AssetDefines.Texture.UIFont), eObjectCategory.UI, GameDefines.LAYER_UI_MID2);
 				m_pAboutText.SetText(GameUtils.MLT("About"));
 				m_pAboutText.SetJustification(eTextJustifyType.Centre);
 				GameUtils.ApplyGameObjectTextToScaleFactor(m_pAboutText, 1.0f);

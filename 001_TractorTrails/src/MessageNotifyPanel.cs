@@ -73,13 +73,13 @@ namespace TractorTrails
 				float fW = 32.0f * screenScaleFactor;
 				float fH = 32.0f * screenScaleFactor;
 
-				m_pIcon = MelbeTor.Engine.ObjectSpawnSprite(Globals.g_pAsset.GetTexture(AssetDefines.Texture.UICommon), eObjectCategory.UI, 13, 0);
+				m_pIcon = MelbeTor.Engine.ObjectSpawnSprite(Globals.g_pAsset.GetTexture(AssetDefines.Texture.UICommon), eObjectCategory.UI, GameDefines.LAYER_UI_SOCIAL, 0);
 				m_pIcon.SetSize(fW, fH);
 			}
 
 			if(m_pMessageText == null)
 			{
-				m_pMessageText = MelbeTor.Engine.ObjectSpawnText(Globals.g_pAsset.GetTexture(AssetDefines.Texture.UIFont), eObjectCategory.UI, 13);
+				m_pMessageText = MelbeTor.Engine.ObjectSpawnText(Globals.g_pAsset.GetTexture(AssetDefines.Texture.UIFont), eObjectCategory.UI, GameDefines.LAYER_UI_SOCIAL);
 				m_pMessageText.SetJustification(eTextJustifyType.Left);
 			}
 			

@@ -26,7 +26,7 @@ namespace TractorTrails
 		{
 			if(m_pBackButton == null)
 			{
-				m_pBackButton = MelbeTor.Engine.ObjectSpawnSpriteBtn(null, eObjectCategory.UI, 6, 0, null, 0);
+				m_pBackButton = MelbeTor.Engine.ObjectSpawnSpriteBtn(null, eObjectCategory.UI, GameDefines.LAYER_UI_MID2, 0, null, 0);
 				m_pBackButton.SetNormalTexture(Globals.g_pAsset.GetTexture(AssetDefines.Texture.UICommon), 78);
 				m_pBackButton.SetSelectedTexture(Globals.g_pAsset.GetTexture(AssetDefines.Texture.UICommon), 48);
 				m_pBackButton.SetAutoSizeToRegion(false);

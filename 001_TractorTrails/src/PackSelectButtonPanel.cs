@@ -80,7 +80,7 @@ namespace TractorTrails
 			if(m_pButton == null)
 			{
 				// Button
-				m_pButton = MelbeTor.Engine.ObjectSpawnSpriteBtn(null, eObjectCategory.UI, 3, 0, null, 0);
+				m_pButton = MelbeTor.Engine.ObjectSpawnSpriteBtn(null, eObjectCategory.UI, GameDefines.LAYER_UI_MID1, 0, null, 0);
 				m_pButton.SetNormalTexture(Globals.g_pAsset.GetTexture(AssetDefines.Texture.UIFrontendA), GameDefines.g_gamePackList.list[m_packIndex].buttonRegion);
 				m_pButton.SetSelectedTexture(Globals.g_pAsset.GetTexture(AssetDefines.Texture.UIFrontendA), GameDefines.g_gamePackList.list[m_packIndex].buttonRegion);
 
@@ -95,7 +95,7 @@ namespace TractorTrails
 				{
 					if(m_pText[0] == null)
 					{
-						m_pText[0] = MelbeTor.Engine.ObjectSpawnText(Globals.g_pAsset.GetTexture(AssetDefines.Texture.UIFont), eObjectCategory.UI, 3);
+						m_pText[0] = MelbeTor.Engine.ObjectSpawnText(Globals.g_pAsset.GetTexture(AssetDefines.Texture.UIFont), eObjectCategory.UI, GameDefines.LAYER_UI_MID1);
 						m_pText[0].SetJustification(eTextJustifyType.Centre);
 						m_pText[0].SetText(GameUtils.MLT(GameDefines.g_gamePackList.list[m_packIndex].name[0]));
 						
@@ -104,7 +104,7 @@ namespace TractorTrails
 					
 					if(m_pText[1] == null)
 					{
-						m_pText[1] = MelbeTor.Engine.ObjectSpawnText(Globals.g_pAsset.GetTexture(AssetDefines.Texture.UIFont), eObjectCategory.UI, 3);
+						m_pText[1] = MelbeTor.Engine.ObjectSpawnText(Globals.g_pAsset.GetTexture(AssetDefines.Texture.UIFont), eObjectCategory.UI, GameDefines.LAYER_UI_MID1);
 						m_pText[1].SetJustification(eTextJustifyType.Centre);
 						m_pText[1].SetText(GameUtils.MLT(GameDefines.g_gamePackList.list[m_packIndex].name[1]));
 						
@@ -114,7 +114,7 @@ namespace TractorTrails
 					if(m_pStarNumText == null)
 					{
 						caption = string.Format("{0:D}/{1:D}", playerStarsUnlockedInPack, playerStarsCanUnlockInPack);
-						m_pStarNumText = MelbeTor.Engine.ObjectSpawnText(Globals.g_pAsset.GetTexture(AssetDefines.Texture.UICommon), eObjectCategory.UI, 3);
+						m_pStarNumText = MelbeTor.Engine.ObjectSpawnText(Globals.g_pAsset.GetTexture(AssetDefines.Texture.UICommon), eObjectCategory.UI, GameDefines.LAYER_UI_MID1);
 						m_pStarNumText.SetText(caption);
 						m_pStarNumText.SetJustification(eTextJustifyType.Centre);
 
@@ -123,7 +123,7 @@ namespace TractorTrails
 					
 					if(m_pStar == null)
 					{
-						m_pStar = MelbeTor.Engine.ObjectSpawnSprite(Globals.g_pAsset.GetTexture(AssetDefines.Texture.UICommon), eObjectCategory.UI, 9, 0);
+						m_pStar = MelbeTor.Engine.ObjectSpawnSprite(Globals.g_pAsset.GetTexture(AssetDefines.Texture.UICommon), eObjectCategory.UI, GameDefines.LAYER_UI_INFO, 0);
 						m_pStar.SetDisplayedRegion(15, false);
 
 						GameUtils.ApplyGameObjectSpriteToScaleFactor(m_pStar, 15, 1.0f);
@@ -138,7 +138,7 @@ namespace TractorTrails
 
 					if(m_pText[0] == null)
 					{
-						m_pText[0] = MelbeTor.Engine.ObjectSpawnText(Globals.g_pAsset.GetTexture(AssetDefines.Texture.UIFont), eObjectCategory.UI, 3);
+						m_pText[0] = MelbeTor.Engine.ObjectSpawnText(Globals.g_pAsset.GetTexture(AssetDefines.Texture.UIFont), eObjectCategory.UI, GameDefines.LAYER_UI_MID1);
 						m_pText[0].SetJustification(eTextJustifyType.Centre);
 						m_pText[0].SetText(GameUtils.MLT("More"));
 
@@ -147,7 +147,7 @@ namespace TractorTrails
 
 					if(m_pText[1] == null)
 					{
-						m_pText[1] = MelbeTor.Engine.ObjectSpawnText(Globals.g_pAsset.GetTexture(AssetDefines.Texture.UIFont), eObjectCategory.UI, 3);
+						m_pText[1] = MelbeTor.Engine.ObjectSpawnText(Globals.g_pAsset.GetTexture(AssetDefines.Texture.UIFont), eObjectCategory.UI, GameDefines.LAYER_UI_MID1);
 						m_pText[1].SetJustification(eTextJustifyType.Centre);
 						m_pText[1].SetText(GameUtils.MLT("To Unlock"));
 
@@ -170,7 +170,7 @@ namespace TractorTrails
 						{
 							caption = string.Format("{0:D}", starsRequired );
 							
-							m_pStarNumText = MelbeTor.Engine.ObjectSpawnText(Globals.g_pAsset.GetTexture(AssetDefines.Texture.UICommon), eObjectCategory.UI, 3);
+							m_pStarNumText = MelbeTor.Engine.ObjectSpawnText(Globals.g_pAsset.GetTexture(AssetDefines.Texture.UICommon), eObjectCategory.UI, GameDefines.LAYER_UI_MID1);
 
 							m_pStarNumText.SetText(caption);
 							m_pStarNumText.SetJustification(eTextJustifyType.Centre);
@@ -181,7 +181,7 @@ namespace TractorTrails
 					
 					if(m_pStar == null)
 					{
-						m_pStar = MelbeTor.Engine.ObjectSpawnSprite(Globals.g_pAsset.GetTexture(AssetDefines.Texture.UICommon), eObjectCategory.UI, 9, 0);
+						m_pStar = MelbeTor.Engine.ObjectSpawnSprite(Globals.g_pAsset.GetTexture(AssetDefines.Texture.UICommon), eObjectCategory.UI, GameDefines.LAYER_UI_INFO, 0);
 						m_pStar.SetDisplayedRegion(15, false);
 
 						GameUtils.ApplyGameObjectSpriteToScaleFactor(m_pStar, 15, 1.0f);

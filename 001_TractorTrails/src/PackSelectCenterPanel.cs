@@ -49,7 +49,7 @@ namespace TractorTrails
 
       if(m_pText == null)
       {
-        m_pText = GarnoLio.MelbeTor.Engine.ObjectSpawnText(Globals.g_pAsset.GetTexture(AssetDefines.Texture.UIFont), GarnoLio.eObjectCategory.UI, 6);
+        m_pText = GarnoLio.MelbeTor.Engine.ObjectSpawnText(Globals.g_pAsset.GetTexture(AssetDefines.Texture.UIFont), GarnoLio.eObjectCategory.UI, GameDefines.LAYER_UI_MID2);
         m_pText.SetText(GameUtils.MLT("Shop"));
         m_pText.SetJustification(GarnoLio.eTextJustifyType.Centre);
         GameUtils.ApplyGameObjectTextToScaleFactor(m_pText, 1.0f);

@@ -39,7 +39,7 @@ namespace TractorTrails
 			if(m_pButton == null)
 			{
 				// Button
-				m_pButton = MelbeTor.Engine.ObjectSpawnSpriteBtn(null, eObjectCategory.UI, 3, 0, null, 0);
+				m_pButton = MelbeTor.Engine.ObjectSpawnSpriteBtn(null, eObjectCategory.UI, GameDefines.LAYER_UI_MID1, 0, null, 0);
 				m_pButton.SetNormalTexture(Globals.g_pAsset.GetTexture(AssetDefines.Texture.UIFrontendA), 16);
 				m_pButton.SetSelectedTexture(Globals.g_pAsset.GetTexture(AssetDefines.Texture.UIFrontendA), 16);
 				
@@ -48,7 +48,7 @@ namespace TractorTrails
 
 			if(m_pText[0] == null)
 			{
-				m_pText[0] = MelbeTor.Engine.ObjectSpawnText(Globals.g_pAsset.GetTexture(AssetDefines.Texture.UIFont), eObjectCategory.UI, 3);
+				m_pText[0] = MelbeTor.Engine.ObjectSpawnText(Globals.g_pAsset.GetTexture(AssetDefines.Texture.UIFont), eObjectCategory.UI, GameDefines.LAYER_UI_MID1);
 				m_pText[0].SetJustification(eTextJustifyType.Centre);
 				m_pText[0].SetText(GameUtils.MLT("Gift This"));
 
@@ -57,7 +57,7 @@ namespace TractorTrails
 			
 			if(m_pText[1] == null)
 			{
-				m_pText[1] = MelbeTor.Engine.ObjectSpawnText(Globals.g_pAsset.GetTexture(AssetDefines.Texture.UIFont), eObjectCategory.UI, 3);
+				m_pText[1] = MelbeTor.Engine.ObjectSpawnText(Globals.g_pAsset.GetTexture(AssetDefines.Texture.UIFont), eObjectCategory.UI, GameDefines.LAYER_UI_MID1);
 				m_pText[1].SetJustification(eTextJustifyType.Centre);
 				m_pText[1].SetText(GameUtils.MLT("App!"));
 

@@ -154,7 +154,7 @@ namespace TractorTrails
                         if(m_pLevelTextTitle==null)
                         {
                             m_pLevelTextTitle = MelbeTor.Engine.ObjectSpawnText(Globals.g_pAsset.GetTexture(AssetDefines.Texture.UIFont),
-                                eObjectCategory.UI, 6);
+                                eObjectCategory.UI, GameDefines.LAYER_UI_MID2);
                             m_pLevelTextTitle.SetText(GameUtils.MLT("Level"));
                             m_pLevelTextTitle.SetJustification(eTextJustifyType.Centre);
                             GameUtils.ApplyGameObjectTextToScaleFactor(m_pLevelTextTitle, 1.0f);
@@ -163,7 +163,7 @@ namespace TractorTrails
                         if(m_pLevelText==null)
                         {
                             m_pLevelText = MelbeTor.Engine.ObjectSpawnText(Globals.g_pAsset.GetTexture(AssetDefines.Texture.UICommon),
-                                eObjectCategory.UI, 6);
+                                eObjectCategory.UI, GameDefines.LAYER_UI_MID2);
                             m_pLevelText.SetText(pLevelName);
                             m_pLevelText.SetJustification(eTextJustifyType.Centre);
                             m_pLevelText.SetApplyHalfTexelFix(true);
@@ -175,7 +175,7 @@ namespace TractorTrails
                             tmpWidth = (24.0f * scaleFactor);
                             tmpHeight = (24.0f * scaleFactor);
                             m_pStar[i] = MelbeTor.Engine.ObjectSpawnSprite(Globals.g_pAsset.GetTexture(AssetDefines.Texture.UICommon), 
-                                eObjectCategory.UI, 7, 0);
+                                eObjectCategory.UI, GameDefines.LAYER_UI_FRAMES3, 0);
                             m_pStar[i].SetSize(tmpWidth, tmpHeight);
                             m_pStar[i].SetApplyHalfTexelFix(true);
                         }
@@ -197,7 +197,7 @@ namespace TractorTrails
             if(m_pResumeText==null)
             {
                 m_pResumeText = MelbeTor.Engine.ObjectSpawnText(Globals.g_pAsset.GetTexture(AssetDefines.Texture.UIFont),
-                    eObjectCategory.UI, 6);
+                    eObjectCategory.UI, GameDefines.LAYER_UI_MID2);
                 m_pResumeText.SetText(GameUtils.MLT("Resume"));
                 m_pResumeText.SetJustification(eTextJustifyType.Centre);
                 GameUtils.ApplyGameObjectTextToScaleFactor(m_pResumeText, 1.0f);
@@ -221,7 +221,7 @@ namespace TractorTrails
             if(m_pNextText==null)
             {
                 m_pNextText = MelbeTor.Engine.ObjectSpawnText(Globals.g_pAsset.GetTexture(AssetDefines.Texture.UIFont),
-                    eObjectCategory.UI, 6);
+                    eObjectCategory.UI, GameDefines.LAYER_UI_MID2);
                 m_pNextText.SetText(GameUtils.MLT("Skip Level"));
                 m_pNextText.SetJustification(eTextJustifyType.Centre);
                 GameUtils.ApplyGameObjectTextToScaleFactor(m_pNextText, 1.0f);
@@ -230,7 +230,7 @@ namespace TractorTrails
             if(m_pLock==null)
             {
                 m_pLock = MelbeTor.Engine.ObjectSpawnSprite(Globals.g_pAsset.GetTexture(AssetDefines.Texture.UICommon), 
-                    eObjectCategory.UI, 6, 0);
+                    eObjectCategory.UI, GameDefines.LAYER_UI_MID2, 0);
                 m_pLock.SetDisplayedRegion(119, false);
                 if(Globals.g_pGameManager.IfNextLevelExist()==true && Globals.g_pGameManager.CanGoToNextLevel()==true)
                     m_pLock.SetAlpha(0.0f);
@@ -250,7 +250,7 @@ namespace TractorTrails
             if(m_pLevelSelectText==null)
             {
                 m_pLevelSelectText = MelbeTor.Engine.ObjectSpawnText(Globals.g_pAsset.GetTexture(AssetDefines.Texture.UIFont),
-                    eObjectCategory.UI, 6);
+                    eObjectCategory.UI, GameDefines.LAYER_UI_MID2);
                 m_pLevelSelectText.SetText(GameUtils.MLT("Level Select"));
                 m_pLevelSelectText.SetJustification(eTextJustifyType.Centre);
                 GameUtils.ApplyGameObjectTextToScaleFactor(m_pLevelSelectText, 1.0f);
@@ -270,7 +270,7 @@ namespace TractorTrails
             if(m_pShopText==null)
             {
                 m_pShopText = MelbeTor.Engine.ObjectSpawnText(Globals.g_pAsset.GetTexture(AssetDefines.Texture.UIFont),
-                    eObjectCategory.UI, 6);
+                    eObjectCategory.UI, GameDefines.LAYER_UI_MID2);
                 m_pShopText.SetText(GameUtils.MLT("Shop"));
                 m_pShopText.SetJustification(eTextJustifyType.Centre);
                 GameUtils.ApplyGameObjectTextToScaleFactor(m_pShopText, 1.0f);

@@ -27,7 +27,7 @@ namespace TractorTrails
 			{
 				// back button
 				m_pBackButton = GarnoLio.MelbeTor.Engine.ObjectSpawnSpriteBtn(null,
-                     GarnoLio.eObjectCategory.UI, 6, 0, null, 0);
+                     GarnoLio.eObjectCategory.UI, GameDefines.LAYER_UI_MID2, 0, null, 0);
 
 				m_pBackButton.SetNormalTexture(Globals.g_pAsset.GetTexture(AssetDefines.Texture.UICommon),
 					(int)(AssetDefines.UICommon_TextureRegion.ButtonBack));

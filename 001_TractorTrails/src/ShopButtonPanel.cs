@@ -128,7 +128,7 @@ namespace TractorTrails
 			if( m_pNestShadow == null )
 			{
 				m_pNestShadow = GarnoLio.MelbeTor.Engine.ObjectSpawnSprite( Globals.g_pAsset.GetTexture(AssetDefines.Texture.UIFrontendA), 
-					GarnoLio.eObjectCategory.UI, 2, 0);
+					GarnoLio.eObjectCategory.UI, GameDefines.LAYER_UI_FRAMES1, 0);
 				m_pNestShadow.SetDisplayedRegion( (int)AssetDefines.UIFrontendA_TextureRegion.ButtonShadow, true );
 				// anti-filtering
 				m_pNestShadow.SetApplyHalfTexelFix( true );
@@ -140,7 +140,7 @@ namespace TractorTrails
 			if( m_pNest == null )
 			{
 				m_pNest = GarnoLio.MelbeTor.Engine.ObjectSpawnSprite( Globals.g_pAsset.GetTexture(AssetDefines.Texture.UIFrontendA), 
-					GarnoLio.eObjectCategory.UI, 2, 0);
+					GarnoLio.eObjectCategory.UI, GameDefines.LAYER_UI_FRAMES1, 0);
 				m_pNest.SetDisplayedRegion( (int)AssetDefines.UIFrontendA_TextureRegion.ButtonNest, true );
 				// anti-filtering
 				m_pNest.SetApplyHalfTexelFix( true );
@@ -151,7 +151,7 @@ namespace TractorTrails
 
 			if( m_pButton == null )
 			{
-				m_pButton = GarnoLio.MelbeTor.Engine.ObjectSpawnSpriteBtn( null, GarnoLio.eObjectCategory.UI, 2, 0, null, 0 );
+				m_pButton = GarnoLio.MelbeTor.Engine.ObjectSpawnSpriteBtn( null, GarnoLio.eObjectCategory.UI, GameDefines.LAYER_UI_FRAMES1, 0, null, 0 );
 				m_pButton.SetAutoSizeToRegion( true );
 				m_pButton.SetNormalTexture( Globals.g_pAsset.GetTexture(AssetDefines.Texture.UICommon), 
 					GameDefines.g_itemInfoList.list[m_itemIndex].buttonRegion );
@@ -164,7 +164,7 @@ namespace TractorTrails
             if (m_pItemNumText == null)
             {
                 m_pItemNumText = GarnoLio.MelbeTor.Engine.ObjectSpawnText(
-                    Globals.g_pAsset.GetTexture(AssetDefines.Texture.UIFont), GarnoLio.eObjectCategory.UI, 3);
+                    Globals.g_pAsset.GetTexture(AssetDefines.Texture.UIFont), GarnoLio.eObjectCategory.UI, GameDefines.LAYER_UI_MID1);
                 // setting justification
                 m_pItemNumText.SetJustification(eTextJustifyType.Right);
                 // set to default scale factor
@@ -178,7 +178,7 @@ namespace TractorTrails
 				}
 
 				m_pCoinNumText = GarnoLio.MelbeTor.Engine.ObjectSpawnText(
-					Globals.g_pAsset.GetTexture(AssetDefines.Texture.UICommon), GarnoLio.eObjectCategory.UI, 3);
+					Globals.g_pAsset.GetTexture(AssetDefines.Texture.UICommon), GarnoLio.eObjectCategory.UI, GameDefines.LAYER_UI_MID1);
 				// setting text
 				m_pCoinNumText.SetText(wstr);
 				// setting justification
@@ -190,7 +190,7 @@ namespace TractorTrails
 			if( m_pMax == null )
 			{
 				m_pMax = GarnoLio.MelbeTor.Engine.ObjectSpawnSprite( Globals.g_pAsset.GetTexture(AssetDefines.Texture.UICommon), 
-					GarnoLio.eObjectCategory.UI, 3, 0);
+					GarnoLio.eObjectCategory.UI, GameDefines.LAYER_UI_MID1, 0);
 				m_pMax.SetDisplayedRegion( (int)AssetDefines.UICommon_TextureRegion.ShopMax, false );
 				// anti-filtering
 				m_pMax.SetApplyHalfTexelFix( true );

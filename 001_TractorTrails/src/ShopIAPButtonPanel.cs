@@ -40,7 +40,7 @@ namespace TractorTrails
 		{
 			if (m_pButton == null)
 			{
-				m_pButton = MelbeTor.Engine.ObjectSpawnSpriteBtn(null, eObjectCategory.UI, 3, 0, null, 0);
+				m_pButton = MelbeTor.Engine.ObjectSpawnSpriteBtn(null, eObjectCategory.UI, GameDefines.LAYER_UI_MID1, 0, null, 0);
 				m_pButton.SetNormalTexture(Globals.g_pAsset.GetTexture(AssetDefines.Texture.UIFrontendA), 33);
 				m_pButton.SetSelectedTexture(Globals.g_pAsset.GetTexture(AssetDefines.Texture.UIFrontendA), 19);
 				m_pButton.SetAutoSizeToRegion(false);
@@ -54,7 +54,7 @@ namespace TractorTrails
 			{
 				if (m_pButtonText[i] == null)
 				{
-					m_pButtonText[i] = MelbeTor.Engine.ObjectSpawnText(Globals.g_pAsset.GetTexture(AssetDefines.Texture.UIFont), eObjectCategory.UI, 3);
+					m_pButtonText[i] = MelbeTor.Engine.ObjectSpawnText(Globals.g_pAsset.GetTexture(AssetDefines.Texture.UIFont), eObjectCategory.UI, GameDefines.LAYER_UI_MID1);
 					m_pButtonText[i].SetText(GameUtils.MLT(buttonStaticText[i]));
 					m_pButtonText[i].SetJustification(eTextJustifyType.Centre);
 

@@ -107,7 +107,7 @@ namespace TractorTrails
 		{
 			if (m_pClose == null)
 			{
-				m_pClose = MelbeTor.Engine.ObjectSpawnSpriteBtn(null, eObjectCategory.UI, 6, 0, null, 0);
+				m_pClose = MelbeTor.Engine.ObjectSpawnSpriteBtn(null, eObjectCategory.UI, GameDefines.LAYER_UI_MID2, 0, null, 0);
 				m_pClose.SetAutoSizeToRegion(true);
 				m_pClose.SetNormalTexture(Globals.g_pAsset.GetTexture(AssetDefines.Texture.UICommon), 26);
 				m_pClose.SetSelectedTexture(Globals.g_pAsset.GetTexture(AssetDefines.Texture.UICommon), 27);
@@ -118,7 +118,7 @@ namespace TractorTrails
 
 			if (m_pText[0] == null)
 			{
-				m_pText[0] = MelbeTor.Engine.ObjectSpawnText(Globals.g_pAsset.GetTexture(AssetDefines.Texture.UIFont), eObjectCategory.UI, 6);
+				m_pText[0] = MelbeTor.Engine.ObjectSpawnText(Globals.g_pAsset.GetTexture(AssetDefines.Texture.UIFont), eObjectCategory.UI, GameDefines.LAYER_UI_MID2);
 				m_pText[0].SetText(GameUtils.MLT("Want some more corn to"));
 				m_pText[0].SetJustification(eTextJustifyType.Centre);
 
@@ -127,7 +127,7 @@ namespace TractorTrails
 
 			if (m_pText[1] == null)
 			{
-				m_pText[1] = MelbeTor.Engine.ObjectSpawnText(Globals.g_pAsset.GetTexture(AssetDefines.Texture.UIFont), eObjectCategory.UI, 6);
+				m_pText[1] = MelbeTor.Engine.ObjectSpawnText(Globals.g_pAsset.GetTexture(AssetDefines.Texture.UIFont), eObjectCategory.UI, GameDefines.LAYER_UI_MID2);
 				m_pText[1].SetText(GameUtils.MLT("help out with your game?"));
 				m_pText[1].SetJustification(eTextJustifyType.Centre);
 
@@ -140,7 +140,7 @@ namespace TractorTrails
 			{
 				if (m_pBuyButton[i] == null)
 				{
-					m_pBuyButton[i] = MelbeTor.Engine.ObjectSpawnSpriteBtn(null, eObjectCategory.UI, 6, 0, null, 0);
+					m_pBuyButton[i] = MelbeTor.Engine.ObjectSpawnSpriteBtn(null, eObjectCategory.UI, GameDefines.LAYER_UI_MID2, 0, null, 0);
 					m_pBuyButton[i].SetNormalTexture(Globals.g_pAsset.GetTexture(AssetDefines.Texture.UICommon), 66);
 					m_pBuyButton[i].SetSelectedTexture(Globals.g_pAsset.GetTexture(AssetDefines.Texture.UICommon), 67);
 					m_pBuyButton[i].SetAutoSizeToRegion(false);
@@ -150,7 +150,7 @@ namespace TractorTrails
 
 				if (m_pBuyText1[i] == null)
 				{
-					m_pBuyText1[i] = MelbeTor.Engine.ObjectSpawnText(Globals.g_pAsset.GetTexture(AssetDefines.Texture.UICommon), eObjectCategory.UI, 6);
+					m_pBuyText1[i] = MelbeTor.Engine.ObjectSpawnText(Globals.g_pAsset.GetTexture(AssetDefines.Texture.UICommon), eObjectCategory.UI, GameDefines.LAYER_UI_MID2);
 					m_pBuyText1[i].SetText(cornAmounts[i]);
 					m_pBuyText1[i].SetJustification(eTextJustifyType.Centre);
 
@@ -159,7 +159,7 @@ namespace TractorTrails
 
 				if (m_pCorn[i] == null)
 				{
-					m_pCorn[i] = MelbeTor.Engine.ObjectSpawnSprite(Globals.g_pAsset.GetTexture(AssetDefines.Texture.UICommon), eObjectCategory.UI, 6, 0);
+					m_pCorn[i] = MelbeTor.Engine.ObjectSpawnSprite(Globals.g_pAsset.GetTexture(AssetDefines.Texture.UICommon), eObjectCategory.UI, GameDefines.LAYER_UI_MID2, 0);
 					m_pCorn[i].SetDisplayedRegion(118, false);
 					m_pCorn[i].SetApplyHalfTexelFix(true);
 
@@ -168,7 +168,7 @@ namespace TractorTrails
 
 				if (m_pPrice[i] == null)
 				{
-					m_pPrice[i] = MelbeTor.Engine.ObjectSpawnText(Globals.g_pAsset.GetTexture(AssetDefines.Texture.UIFont), eObjectCategory.UI, 6);
+					m_pPrice[i] = MelbeTor.Engine.ObjectSpawnText(Globals.g_pAsset.GetTexture(AssetDefines.Texture.UIFont), eObjectCategory.UI, GameDefines.LAYER_UI_MID2);
 					m_pPrice[i].SetJustification(eTextJustifyType.Centre);
 
 					GameUtils.ApplyGameObjectTextToScaleFactor(m_pPrice[i], 0.9f);

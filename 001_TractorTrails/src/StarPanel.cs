@@ -76,7 +76,7 @@ namespace TractorTrails
 			
 			if (m_pStarNumText == null)
 			{
-				m_pStarNumText = MelbeTor.Engine.ObjectSpawnText(Globals.g_pAsset.GetTexture(AssetDefines.Texture.UICommon), eObjectCategory.UI, 9);
+				m_pStarNumText = MelbeTor.Engine.ObjectSpawnText(Globals.g_pAsset.GetTexture(AssetDefines.Texture.UICommon), eObjectCategory.UI, GameDefines.LAYER_UI_INFO);
 				m_pStarNumText.SetText("0");
 				m_pStarNumText.SetJustification(eTextJustifyType.Left);
 				m_pStarNumText.SetApplyHalfTexelFix(true);
@@ -88,7 +88,7 @@ namespace TractorTrails
 				float sizeX = 48.0f * s;
 				float sizeY = 48.0f * s;
 				
-				m_pStar = MelbeTor.Engine.ObjectSpawnSprite(Globals.g_pAsset.GetTexture(AssetDefines.Texture.UICommon), eObjectCategory.UI, 9);
+				m_pStar = MelbeTor.Engine.ObjectSpawnSprite(Globals.g_pAsset.GetTexture(AssetDefines.Texture.UICommon), eObjectCategory.UI, GameDefines.LAYER_UI_INFO);
 				m_pStar.SetDisplayedRegion(76, false);
 				m_pStar.SetApplyHalfTexelFix(true);
 				m_pStar.SetSize(sizeX, sizeY);
