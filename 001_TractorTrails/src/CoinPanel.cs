@@ -218,7 +218,7 @@ namespace TractorTrails
                 {
                     m_soundTime = 0.06f;
 
-                    if(Globals.g_pGameManager.GetCommonSoundManager() != null) { ((SoundManager)Globals.g_pGameManager.GetCommonSoundManager()).Play(3); }
+                    if(Globals.g_pGameManager.GetCommonSoundManager() != null) { Globals.g_pGameManager.GetCommonSoundManager().Play(CommonSoundType.UIScore); }
                 }
             }
         }

@@ -192,7 +192,7 @@ namespace TractorTrails
 				CommonSoundManager pCommonSoundMan = Globals.g_pGameManager.GetCommonSoundManager();
 				if (pCommonSoundMan != null)
 				{
-					pCommonSoundMan.Play(3);
+					pCommonSoundMan.Play(CommonSoundType.UIScore);
 				}
 			}
 		}
