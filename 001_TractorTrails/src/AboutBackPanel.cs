@@ -23,8 +23,8 @@ namespace TractorTrails
 		{			
 			if (m_pBackButton == null) 
 			{
-				m_pBackButton = MelbeTor.Engine.ObjectSpawnSpriteBtn((DataTexture)null, eObjectCategory.UI, GameDefines.LAYER_UI_MID2,
-								0, (DataTexture)null, 0);
+				m_pBackButton = MelbeTor.Engine.ObjectSpawnSpriteBtn(null, eObjectCategory.UI, GameDefines.LAYER_UI_MID2,
+								0, null, 0);
 				m_pBackButton.SetNormalTexture(Globals.g_pAsset.GetTexture((int)AssetDefines.Texture.UICommon), (int)AssetDefines.UICommon_TextureRegion.ButtonBack);
 				m_pBackButton.SetSelectedTexture(Globals.g_pAsset.GetTexture((int)AssetDefines.Texture.UICommon), (int)AssetDefines.UICommon_TextureRegion.ButtonBackPushed);
 				m_pBackButton.SetAutoSizeToRegion(false);

@@ -278,8 +278,8 @@ namespace TractorTrails
 			OEVector3	emptypos = new OEVector3();
 			emptypos.Set(0.0f, 0.0f, 0.0f);
 			
-			float		jumpLarge = (float)(14)*screenScaleFactor;
-			float		jumpSmall = (float)(28)*screenScaleFactor;
+			float		jumpLarge = 14*screenScaleFactor;
+			float		jumpSmall = 28*screenScaleFactor;
 
 			OEMatrix43		tmpMat = new OEMatrix43(true);
 
@@ -292,8 +292,8 @@ namespace TractorTrails
 			// Update the Selrator logo
 			if(m_pSelratorLogo != null)
 			{
-				emptypos.x = m_pParent.GetWidth() - (float)(128)*screenScaleFactor;
-				emptypos.y = m_pParent.GetHeight() - (float)(72)*screenScaleFactor;
+				emptypos.x = m_pParent.GetWidth() - 128*screenScaleFactor;
+				emptypos.y = m_pParent.GetHeight() - 72*screenScaleFactor;
 
 				OEMaths.Matrix43_SetPosition(ref tmpMat, emptypos);
 				Utils.Matrix43_MultMatrix43(m_pSelratorLogo, tmpMat, m_mat);
@@ -302,8 +302,8 @@ namespace TractorTrails
 			// Update the version number
 			if(m_pText[(int)(AboutTextType.Version)] != null)
 			{
-				emptypos.x = m_pParent.GetWidth() - ((float)(64)*screenScaleFactor*0.0625f);
-				emptypos.y = m_pParent.GetHeight() - ((float)(20)*screenScaleFactor);
+				emptypos.x = m_pParent.GetWidth() - (64*screenScaleFactor*0.0625f);
+				emptypos.y = m_pParent.GetHeight() - (20*screenScaleFactor);
 				
 				OEMaths.Matrix43_SetPosition(ref tmpMat, emptypos);
 				Utils.Matrix43_MultMatrix43(m_pText[(int)AboutTextType.Version], tmpMat, m_mat);

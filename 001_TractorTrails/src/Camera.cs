@@ -66,9 +66,9 @@ namespace TractorTrails
 			PSSGfxContext gfx	= MelbeTorPSS.GfxContext;
 			if (gfx != null)
 			{
-				float ww			= (float)(gfx.WindowWidth);
-				float wh			= (float)(gfx.WindowHeight);
-				m_aspect			= (float)(ww / wh);
+				float ww			= gfx.WindowWidth;
+				float wh			= gfx.WindowHeight;
+				m_aspect			= ww / wh;
 			}
 		}
 

@@ -144,7 +144,7 @@ namespace TractorTrails
 	            hashval <<= 5;
 	            hashval ^= overflow;
 	            
-	            hashval ^= ((UInt32)str[i]);
+	            hashval ^= str[i];
 	        }   
 			
 			return hashval;

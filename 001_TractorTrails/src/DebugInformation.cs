@@ -34,7 +34,7 @@ namespace TractorTrails
             m_tickList[m_tickHead] = timeElapse;
 			if (++m_tickHead == DEBUG_INFO__MAX_SAMPLE) m_tickHead = 0;
 			
-			float rawFPS = (float)m_tickSum / (float)DEBUG_INFO__MAX_SAMPLE;
+			float rawFPS = m_tickSum / DEBUG_INFO__MAX_SAMPLE;
 			if (rawFPS>0) m_fps = (1.0f/60.0f)/rawFPS*DEBUG_INFO__MAX_SAMPLE;
 		}
 		

@@ -238,7 +238,7 @@ namespace TractorTrails
 				EntityDrawer pEntDrawer = pWorld.GetEntityDrawer();
 				if(null != pEntDrawer)
 				{
-					pEntDrawer.RegisterEntity((WorldObject)this);
+					pEntDrawer.RegisterEntity(this);
 				}
 			}
 		}

@@ -325,8 +325,8 @@ public class LevelSelectScrollPanel : UIPanel
 		float screenScale = GameUtils.GetScreenScaleFactor ();
 
 		OEVector3 pos = new OEVector3 ();
-		pos.x = (float)m_width*0.5f;
-		pos.y = (float) m_height-96*screenScale;
+		pos.x = m_width*0.5f;
+		pos.y = m_height-96*screenScale;
 		pos.z = 0;
 
 		m_partPosition[0] = pos;
@@ -514,7 +514,7 @@ public class AchievementBackPanel : UIPanel
 		OEMatrix43 pSetMatrix = new OEMatrix43 (true);	OEMaths.Matrix43_SetIdentity (ref pSetMatrix);
 		if (m_pParent != null) {
 			pos.x = 0;
-			pos.y = (float)m_pParent.GetHeight ();
+			pos.y = m_pParent.GetHeight ();
 			OEMaths.Matrix43_SetPosition (ref pSetMatrix, pos);
 			Utils.Matrix43_MultMatrix43 (ref m_mat, pSetMatrix, m_pParent.GetMatrix ());
 		}

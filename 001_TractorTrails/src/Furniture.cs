@@ -289,7 +289,7 @@ namespace TractorTrails
 				EntityDrawer pEntDrawer = pWorld.GetEntityDrawer();
 				if(null != pEntDrawer)
 				{
-					pEntDrawer.RegisterEntity((WorldObject)this);
+					pEntDrawer.RegisterEntity(this);
 				}
 			}
 		}

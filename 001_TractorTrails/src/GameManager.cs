@@ -1951,7 +1951,7 @@ namespace TractorTrails
                     atrib = statsNode.Attributes["time"];
                     if (atrib != null)
                     {
-                        pGameData.timePlayed = (double)Convert.ToDouble(atrib.Value);
+                        pGameData.timePlayed = Convert.ToDouble(atrib.Value);
                     }
                     atrib = statsNode.Attributes["gameOver"];
                     if (atrib != null)
@@ -2044,7 +2044,7 @@ namespace TractorTrails
                             atrib = levelNode.Attributes["time"];
                             if (atrib != null)
                             {
-                                pGameData.bestTime[p, l] = (double)Convert.ToDouble(atrib.Value);
+                                pGameData.bestTime[p, l] = Convert.ToDouble(atrib.Value);
                             }
                             atrib = levelNode.Attributes["gameOver"];
                             if (atrib != null)
@@ -2840,7 +2840,7 @@ namespace TractorTrails
         public int GetItemCost(ItemType itemType)
         {
             int cost = GameDefines.g_itemInfoList.list[(int)itemType].cost;
-            int count = (int)((float)cost * (float)GetItemCount(itemType) * GameDefines.g_itemInfoList.list[(int)itemType].incrementCost);
+            int count = (int)((float)cost * GetItemCount(itemType) * GameDefines.g_itemInfoList.list[(int)itemType].incrementCost);
             cost = cost + count;
             
             return cost;
@@ -3133,7 +3133,7 @@ namespace TractorTrails
                         continue;
                     }
                     
-                    superScore += (ulong)m_gameData.highestScore[p, l];
+                    superScore += m_gameData.highestScore[p, l];
                 }
             }
             
@@ -3442,7 +3442,7 @@ namespace TractorTrails
         
         public void AssetLoaderEvent(int eventID)
         {
-            if (eventID == (int)AssetLoader.EVENT_ASSET_LOADED)
+            if (eventID == AssetLoader.EVENT_ASSET_LOADED)
             {
                 if (m_pLoadText != null)
                 {
@@ -3450,8 +3450,8 @@ namespace TractorTrails
                     float percent = 0.0f;
                     if (stateInfo.totalCountMax > 0)
                     {
-                        float curF = (float)stateInfo.totalCount;
-                        float maxF = (float)stateInfo.totalCountMax;
+                        float curF = stateInfo.totalCount;
+                        float maxF = stateInfo.totalCountMax;
                         percent = ((curF / maxF) * 100.0f);
                     }
                     m_pLoadText.SetText(((int)percent).ToString() + "%");

@@ -212,7 +212,7 @@ namespace TractorTrails
 			{
 				if (m_pItemButtons[i] == null)
 				{
-					m_pItemButtons[i] = (GameObjectSpriteBtn)MelbeTor.Engine.ObjectSpawnSpriteBtn(null, eObjectCategory.UI, GameDefines.LAYER_UI_MID3, 0, null, 0);
+					m_pItemButtons[i] = MelbeTor.Engine.ObjectSpawnSpriteBtn(null, eObjectCategory.UI, GameDefines.LAYER_UI_MID3, 0, null, 0);
 					m_pItemButtons[i].SetNormalTexture(Globals.g_pAsset.GetTexture((int)AssetDefines.Texture.UICommon), 24);
 					m_pItemButtons[i].SetSelectedTexture(Globals.g_pAsset.GetTexture((int)AssetDefines.Texture.UICommon), 24);
 					m_pItemButtons[i].SetAlpha(0.0f);
@@ -238,7 +238,7 @@ namespace TractorTrails
 			}
 			if (m_pSlideButton == null)
 			{
-				m_pSlideButton = (GameObjectSpriteBtn)MelbeTor.Engine.ObjectSpawnSpriteBtn(null, eObjectCategory.UI, GameDefines.LAYER_UI_INFO, 0, null, 0);
+				m_pSlideButton = MelbeTor.Engine.ObjectSpawnSpriteBtn(null, eObjectCategory.UI, GameDefines.LAYER_UI_INFO, 0, null, 0);
 				m_pSlideButton.SetNormalTexture(Globals.g_pAsset.GetTexture((int)AssetDefines.Texture.UICommon), 127);
 				m_pSlideButton.SetSelectedTexture(Globals.g_pAsset.GetTexture((int)AssetDefines.Texture.UICommon), 128);
 				m_pSlideButton.SetAlpha(0.0f);
@@ -327,7 +327,7 @@ namespace TractorTrails
 			float distance = 48.0f * factor; 
 			if (m_config.modeType == ItemUIModeType.Use)
 			{
-				pos.x -= (float)m_shownItemCount * distance * (1.0f - m_slideTime);
+				pos.x -= m_shownItemCount * distance * (1.0f - m_slideTime);
 			}
 			for (int i = 0; i < m_shownItemCount; ++i)
 			{

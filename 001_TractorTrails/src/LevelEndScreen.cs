@@ -207,7 +207,7 @@ namespace TractorTrails
 					if (CanDoStarIn(i) == true)
 					{
 						m_pSymbolPanel[i].SetCanStarIn();
-						m_pSymbolPanel[i].SetStarDelay(0.3f + (float)(count)*0.3f);
+						m_pSymbolPanel[i].SetStarDelay(0.3f + count*0.3f);
 						count++;
 					}
 					m_pSymbolPanel[i].Show();
@@ -216,7 +216,7 @@ namespace TractorTrails
 			if (count >= 3)
 			{
 				// yahoo - all stars awarded
-				m_allStarsSoundTime = 0.56f + (0.3f + (float)(count)*0.3f);
+				m_allStarsSoundTime = 0.56f + (0.3f + count*0.3f);
 			}
 		}
 		

@@ -260,7 +260,7 @@ namespace TractorTrails
 		{
 			if ( CanCountTime() )
 			{
-				m_time += (double)TElapse;
+				m_time += TElapse;
 			}
 			
 			// play level ambient sound
@@ -466,15 +466,15 @@ namespace TractorTrails
 							
 							// show end level scores
 							m_showEndLevelScores = true;
-							m_endLevelScoresDelay = 0.6f + ( (float) numOfStars ) * 0.3f;
+							m_endLevelScoresDelay = 0.6f + numOfStars * 0.3f;
 							
 							// show end level buttons
 							m_showEndLevelButtons = true;
-							m_endLevelButtonsDelay = 0.9f + ( (float) numOfStars ) * 0.3f;
+							m_endLevelButtonsDelay = 0.9f + numOfStars * 0.3f;
 							
 							// show end level stars and coins
 							m_showEndLevelStarsCoins = true;
-							m_endLevelStarsCoinsDelay = 1.2f + ( (float) numOfStars ) * 0.3f;;
+							m_endLevelStarsCoinsDelay = 1.2f + numOfStars * 0.3f;;
 						}
 					}
 				}
@@ -567,7 +567,7 @@ namespace TractorTrails
 			PSSGfxContext pGfxContext = MelbeTorPSS.GfxContext;
 			if ( pGfxContext == null ) return;
 			
-			if ( layer == (int) GameDefines.LAYER_WORLD )
+			if ( layer == GameDefines.LAYER_WORLD )
 			{
 				if ( m_renderState == LevelManagerRenderState.None )
 				{								
@@ -1164,7 +1164,7 @@ namespace TractorTrails
 		{
 			if ( m_canMinusTimeWithCoin )
 			{
-				m_time -= (double) m_coinTime;
+				m_time -= m_coinTime;
 				if ( m_time < 0.0 )
 				{
 					m_time = 0.0;

@@ -155,7 +155,7 @@ namespace TractorTrails
                     double t = (double)timeToBeat - currTime;
                     if (t >= 0.0)
                     {
-                        m_pieCount = (int)((t / 10.0) * (float)m_pieCountMax);
+                        m_pieCount = (int)((t / 10.0) * m_pieCountMax);
                         if (t <= 11.0)
                         {
                             m_timeAlpha = 1.0f;

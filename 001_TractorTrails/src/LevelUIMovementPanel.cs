@@ -147,7 +147,7 @@ namespace TractorTrails
             OEMaths.Matrix43_SetIdentity(ref matTemp); 
 
             float totalWidth;
-            int totalDirectionCount = (int)m_directionCount;
+            int totalDirectionCount = m_directionCount;
 
             // needs this info
             float width = 0.0f;

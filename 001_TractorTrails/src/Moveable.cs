@@ -228,8 +228,8 @@ namespace TractorTrails
                         float deltaU = 0.0f;
                         float deltaV = 0.0f;
 
-                        deltaU = (1.0f / (float)pTexture.GetWidth()) * 0.5f * pTexture.GetMaxU();
-                        deltaV = (1.0f / (float)pTexture.GetHeight()) * 0.5f * pTexture.GetMaxU();
+                        deltaU = (1.0f / pTexture.GetWidth()) * 0.5f * pTexture.GetMaxU();
+                        deltaV = (1.0f / pTexture.GetHeight()) * 0.5f * pTexture.GetMaxU();
 
                         Globals.g_textureCoords[0] += deltaU;
                         Globals.g_textureCoords[1] -= deltaV;

@@ -201,7 +201,7 @@ namespace TractorTrails
 				float sourceH = 0.0f;
 				
 				if (m_data.texture > -1 && m_textureRegion > -1) {
-					GarnoLio.DataTexture pTexture = (GarnoLio.DataTexture)Globals.g_pAsset.GetTexture(m_data.texture);
+					GarnoLio.DataTexture pTexture = Globals.g_pAsset.GetTexture(m_data.texture);
 					if (pTexture != null) {
 						texW = pTexture.GetRegionWidth(m_textureRegion);
 						texH = pTexture.GetRegionHeight(m_textureRegion);
@@ -242,7 +242,7 @@ namespace TractorTrails
 				m_updateTexture = false;
 				
 				if (m_data.texture > -1 && m_textureRegion > -1) {
-					GarnoLio.DataTexture pTexture = (GarnoLio.DataTexture)Globals.g_pAsset.GetTexture(m_data.texture);
+					GarnoLio.DataTexture pTexture = Globals.g_pAsset.GetTexture(m_data.texture);
 					if (pTexture != null) {
 						pTexture.GetRegionCoords(m_textureRegion, Globals.g_textureCoords);
 						
@@ -304,7 +304,7 @@ namespace TractorTrails
 		
 		public override void DrawVerts()
 		{
-			GarnoLio.DataTexture pTexture = (GarnoLio.DataTexture)Globals.g_pAsset.GetTexture(m_data.texture);
+			GarnoLio.DataTexture pTexture = Globals.g_pAsset.GetTexture(m_data.texture);
 			if (pTexture != null){			
 #if PLATFORM_PSS
 				if (m_gfxQuad != null) {

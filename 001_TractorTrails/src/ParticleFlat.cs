@@ -196,7 +196,7 @@ namespace TractorTrails
 				float texH = 0.0f;
 				
 				if (m_data.texture > -1 && m_textureRegion > -1) {
-					GarnoLio.DataTexture pTexture = (GarnoLio.DataTexture)Globals.g_pAsset.GetTexture(m_data.texture);
+					GarnoLio.DataTexture pTexture = Globals.g_pAsset.GetTexture(m_data.texture);
 					if (pTexture != null) {
 						texW = pTexture.GetRegionWidth(m_textureRegion) / screenScaleFactor;
 						texH = pTexture.GetRegionHeight(m_textureRegion) / screenScaleFactor;
@@ -246,7 +246,7 @@ namespace TractorTrails
 				m_updateTexture = false;
 				
 				if (m_data.texture > -1 && m_textureRegion > -1) {
-					GarnoLio.DataTexture pTexture = (GarnoLio.DataTexture)Globals.g_pAsset.GetTexture(m_data.texture);
+					GarnoLio.DataTexture pTexture = Globals.g_pAsset.GetTexture(m_data.texture);
 					if (pTexture != null) {
 						pTexture.GetRegionCoords(m_textureRegion, Globals.g_textureCoords);
 						
@@ -286,7 +286,7 @@ namespace TractorTrails
 		public override void Draw2D(int layer)
 		{
 			if (layer == m_data.layer) {
-				GarnoLio.DataTexture pTexture = (GarnoLio.DataTexture)Globals.g_pAsset.GetTexture(m_data.texture);
+				GarnoLio.DataTexture pTexture = Globals.g_pAsset.GetTexture(m_data.texture);
 				if (pTexture != null){
 #if PLATFORM_PSS
 					if (m_gfxQuad != null) {

@@ -174,8 +174,8 @@ namespace TractorTrails
     					float deltaU = 0.0f;
     					float deltaV = 0.0f;
     
-    					deltaU = (1.0f / (float)pTexture.GetWidth()) * 0.5f * pTexture.GetMaxU();
-    					deltaV = (1.0f / (float)pTexture.GetHeight()) * 0.5f * pTexture.GetMaxU();
+    					deltaU = (1.0f / pTexture.GetWidth()) * 0.5f * pTexture.GetMaxU();
+    					deltaV = (1.0f / pTexture.GetHeight()) * 0.5f * pTexture.GetMaxU();
     					
     					Globals.g_textureCoords[0] += deltaU;
     					Globals.g_textureCoords[1] -= deltaV;
@@ -233,7 +233,7 @@ namespace TractorTrails
 				v3RainPosition.Set(0.0f, 0.0f, 0.0f);           	v2RainSize.Set(0.0f, 0.0f);           
 				float rainWidth = 0.0f;           	float rainHeight = 0.0f;            
     			GarnoLio.DataTexture pTexture = Globals.g_pAsset.GetTexture(m_rainTexture);     
-				if (pTexture != null && m_rainTextureRegion > -1)             	{             		GarnoLio.OEVector2 v2RainOffset = pTexture.GetRegionOffset(m_rainTextureRegion);             		v3RainPosition.Set(v2RainOffset.x, v2RainOffset.y, 0.0f);             		v2RainSize.x = (float)pTexture.GetRegionWidth(m_rainTextureRegion);             		v2RainSize.y = (float)pTexture.GetRegionHeight(m_rainTextureRegion);             		rainWidth = (float)pTexture.GetRegionSourceWidth(m_rainTextureRegion);             		rainHeight = (float)pTexture.GetRegionSourceHeight(m_rainTextureRegion);           	}            	float rainRealWidth = 12.0f;           	float rainRealHeight = 32.0f;            	float rainRatioWidth = rainRealWidth / rainWidth;           	float rainRatioHeight = rainRealHeight / rainHeight;            
+				if (pTexture != null && m_rainTextureRegion > -1)             	{             		GarnoLio.OEVector2 v2RainOffset = pTexture.GetRegionOffset(m_rainTextureRegion);             		v3RainPosition.Set(v2RainOffset.x, v2RainOffset.y, 0.0f);             		v2RainSize.x = pTexture.GetRegionWidth(m_rainTextureRegion);             		v2RainSize.y = pTexture.GetRegionHeight(m_rainTextureRegion);             		rainWidth = (float)pTexture.GetRegionSourceWidth(m_rainTextureRegion);             		rainHeight = (float)pTexture.GetRegionSourceHeight(m_rainTextureRegion);           	}            	float rainRealWidth = 12.0f;           	float rainRealHeight = 32.0f;            	float rainRatioWidth = rainRealWidth / rainWidth;           	float rainRatioHeight = rainRealHeight / rainHeight;            
 				float rainHalfWidth = (v2RainSize.x * rainRatioWidth) * 0.5f;				// HALF       
 				float rainHalfHeight = (v2RainSize.y * rainRatioHeight) * 0.5f;		// HALF       
 				v3RainPosition.x = v3RainPosition.x * rainRatioWidth;        

@@ -48,8 +48,8 @@ namespace TractorTrails
 
 			if (m_pParent != null)
 			{
-				currPos.x = (float)0;
-				currPos.y = (float)m_pParent.GetHeight(); ;
+				currPos.x = 0;
+				currPos.y = m_pParent.GetHeight(); ;
 
 				GarnoLio.OEMaths.Matrix43_SetPosition(ref identity, currPos);
 

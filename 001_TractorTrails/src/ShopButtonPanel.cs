@@ -158,7 +158,7 @@ namespace TractorTrails
 				m_pButton.SetSelectedTexture( Globals.g_pAsset.GetTexture(AssetDefines.Texture.UICommon), 
 					GameDefines.g_itemInfoList.list[m_itemIndex].buttonRegion );
 				GameUtils.ApplyGameObjectSpriteToScaleFactor(m_pButton, 
-					(int)GameDefines.g_itemInfoList.list[m_itemIndex].buttonRegion );
+					GameDefines.g_itemInfoList.list[m_itemIndex].buttonRegion );
 			}
 
             if (m_pItemNumText == null)

@@ -507,7 +507,7 @@ namespace TractorTrails
 	        {
                 writer.WriteStartElement( "Achievement" );
                 
-                writer.WriteAttributeString( "idx", ((int)i).ToString() );
+                writer.WriteAttributeString( "idx", i.ToString() );
         		writer.WriteAttributeString( "typeName", (m_pAchInfoList[i].typeName).ToString() );
         		writer.WriteAttributeString( "unlocked", Convert.ToInt32(m_achData[i].unlocked).ToString() );
         		writer.WriteAttributeString( "percentage", m_achData[i].percentage.ToString() );

@@ -528,8 +528,8 @@ namespace TractorTrails
                             layerInfo[i].pTexture.GetRegionCoords(layerInfo[i].region, Globals.g_textureCoords);
 
                             float x = 0.0f, y = 0.0f;
-                            x = (0.5f / (float)layerInfo[i].pTexture.GetWidth()) * layerInfo[i].pTexture.GetMaxU() * 2.0f;
-                            y = (0.5f / (float)layerInfo[i].pTexture.GetHeight()) * layerInfo[i].pTexture.GetMaxU() * 2.0f;
+                            x = (0.5f / layerInfo[i].pTexture.GetWidth()) * layerInfo[i].pTexture.GetMaxU() * 2.0f;
+                            y = (0.5f / layerInfo[i].pTexture.GetHeight()) * layerInfo[i].pTexture.GetMaxU() * 2.0f;
 
                             layerInfo[i].pTexCoords[0] = Globals.g_textureCoords[0] + x + layerInfo[i].UOffset;
                             layerInfo[i].pTexCoords[1] = Globals.g_textureCoords[1] - y + layerInfo[i].VOffset;
@@ -543,15 +543,15 @@ namespace TractorTrails
                             if (m_gfxQuad[i] == null)
                             {
                                 m_gfxQuad[i] = new PSSGfxQuad();
-                                ((PSSGfxQuad)m_gfxQuad[i]).SetTexture(layerInfo[i].pTexture);
-                                ((PSSGfxQuad)m_gfxQuad[i]).SetColor(global::GarnoLio.OEColor4.White());
-                                ((PSSGfxQuad)m_gfxQuad[i]).SetVerts(Globals.g_verts);
-                                ((PSSGfxQuad)m_gfxQuad[i]).SetMatrix(Utils.Matrix44toMatrix4(Globals.g_idenMat));
+                                m_gfxQuad[i].SetTexture(layerInfo[i].pTexture);
+                                m_gfxQuad[i].SetColor(global::GarnoLio.OEColor4.White());
+                                m_gfxQuad[i].SetVerts(Globals.g_verts);
+                                m_gfxQuad[i].SetMatrix(Utils.Matrix44toMatrix4(Globals.g_idenMat));
                             }
 
                             if (m_gfxQuad[i] != null)
                             {
-                                ((PSSGfxQuad)m_gfxQuad[i]).SetTexCoords(layerInfo[i].pTexCoords);
+                                m_gfxQuad[i].SetTexCoords(layerInfo[i].pTexCoords);
                             }
                         }
                     }

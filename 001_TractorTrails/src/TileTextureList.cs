@@ -102,7 +102,7 @@ namespace TractorTrails
 				if ( m_pTileTexture[ i ] != null )
 				{
 					OEUtils.Log( "Nulling texture: " + m_textureName[ i ] );
-					MelbeTor.Engine.DataReleaseObject( (DataBase)m_pTileTexture[ i ] );
+					MelbeTor.Engine.DataReleaseObject( m_pTileTexture[ i ] );
 					m_pTileTexture[ i ] = null;
 				}
 				
@@ -120,7 +120,7 @@ namespace TractorTrails
 				if ( m_pTileTexture[ i ] != null && m_needTexture[ i ] == false )
 				{
 					OEUtils.Log( "Nulling texture: " + m_textureName[ i ] );
-					MelbeTor.Engine.DataReleaseObject( (DataBase)m_pTileTexture[ i ] );
+					MelbeTor.Engine.DataReleaseObject( m_pTileTexture[ i ] );
 					m_pTileTexture[ i ] = null;
 					m_textureName[ i ] = string.Format( "" );
 				}

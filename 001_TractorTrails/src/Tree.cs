@@ -136,8 +136,8 @@ namespace TractorTrails
 						pTexture.GetRegionCoords (m_textureRegion, Globals.g_textureCoords);
 						float unitX = 0.0f;
 						float unitY = 0.0f;
-						unitX = 0.25f / (float)pTexture.GetWidth () * (float)pTexture.GetMaxU ();
-						unitY = 0.25f / (float)pTexture.GetHeight () * (float)pTexture.GetMaxU ();
+						unitX = 0.25f / pTexture.GetWidth () * (float)pTexture.GetMaxU ();
+						unitY = 0.25f / pTexture.GetHeight () * (float)pTexture.GetMaxU ();
 						Globals.g_textureCoords[0] += unitX;
 						Globals.g_textureCoords[1] -= unitY;
 						Globals.g_textureCoords[2] -= unitX;

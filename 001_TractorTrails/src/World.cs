@@ -515,7 +515,7 @@ namespace TractorTrails
 					if (compression.Length > 0)
 					{
 						Stream pStream = new MemoryStream(bytes);
-						pStream = compression == "zlib" ? (Stream)new ZLibStream(pStream, CompressionMode.Decompress) : new GZipStream(pStream, CompressionMode.Decompress);
+						pStream = compression == "zlib" ? new ZLibStream(pStream, CompressionMode.Decompress) : new GZipStream(pStream, CompressionMode.Decompress);
 						MemoryStream pOut = new MemoryStream();
 						pStream.CopyTo(pOut);
 						bytes = pOut.ToArray();

@@ -56,8 +56,8 @@ namespace GarnoLio
 			float scaleY = height / m_Tex.GetRegionSourceHeight(region);
 			OEVector2 pixelOffset = m_Tex.GetRegionOffset(region);
 			
-			float x = (float) pixelOffset.x * scaleX;
-			float y = (float) pixelOffset.y * scaleY;
+			float x = pixelOffset.x * scaleX;
+			float y = pixelOffset.y * scaleY;
 			
 			float w = (float) regionWidth * scaleX / 2f;
 			float h = (float) regionHeight * scaleY / 2f;
